@@ -1,0 +1,42 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// アウトラインの色を変化させるスクリプトです。
+/// インスペクタ上で速度を設定できます。
+/// </summary>
+public class BlinkerOutline : MonoBehaviour
+{
+    private GameObject _start;
+
+    [SerializeField]
+    private float _step = 0.05f;
+
+    // Use this for initialization
+    void Start()
+    {
+        _start = this.gameObject;
+
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        if (_start.GetComponent<Image>().enabled == false ||
+            _start.GetComponent<Outline>().enabled == false)
+        {
+            return;
+        }
+
+        Color alpha = _start.GetComponent<Outline>().effectColor;
+		float a = alpha.g;
+        if (a < 0 || a > 1)
+        {
+            _step = _step * -1;
+        }
+
+		_start.GetComponent<Outline>().effectColor = new Color(alpha.r, a + _step, alpha.b, alpha.a);
+
+
+    }
+}

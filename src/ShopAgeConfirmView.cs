@@ -1,0 +1,167 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System.Collections;
+using System.Collections.Generic;
+
+/// <summary>
+/// Screen shown before the shop grid; the player picks one of three age groups, which is stored on
+/// the user data before the item list is fetched.
+/// </summary>
+public class ShopAgeConfirmView : UI.ViewController
+{
+	[SerializeField]
+	private ShopManage _shopMgr;
+	
+	[SerializeField]
+	private GameObject _ObjWindowBack;
+	
+	[SerializeField]
+	private GameObject[] _ObjWindowAgeType;
+	
+	[SerializeField]
+	private Image _ImageAgeConfirmUnderLine;
+	
+	[SerializeField]
+	private Image _ImageAgeTypeButtonUnderLine;
+	
+	[SerializeField]
+	private Text _labelAgeConfirm;
+	
+	[SerializeField]
+	private Text _labelAgeConfirmMessage;
+	
+	[SerializeField]
+	private Text[] _labelAgeType;
+	
+	[SerializeField]
+	private Button[] _buttonAgeType;
+	
+	[SerializeField]
+	private Button _buttonClose;
+	
+	public void Startup()
+	{
+		// ウインドウを作成.
+		UISliceWindowFactory.create(
+			_shopMgr.WindowBack,
+			"UI", 5,
+			new Vector2(400, 620),
+			string.Empty, 14, TextAnchor.LowerCenter, Color.black, Color.white,
+			Vector3.zero,
+			new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f),
+			Vector3.one, _ObjWindowBack.transform
+		);
+			
+		_labelAgeConfirm.font = Common.DEFAULT_FONT;
+        UITextFactory.setTextUI(
+			_labelAgeConfirm.gameObject,
+			_shopMgr.TextData.getTextData("SHOP_LABEL_AGE_CONFIRM")
+		);
+		
+		_labelAgeConfirmMessage.font = Common.DEFAULT_FONT;
+        UITextFactory.setTextUI(
+			_labelAgeConfirmMessage.gameObject,
+			_shopMgr.TextData.getTextData("SHOP_LABEL_AGE_CONFIRM_MESSAGE")
+		);
+		
+		UIImageFactory.setImageUI(
+			_ImageAgeConfirmUnderLine.gameObject,
+			_shopMgr.LoadTextureList["shop_ui_window_ui_tensen00"] as Texture2D,
+			new Color(1f, 1f, 1f, 0.9f),
+			new Rect(0f, 0f, 360f, 8f),
+			new Vector2(0.5f, 0.5f),
+			Vector3.zero,
+			new Vector3(1.1f, 1.0f, 1.0f)
+		);
+		
+		// Exactly three age rows; _ObjWindowAgeType, _labelAgeType and _buttonAgeType must each
+		// hold at least three entries or indexing throws.
+		for (int no = 0;no < 3;++no)
+		{
+			// ウインドウを作成.
+			UISliceWindowFactory.create(
+				_shopMgr.WindowAgeBack,
+				"UI", 5,
+				new Vector2(390, 80),
+				string.Empty, 14, TextAnchor.LowerCenter, Color.black, new Color(0f, 0f, 0f, 0.5f),
+				Vector3.zero,
+				new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f),
+				Vector3.one, _ObjWindowAgeType[no].transform
+			);
+				
+			_labelAgeType[no].font = Common.DEFAULT_FONT;
+			UITextFactory.setTextUI(
+				_labelAgeType[no].gameObject,
+				_shopMgr.TextData.getTextData(string.Format("SHOP_LABEL_AGE_TYPE_{0:D}", no + 1))
+			);
+			Text textButmAgeType = Common.getChildComponent<Text>(_buttonAgeType[no].gameObject, "Text");
+			textButmAgeType.font = Common.DEFAULT_FONT;
+			UITextFactory.setTextUI(
+				textButmAgeType.gameObject,
+				_shopMgr.TextData.getTextData(string.Format("SHOP_BUTTON_AGE_TYPE_{0:D}", no + 1))
+			);
+		}
+		
+		UIImageFactory.setImageUI(
+			_ImageAgeTypeButtonUnderLine.gameObject,
+			_shopMgr.LoadTextureList["shop_ui_window_ui_tensen00"] as Texture2D,
+			new Color(1f, 1f, 1f, 0.9f),
+			new Rect(0f, 0f, 360f, 8f),
+			new Vector2(0.5f, 0.5f),
+			Vector3.zero,
+			new Vector3(1.1f, 1.0f, 1.0f)
+		);
+		
+		Text textButtonClose = Common.getChildComponent<Text>(_buttonClose.gameObject, "Text");
+		textButtonClose.font = Common.DEFAULT_FONT;
+		UITextFactory.setTextUI(
+			textButtonClose.gameObject,
+			_shopMgr.TextData.getTextData("SHOP_BUTTON_AGE_CONFIRM_CLOSE")
+		);
+	}
+	/// <summary>
+	/// Waits for the shop list request to finish before building the item view, then hides this
+	/// screen so it no longer takes input.
+	/// </summary>
+	public IEnumerator startShopItemView()
+	{
+		yield return _shopMgr.getShopList();
+		
+		_shopMgr.startShopItemView();
+		
+		this.gameObject.SetActive(false);
+	}
+	/// <summary>
+	/// Each age button differs only in the value written to AgeType (1, 2 or 3).
+	/// </summary>
+	public void onPressAgeType1Button()
+	{
+		SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(5, 1);
+		
+		// The age group must be set before the shop list is requested, since the request runs
+		// right after.
+		_shopMgr.UserData.AgeType = 1;
+		StartCoroutine(startShopItemView());
+	}
+	public void onPressAgeType2Button()
+	{
+		SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(5, 1);
+		
+		_shopMgr.UserData.AgeType = 2;
+		StartCoroutine(startShopItemView());
+	}
+	public void onPressAgeType3Button()
+	{
+		SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(5, 1);
+		
+		_shopMgr.UserData.AgeType = 3;
+		StartCoroutine(startShopItemView());
+	}
+	public void onPressCloseButton()
+	{
+		SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(5, 1);
+		// Hidden first so the age window does not stay visible during the scene change.
+		this.gameObject.SetActive(false);
+        _shopMgr.transitionMainScene();
+	}
+}
