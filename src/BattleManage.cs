@@ -5,7 +5,6 @@ using System.Text;
 using System;
 using UnityEngine.UI;
 
-using GameDataEnum;
 
 //=================================================
 //概要:バトルシーン管理

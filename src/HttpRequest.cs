@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 using LitJson;
 using GameLib;
-using Tapjoy;
 
 /// <summary>
 /// リクエストクラス.

@@ -1,5 +1,3 @@
-using Tapjoy;
-using Matching3Ex;
 using System.Collections;
 using System.Collections.Generic;
 using System;
@@ -8,7 +6,6 @@ using UnityEngine.UI;
 using UnityEngine.Purchasing;
 using UnityEngine.Advertisements;
 using GameLib;
-using GachaViewContents;
 using UI;
 
 /// <summary>

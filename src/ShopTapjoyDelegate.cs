@@ -1,4 +1,3 @@
-using Tapjoy;
 using TapjoyUnity;
 using UnityEngine;
 
