@@ -46,7 +46,7 @@ public class AudioManage : SingletonMonoBehaviour<AudioManage>
 	}
 
 	// seを鳴らす
-	public void playSe( int type, int no )
+	public void playSe( int type, int no = AudioSeType.BUTTON_NO )
 	{
 		if( _seManage == null )
 		{

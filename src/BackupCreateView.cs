@@ -58,7 +58,7 @@ public class BackupCreateView : ViewController
 
     public void OnPressCopyButton()
     {
-        SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(5 , true);
+        SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(5);
         UnityEngine.GUIUtility.systemCopyBuffer = this.Code;
     }
 }

@@ -97,15 +97,15 @@ public class BackupInputView : ViewController
         // re-enabled.
         switch (api.Response.status)
         {
-            case (int)TakeoverSubmitApi.ResponseStatus.SUCCESS:
+            case TakeoverSubmitApi.TAKEOVER_SUBMIT_API_RESPONSE_SUCCESS:
                 // 復元完了画面表示
                 exeTakeoverSubmitOk(code, api.Response);
                 break;
-            case (int)TakeoverSubmitApi.ResponseStatus.FAIL:
+            case TakeoverSubmitApi.TAKEOVER_SUBMIT_API_RESPONSE_FAILED_CODE:
                 // コード不正のダイアログ表示
                 exeTakeoverSubmitNg(code, _backupMgr.TextData.getTextData("BACKUP_LABEL_INPUT_NOT_EXIST_MESSAGE"));
                 break;
-            case (int)TakeoverSubmitApi.ResponseStatus.INVALID_TIME:
+            case TakeoverSubmitApi.TAKEOVER_SUBMIT_API_RESPONSE_FAILED_VALID_TIME:
                 // 有効時間オーバーのダイアログ表示
                 exeTakeoverSubmitNg(code, _backupMgr.TextData.getTextData("BACKUP_LABEL_INPUT_VALID_TIME_MESSAGE"));
                 break;

@@ -357,6 +357,6 @@ public class Bullet : MonoBehaviourCustom {
         _hitParticle.transform.localPosition = Vector3.zero;
         _hitParticle.Play();
         _hitTimeCnt = HIT_EFF_TIME;
-        SingletonMonoBehaviour<AudioManage>.GetInstance().playSe( AudioManage.BATTLE_SE_INDEX.BULLET_HIT, _param.attribute);
+        SingletonMonoBehaviour<AudioManage>.GetInstance().playSe( AudioSeType.BULLET_HIT, _param.attribute);
     }
 }

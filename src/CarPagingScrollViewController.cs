@@ -387,7 +387,7 @@ public class CarPagingScrollViewController : UI.PagingScrollViewController
 		// ラインパーティクル
 		_mainMgr.lvupParticle.Stop();
 		_mainMgr.lvupParticle.Clear();
-		SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(AudioManage.SEType.SE_BUTTON, 3);
+		SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(AudioSeType.UI, AudioSeType.LVUP_NO);
 		_mainMgr.lvupParticle.Play();
 		
 		// ブーストレベルがMAXでなければ、ボタン操作できるように

@@ -24,8 +24,8 @@ public class ContactNavigationViewController : NavigationViewController
     {
         // サウンド再生
         SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(
-            (int)AudioManage.selectSeId.SE_13,
-            (int)AudioManage.selectSeIndex.SE_01);
+            AudioSeType.UI,
+            AudioSeType.BUTTON_NO);
         
         // While views are stacked, back only pops one; the scene is left only from the root.
         if (0 < StackedViews.Count)

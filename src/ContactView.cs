@@ -59,8 +59,8 @@ public class ContactView : ViewController
     {
         // サウンド再生
         SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(
-            (int)AudioManage.selectSeId.SE_13,
-            (int)AudioManage.selectSeIndex.SE_01);
+            AudioSeType.UI,
+            AudioSeType.BUTTON_NO);
         
         // お問い合わせ内容ごとの宛先を指定してメーラー起動
         Singleton<MailerController>.GetInstance().OpenMailer(MailerController.PURPOSE_TYPE.REQUEST);
@@ -73,8 +73,8 @@ public class ContactView : ViewController
     {
         // サウンド再生
         SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(
-            (int)AudioManage.selectSeId.SE_13,
-            (int)AudioManage.selectSeIndex.SE_01);
+            AudioSeType.UI,
+            AudioSeType.BUTTON_NO);
 
         // お問い合わせ内容ごとの宛先を指定してメーラー起動
         Singleton<MailerController>.GetInstance().OpenMailer(MailerController.PURPOSE_TYPE.DEFECT);
@@ -87,8 +87,8 @@ public class ContactView : ViewController
     {
         // サウンド再生
         SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(
-            (int)AudioManage.selectSeId.SE_13,
-            (int)AudioManage.selectSeIndex.SE_01);
+            AudioSeType.UI,
+            AudioSeType.BUTTON_NO);
         
         // お問い合わせ内容ごとの宛先を指定してメーラー起動
         Singleton<MailerController>.GetInstance().OpenMailer(MailerController.PURPOSE_TYPE.SHOP_USE);
@@ -101,8 +101,8 @@ public class ContactView : ViewController
     {
         // サウンド再生
         SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(
-            (int)AudioManage.selectSeId.SE_13,
-            (int)AudioManage.selectSeIndex.SE_01);
+            AudioSeType.UI,
+            AudioSeType.BUTTON_NO);
         
         // お問い合わせ内容ごとの宛先を指定してメーラー起動
         Singleton<MailerController>.GetInstance().OpenMailer(MailerController.PURPOSE_TYPE.OTHERS);

@@ -43,7 +43,7 @@ public class FeverIconManage : MonoBehaviour {
 			obj.tag = "UI";
 			obj.layer = 5;
 			_iconSprite[i] = obj.GetComponent<SpriteRenderer>();
-			_iconSprite[i].sprite = Singleton<StockImageData>.GetInstance().getLoadSpriteData("drop_" + (100 + i));
+			_iconSprite[i].sprite = Singleton<StockImageData>.GetInstance().getLoadSpriteData("drop_" + (100 + i)) as Sprite;
 			_iconSprite[i].sortingLayerName = "UI";
 			_iconSprite[i].sortingOrder = -1;
 			obj.SetActive(false);

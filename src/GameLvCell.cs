@@ -107,7 +107,7 @@ public class GameLvCell : MonoBehaviour
 		UIImageFactory.setImageUI(_imageGame.gameObject, mainMgr.LoadSpriteList[string.Format("main_ui_game_lv_{0:D2}", gameLvData.game_lv_id)] as Sprite, true);
 		
 		// アンノーン
-		if(gameLvState == GameLvData.STATE.LOCK){
+		if(gameLvState == GameLvData.STATE.UNPURCHASED){
 			// オブジェクトアクティブ
 			_imageUnknown.gameObject.SetActive(true);
 			// アンノーンイメージ
@@ -149,7 +149,7 @@ public class GameLvCell : MonoBehaviour
 		GameLvData.STATE gameLvState = mainMgr.UserData.getGameLvState(gameLvData.game_lv_id, -1);
 		
 		// 未クリアのロックじゃないのなら
-		if(gameLvState != GameLvData.STATE.LOCK){
+		if(gameLvState != GameLvData.STATE.UNPURCHASED){
 			_objSelectUnit.SetActive(true);
 			// A new animation object replaces the old one on every redraw, and the coroutine picks
 			// it up on its next frame.
@@ -177,7 +177,7 @@ public class GameLvCell : MonoBehaviour
 		_objBest.SetActive(true);
 
 		// 未クリアのロックであるなら
-		if(gameLvState == GameLvData.STATE.LOCK){
+		if(gameLvState == GameLvData.STATE.UNPURCHASED){
 			// ベスト表示のオブジェクトを非アクティブ
 			_objBest.SetActive(false);
 		}else{

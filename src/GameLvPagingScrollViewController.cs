@@ -80,7 +80,7 @@ public class GameLvPagingScrollViewController : PagingScrollViewController
 		this._mainMgr.UserData.setSelectGameLv(gameLvData.game_lv_id);
 		// Level 1 is always playable; any other level whose state is NONE disables play and dims
 		// its icon to half alpha.
-		if (gameLvData.game_lv_id != 1 && this._mainMgr.UserData.getGameLvState(gameLvData.game_lv_id, -1) == GameLvData.STATE.NONE)
+		if (gameLvData.game_lv_id != 1 && this._mainMgr.UserData.getGameLvState(gameLvData.game_lv_id, -1) == GameLvData.STATE.UNPURCHASED)
 		{
 			this._playButton.interactable = false;
 			this._playButtonImage.color = new Color(1f, 1f, 1f, 0.5f);

@@ -141,7 +141,7 @@ public class GarageData : Singleton<GarageData>
 			num ++;
 		}
 
-		int carId = carData.car_id;
+		int carId = (int)carData.car_id;
 		if( !_carDataList.ContainsKey(carId) )
 		{
 			_carDataList.Add(carId, new Dictionary<int, CarInfo>());

@@ -634,11 +634,11 @@ public class MainManage : MonoBehaviourCustom
         // "AudioStock"Sprite一覧
         Dictionary<int, Dictionary<int, string>> seAudioList = new Dictionary<int, Dictionary<int, string>>() {
             {
-                (int)AudioManage.EAudioType.SE,
+                AudioSeType.UI,
                 new Dictionary<int, string>
                 {
-                    { (int)AudioManage.ESEAudio.UI_01, "se_ui_" + (int)AudioManage.ESEAudio.UI_01},
-                    { (int)AudioManage.ESEAudio.UI_03, "se_ui_" + (int)AudioManage.ESEAudio.UI_03}
+                    { AudioSeType.BUTTON_NO, "se_ui_" + AudioSeType.BUTTON_NO},
+                    { AudioSeType.LVUP_NO, "se_ui_" + AudioSeType.LVUP_NO}
                 }
             }
         };
@@ -833,8 +833,8 @@ public class MainManage : MonoBehaviourCustom
     public void transitionBattleScene()
     {
         SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(
-            (int)AudioManage.EAudioType.SE,
-            (int)AudioManage.ESEAudio.UI_01
+            AudioSeType.UI,
+            AudioSeType.BUTTON_NO
             );
 
         // Loader, file and garage caches are freed and a collection forced before loading the next

@@ -239,7 +239,7 @@ public class PjCommon
 	/// <param name="tag_name">パーティクルに設定するタグ名</param>
 	/// <param name="layer_name">パーティクルに設定するレイヤー名</param>
 	/// <param name="layer_no">パーティクルに設定する表示順序値</param>
-	public static GameObject loadParticle( string particle_name, string tag_name, string layer_name, int layer_no )
+	public static GameObject loadParticle( string particle_name, string tag_name, string layer_name, int layer_no = 0 )
 	{
 		// Material names repeated in the list are loaded only once.
 		Dictionary<string, Material> mat_list = new Dictionary<string, Material>();

@@ -92,7 +92,7 @@ public class RawImageNumManage : MonoBehaviour {
         // a RawImage or this loop throws.
         _uvRect = new Rect(Vector2.zero, new Vector2(0.1f, 1));
 
-        _sprite = Singleton<StockImageData>.GetInstance().getLoadTextureData(name);
+        _sprite = Singleton<StockImageData>.GetInstance().getLoadTextureData(name) as Texture;
         _imageList = new List<RawImage>();
         foreach (Transform child in this.transform)
         {

@@ -254,7 +254,7 @@ public class ResultManage : MonoBehaviour
 
     public void nextScene(string scene_name)
     {
-        SingletonMonoBehaviour<AudioManage>.GetInstance().playSe((int)AudioManage.SE_TYPE.MENU_CLICK_DECISION, 1);
+        SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(AudioSeType.UI, AudioSeType.BUTTON_NO);
 
         // The click sound plays even if a load is already under way. The early return stops a
         // second tap from freeing the data twice.

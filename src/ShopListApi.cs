@@ -41,6 +41,8 @@ public class ShopListApi : RequestApi
             public int canPurchase = 1;
         }
 
+        public enum DisplayTapjoyValue { FreeDisplay = 1 }
+
         public int displayTapjoy;
         public int isBoost;
         /// <summary>

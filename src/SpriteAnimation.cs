@@ -125,7 +125,7 @@ public class SpriteAnimation
         }
     }
 
-    public void setImage(List<Sprite> image_list, bool loop, bool end_hide, byte start_wait, byte wait)
+    public void setImage(List<Sprite> image_list, bool loop, bool end_hide, byte start_wait = 0, byte wait = 1)
     {
         changeImage(image_list, loop, end_hide, start_wait, wait);
         // The object stays inactive until startAnim or restartAnim.
@@ -133,7 +133,7 @@ public class SpriteAnimation
     }
 
     // アニメーションの設定
-    public void changeImage(List<Sprite> image_list, bool loop, bool end_hide, byte start_wait, byte wait)
+    public void changeImage(List<Sprite> image_list, bool loop, bool end_hide, byte start_wait = 0, byte wait = 1)
     {
         _spriteList = image_list;
         // Reset first so the sprite shown is index 0; an empty list throws here.

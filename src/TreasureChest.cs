@@ -94,8 +94,8 @@ public class TreasureChest : Token
 
         //コイン獲得時の効果音再生
         SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(
-            (int)AudioManage.selectSeId.SE_13,
-            (int)AudioManage.selectSeIndex.SE_02);
+            AudioSeType.UI,
+            AudioSeType.TREASURE_NO);
 
         //コイン獲得時の効果音再生
         clearBonusMgr.StartCoroutine(this.seCoin());
@@ -195,7 +195,7 @@ public class TreasureChest : Token
             int se_no = Random.Range(0, 3);
             //コイン獲得時の効果音再生
             SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(
-                (int)AudioManage.selectSeId.SE_14,
+                AudioSeType.EFFECT,
                 se_no);
 
             //再生されるまで待つ
