@@ -5,10 +5,9 @@ using UnityEngine;
 public class launch : MonoBehaviour {
 	// Use this for initialization
 	void Start () {
-        // Starts Partytrack with its own fixed id and key, separate from the values
-        // Advertise.PartyTrackInit passes.
-        Partytrack.start(1, "sample");
-        // Test:サンプルであって固有のものではありません
+        Advertise.PartyTrackInit();
+        AdvertiseTapjoy.GetInstance().Initialize();
+        URLSchemeReader.Init();
     }
     
     // Update is called once per frame

@@ -87,14 +87,6 @@ namespace GameLib
 		 */
 		protected void Startup()
 		{
-			// While a scene load is in progress Startup returns before creating the system object,
-			// yet GetInstance has already stored the instance, so later calls never run Startup
-			// again and the component fields stay null.
-			if (SingletonMonoBehaviour<LoadScene>.GetInstance().isLoading()) {
-
-				return;
-			}
-
 			// ゲームオブジェクトの用意
 			if (_sys_game_obj == null) {
 

@@ -20,7 +20,14 @@ namespace TapjoyUnity
 		public delegate void OnVideoErrorHandler(string status);
 		public delegate void OnVideoCompleteHandler();
 
-		public static event OnConnectSuccessHandler OnConnectSuccess;
+		private static OnConnectSuccessHandler _onConnectSuccess;
+		/// <summary>The plugin connects by itself at start-up: the first subscriber starts the connect.</summary>
+		public static event OnConnectSuccessHandler OnConnectSuccess
+		{
+			add { _onConnectSuccess += value; if (!_connecting) { Connect(); } }
+			remove { _onConnectSuccess -= value; }
+		}
+		private static bool _connecting;
 		public static event OnConnectFailureHandler OnConnectFailure;
 		public static event OnAwardCurrencyResponseHandler OnAwardCurrencyResponse;
 		public static event OnAwardCurrencyResponseFailureHandler OnAwardCurrencyResponseFailure;
@@ -38,12 +45,14 @@ namespace TapjoyUnity
 		/// <summary>Connects on the next frame and raises OnConnectSuccess (OnConnectFailure with StandInTapjoy.ConnectFails).</summary>
 		public static void Connect()
 		{
+			_connecting = true;
 			PluginCallbackQueue.NextFrame(() =>
 			{
+				_connecting = false;
 				IsConnected = !StandInTapjoy.ConnectFails;
 				if (IsConnected)
 				{
-					if (OnConnectSuccess != null) { OnConnectSuccess(); }
+					if (_onConnectSuccess != null) { _onConnectSuccess(); }
 				}
 				else if (OnConnectFailure != null)
 				{
