@@ -77,7 +77,7 @@ public static class Common
 
 	public static string GetDeviceModel()
 	{
-		return SystemInfo.operatingSystem;
+		return SystemInfo.deviceModel;
 	}
 
 	public static byte[] ChangeStringToByteUTF8(string str)

@@ -55,7 +55,7 @@ public class LoadScene : SingletonMonoBehaviour<LoadScene>
 		this._howToPlayIndex = 0;
         // The fallback list holds five tips; nextScene builds the text keys from the index plus 1,
         // so the tips run from 1 to 5 and each needs matching TIPS_INFO entries.
-        if ( this._howToPlayImageList == null ) {
+        if ( this._howToPlayImageList == null || this._howToPlayImageList.Count == 0 ) {
             this._howToPlayImageList = new List<Sprite>();
             this._howToPlayImageList.Add(Resources.Load<Sprite>( Common.GetResourcesLoadPath( "howtoplay01" ) ) );
             this._howToPlayImageList.Add(Resources.Load<Sprite>( Common.GetResourcesLoadPath( "howtoplay02" ) ) );

@@ -44,6 +44,7 @@ namespace UnityEngine
     public sealed class SystemInfo
     {
         public static string operatingSystem { get { return RuntimeInformation.OSDescription; } }
+        public static string deviceModel { get { return RuntimeInformation.OSArchitecture + " " + Environment.MachineName; } }
         public static int systemMemorySize
         {
             get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); }

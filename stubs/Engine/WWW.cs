@@ -44,7 +44,7 @@ namespace UnityEngine
                         request.Content.Headers.TryAddWithoutValidation(h.Key, h.Value);
                 }
             }
-            Task.Run(() => Send(request));
+            EngineHost.Track(Task.Run(() => Send(request)));
         }
 
         async Task Send(HttpRequestMessage request)

@@ -24,10 +24,9 @@ namespace TapjoyUnity
 		/// <summary>The plugin connects by itself at start-up: the first subscriber starts the connect.</summary>
 		public static event OnConnectSuccessHandler OnConnectSuccess
 		{
-			add { _onConnectSuccess += value; if (!_connecting) { Connect(); } }
+			add { _onConnectSuccess += value; Connect(); }
 			remove { _onConnectSuccess -= value; }
 		}
-		private static bool _connecting;
 		public static event OnConnectFailureHandler OnConnectFailure;
 		public static event OnAwardCurrencyResponseHandler OnAwardCurrencyResponse;
 		public static event OnAwardCurrencyResponseFailureHandler OnAwardCurrencyResponseFailure;
@@ -45,10 +44,8 @@ namespace TapjoyUnity
 		/// <summary>Connects on the next frame and raises OnConnectSuccess (OnConnectFailure with StandInTapjoy.ConnectFails).</summary>
 		public static void Connect()
 		{
-			_connecting = true;
 			PluginCallbackQueue.NextFrame(() =>
 			{
-				_connecting = false;
 				IsConnected = !StandInTapjoy.ConnectFails;
 				if (IsConnected)
 				{

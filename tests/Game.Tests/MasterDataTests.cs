@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -111,19 +112,24 @@ public class MasterDataTests : IDisposable
 	public void GarageReadsCarsLevelsPricesAndBothWeaponsOfEachCar()
 	{
 		Assert.Equal(LocalDataBase.ResultCode.DownLoadSuccess, Check());
+		// the garage as Main builds it: every car at lv 1, plus the owned car at its level and its max level
 		GarageData garage = Singleton<GarageData>.GetInstance();
 		CarData cars = Singleton<CarData>.GetInstance();
-		garage.loadDefaultCarData();
-		List<CarData.Data> first = cars.getAllCarData();
-		Assert.Equal(new uint[] { 1, 2, 3 }, first.ConvertAll(c => c.car_id).ToArray());
-		Assert.Equal(new byte[] { 0, 1, 2 }, first.ConvertAll(c => c.car_type).ToArray());
-		foreach (CarData.Data car in first) {
-			garage.addCarData(car);
-			Assert.Equal(3, cars.setMaxLvCarDataFromId((int)car.car_id, false));
-			// the price the car cell shows for the next level
-			Assert.True(cars.getCarDataFromIdAndLv((int)car.car_id, 2).cost > 0);
+		garage.SetGarageData(1, 2);
+		garage.loadCarData(true);
+		Assert.Equal(new[] { 1, 2, 3 }, new List<int>(garage.CarDataList.Keys).ToArray());
+		Assert.Equal(new[] { 1, 2, 3 }, new List<int>(garage.CarDataList[1].Keys).ToArray());
+		Assert.Equal(new byte[] { 0, 1, 2 }, new[] { 1, 2, 3 }.Select(id => garage.CarDataList[id][1].carData.car_type).ToArray());
+		foreach (Dictionary<int, GarageData.CarInfo> levels in garage.CarDataList.Values) {
+			foreach (GarageData.CarInfo info in levels.Values) {
+				Assert.Equal(2, info.weaponList.Count);
+				Assert.Equal((uint)info.carData.main_weapon, info.weaponList[0].weapon_id);
+				Assert.Equal((uint)info.carData.sub_weapon, info.weaponList[1].weapon_id);
+			}
 		}
-		Assert.Equal(500u, cars.getCarDataFromIdAndLv(1, 2).cost);
+		Assert.Equal(3, cars.setMaxLvCarDataFromId(2, false));
+		// the price the car cell shows for the next level; none past the max
+		Assert.Equal(1000u, cars.getCarDataFromIdAndLv(1, 3).cost);
 		Assert.Null(cars.getCarDataFromIdAndLv(1, 4));
 		Assert.True(Singleton<lm_car_data>.GetInstance().isExistsUnlockCar(2));
 		Assert.False(Singleton<lm_car_data>.GetInstance().isExistsUnlockCar(9));
