@@ -32,8 +32,7 @@ public class BattleEndApi : RequestApi
         public string ignoreAdsType = String.Empty;
 
         /// <summary>
-        /// Fills every field except gameLvId, which stays 0 unless the caller sets it after
-        /// construction.
+        /// Fills every field except gameLvId, which the caller sets after construction.
         /// </summary>
         public BattleEndRequest(BattleEndData battleEndData, string ignoreAdsType)
         {

@@ -136,6 +136,9 @@ public class BattleManage : MonoBehaviourCustom {
 		LocalDataBase.GetInstance().checkVersionAndUpdate( checkEndCb );
 		_weaponManage	= GameObject.Find( "WeaponManage").GetComponent<WeaponManage>();
 		_playerMove		= GameObject.Find( "OwnUnit" ).GetComponent<PlayerMove>();
+		GameObject.Find( "Result" ).GetComponent<ResultManage>();
+		GameObject.Find( "EnemyManage" ).GetComponent<EnemyManage>();
+		GameObject.Find( "FeverIconManage" ).GetComponent<FeverIconManage>();
 
 		_turningButtonList	= new List<TurningButton>();
 

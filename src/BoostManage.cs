@@ -31,6 +31,7 @@ public class BoostManage : MonoBehaviour {
       ///ボタンのイメージを設定
       _boostButton.image.sprite = _mainMgr.LoadSpriteList["main_ui_button_boost"] as Sprite;
       _boostButton.image.SetNativeSize();
+      _boostButton.onClick.AddListener(OnBoostButton);
 
       ///ボタンのウィンドウのイメージ
       _boostWindow.sprite = _mainMgr.LoadSpriteList["main_ui_window_boost"] as Sprite;

@@ -171,6 +171,8 @@ public class CarCell : MonoBehaviour {
 		this._mainMgr = mainMgr;
 		this._carPagingScrollController = mainMgr.CarSelectController.CarScrollController;
 		this._carInfo = carInfo;
+		// The ride button sits in the holder object that drawRideButton shows or hides.
+		this._rideButton.transform.SetParent(this._objRideButton.transform, false);
 
 		// 車画像反映
 		this.drawCarImage(carInfo.carData, mainMgr, true);

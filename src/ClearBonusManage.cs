@@ -180,6 +180,8 @@ public class ClearBonusManage : MonoBehaviourCustom
 
 	private void Start()
 	{
+        // The tap prompt and its Next button are placed inactive in the scene; startTapTreasureChest shows them.
+        this._tapTreasureObj.gameObject.SetActive(false);
         this.startSetting();
         base.StartCoroutine(this.StartScene());
 	}
@@ -235,6 +237,7 @@ public class ClearBonusManage : MonoBehaviourCustom
         BattleEndApi battleEndApi = new BattleEndApi();
         battleEndApi.Startup();
         battleEndApi.Request = new BattleEndApi.BattleEndRequest(this._battleEndData,this._requestIgnoreAdsType );
+        battleEndApi.Request.gameLvId = this._userData.SelectGameLv;
         StartCoroutine( battleEndApi.RequestStart() );
         while (true)
         {

@@ -294,13 +294,23 @@ public static class Common
 	/// </summary>
 	public static GameObject getFindGameObject(GameObject parent, string name)
 	{
-		Transform parentTrans = parent.transform;
+		GameObject found = findDescendant(parent.transform, name);
+		if (found == null) {
+			// Prefab content that is not there yet: Transform.Find makes it on placeholders (null elsewhere).
+			Transform t = parent.transform.Find(name);
+			found = t != null ? t.gameObject : null;
+		}
+		return found;
+	}
+
+	static GameObject findDescendant(Transform parentTrans, string name)
+	{
 		for (int i = 0; i < parentTrans.childCount; ++i) {
 			GameObject child = parentTrans.GetChild(i).gameObject;
 			if (child.name == name) {
 				return child;
 			}
-			GameObject found = getFindGameObject(child, name);
+			GameObject found = findDescendant(child.transform, name);
 			if (found != null) {
 				return found;
 			}

@@ -291,6 +291,8 @@ public class MainManage : MonoBehaviourCustom
     {
         _canvasObj = Common.getGameObject("Canvas");
         _navigationController = _navigationControllerObj.GetComponent<MainNavigationViewController>();
+        // The garage view sits beside the level view (not inside it), so pushing one does not hide the other.
+        _carSelectController.transform.SetParent(_gameLvSelectController.transform.parent, false);
 
         // 各パーツの読み込み
         _loadScene = SingletonMonoBehaviour<LoadScene>.GetInstance();

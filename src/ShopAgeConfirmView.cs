@@ -76,8 +76,14 @@ public class ShopAgeConfirmView : UI.ViewController
 		
 		// Exactly three age rows; _ObjWindowAgeType, _labelAgeType and _buttonAgeType must each
 		// hold at least three entries or indexing throws.
+		// The rows and the button handlers are placed in the scene: looked up by name and wired here.
+		_ObjWindowAgeType = new GameObject[3]; _labelAgeType = new Text[3]; _buttonAgeType = new Button[3];
+		_buttonClose.onClick.AddListener(onPressCloseButton);
 		for (int no = 0;no < 3;++no)
 		{
+			_ObjWindowAgeType[no] = Common.getChildGameObject(gameObject, "WindowAgeType" + (no + 1));
+			_labelAgeType[no] = Common.getChildComponent<Text>(gameObject, "LabelAgeType" + (no + 1));
+			_buttonAgeType[no] = Common.getChildComponent<Button>(gameObject, "ButtonAgeType" + (no + 1));
 			// ウインドウを作成.
 			UISliceWindowFactory.create(
 				_shopMgr.WindowAgeBack,
@@ -112,6 +118,10 @@ public class ShopAgeConfirmView : UI.ViewController
 			new Vector3(1.1f, 1.0f, 1.0f)
 		);
 		
+		_buttonAgeType[0].onClick.AddListener(onPressAgeType1Button);
+		_buttonAgeType[1].onClick.AddListener(onPressAgeType2Button);
+		_buttonAgeType[2].onClick.AddListener(onPressAgeType3Button);
+
 		Text textButtonClose = Common.getChildComponent<Text>(_buttonClose.gameObject, "Text");
 		textButtonClose.font = Common.DEFAULT_FONT;
 		UITextFactory.setTextUI(

@@ -108,6 +108,15 @@ public class SideMenuViewController : UI.ViewController {
 		_newsLabel.text = textData.getTextData("SIDEMENU_LABEL_NEWS");
 
 		_debugMenuButton.gameObject.SetActive(false);	//ワールドマニアでは非表示
+
+		_playerNameButton.onClick.AddListener(OnPressPlayerNameButton);
+		_rankingButton.onClick.AddListener(OnPressRankingButton);
+		_shopButton.onClick.AddListener(OnPressShopButton);
+		_haveIngotButton.onClick.AddListener(OnPressHaveIngotButton);
+		_contactButton.onClick.AddListener(OnPressContactButton);
+		_backupButton.onClick.AddListener(OnPressBackupButton);
+		_newsButton.onClick.AddListener(OnPressNewsButton);
+		transform.Find("CloseButton").GetComponent<Button>().onClick.AddListener(OnPressCloseButton);
 	}
 
 	public void Dismiss() {

@@ -117,6 +117,8 @@ public class TitleManage : MonoBehaviourCustom
 		StartCoroutine(moveTitleLogo());
 		_touchScreen.gameObject.SetActive(false);
 		_cacheClearButton.gameObject.SetActive(false);
+		_cacheClearButton.GetComponent<Button>().onClick.AddListener(cacheClear);
+		_userPolicyButton.GetComponent<Button>().onClick.AddListener(onClickUserPolicyButton);
 		_installGauge = Common.getGameObjectComponent<GaugeUI>("InstallGauge");
 		_installGauge.setting(100f);
 		_installGauge.changeValue(0f);

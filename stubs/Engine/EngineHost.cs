@@ -230,6 +230,7 @@ namespace UnityEngine
             if (typeof(Component).IsAssignableFrom(ft))
             {
                 if (ft == typeof(Component) || ft == typeof(Behaviour) || ft == typeof(MonoBehaviour)) return null;
+                if (ft.IsInstanceOfType(owner)) return null; // a field of the owner's own type (a link to a peer) stays unwired
                 if (IsProjectType(ft) && !owner.gameObject.prefab && !owner.gameObject.asset && FindOfType(ft, false) is Component one) return one;
                 GameObject go = NewPlaceholder(name, parent);
                 return go.AddComponent(ft);
@@ -413,12 +414,20 @@ namespace UnityEngine
         {
             Type t;
             if (sceneTypes.TryGetValue(name, out t)) return t;
-            var types = AppDomain.CurrentDomain.GetAssemblies().Where(a => a != engine && !a.IsDynamic)
-                .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null).ToArray(); } })
-                .Where(x => typeof(MonoBehaviour).IsAssignableFrom(x) && !x.IsAbstract && !x.IsGenericTypeDefinition).ToList();
-            t = types.FirstOrDefault(x => x.Name == name + "Manage") ?? types.FirstOrDefault(x => x.Name == name);
+            t = ProjectType(name + "Manage") ?? ProjectType(name);
             sceneTypes[name] = t;
             return t;
+        }
+
+        static List<Type> projectTypes;
+
+        /// <summary>The project's MonoBehaviour type of that name, or null.</summary>
+        internal static Type ProjectType(string name)
+        {
+            projectTypes = projectTypes ?? AppDomain.CurrentDomain.GetAssemblies().Where(a => a != engine && !a.IsDynamic)
+                .SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null).ToArray(); } })
+                .Where(x => typeof(MonoBehaviour).IsAssignableFrom(x) && !x.IsAbstract && !x.IsGenericTypeDefinition).ToList();
+            return projectTypes.FirstOrDefault(x => x.Name == name);
         }
 
         static void SwitchScene()

@@ -91,14 +91,17 @@ namespace UnityEngine
             if (placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(MonoBehaviour))
             {
                 if (!prefab && !asset && EngineHost.IsProjectType(type) && EngineHost.FindOfType(type, false) is Component one) return one;
-                return AddComponent(type);
+                Component added = AddComponent(type);
+                if (prefab && !asset) EngineHost.Awaken(added); // the copy's part was awake since Instantiate, even if the copy is inactive now
+                return added;
             }
             return null;
         }
         public Component GetComponent(string type)
         {
             foreach (Component c in components) if (c.GetType().Name == type) return c;
-            return null;
+            Type t = placeholder ? EngineHost.ProjectType(type) : null; // a placeholder answers by name as GetComponent<T> does
+            return t == null ? null : GetComponent(t);
         }
         public Component[] GetComponents(Type type) { return components.Where(type.IsInstanceOfType).ToArray(); }
         public T[] GetComponents<T>() { return components.OfType<T>().ToArray(); }

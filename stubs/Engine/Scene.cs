@@ -60,7 +60,8 @@ namespace UnityEngine
                 }
                 else
                 {
-                    asset = (Object)Activator.CreateInstance(type);
+                    // Blank textures are 48x48, so the window art the scripts slice into 16x16 parts gives its 3x3 parts.
+                    asset = type == typeof(Texture2D) ? new Texture2D(48, 48) : (Object)Activator.CreateInstance(type);
                     asset.name = name;
                 }
                 cache[key] = asset;

@@ -215,7 +215,13 @@ namespace UnityEngine.UI
         public class ScrollRectEvent : UnityEvent<Vector2> { }
         public enum MovementType { Unrestricted, Elastic, Clamped }
 
-        public RectTransform content { get; set; }
+        RectTransform _content;
+        // On a scene object the standard child "Content" is there.
+        public RectTransform content
+        {
+            get { if (_content == null && gameObject.placeholder) _content = (RectTransform)transform.Find("Content"); return _content; }
+            set { _content = value; }
+        }
         public RectTransform viewport { get; set; }
         public bool horizontal { get; set; } = true;
         public bool vertical { get; set; } = true;

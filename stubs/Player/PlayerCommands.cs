@@ -1,4 +1,4 @@
-// Stand-in for the Unity player: the command interpreter (run, wait, show, click, tap, touch/move/release, type, quit).
+// Stand-in for the Unity player: the command interpreter (run, wait, show, click, tap, touch/move/release, type, scroll, quit).
 using System.Globalization;
 using System.Text;
 using UnityEngine;
@@ -40,6 +40,7 @@ public class PlayerCommands
                 case "move": EngineHost.Move(Num(w, 1), Num(w, 2)); EngineHost.Step(); return "touch moved to " + w[1] + "," + w[2];
                 case "release": EngineHost.Release(); EngineHost.Step(); return "touch released";
                 case "type": return Type(w.Length > 1 ? w[1] : "", w.Length > 2 ? rest.Substring(w[1].Length).Trim() : "");
+                case "scroll": return Scroll(w[1], Num(w, 2));
                 case "quit": Quit = true; return "quit";
                 default: return "unknown command: " + w[0];
             }
@@ -84,9 +85,13 @@ public class PlayerCommands
         return true;
     }
 
-    /// <summary>The active component of this type at PATH, else one whose name or path end is PATH.</summary>
+    /// <summary>The active component of this type at PATH, else one whose name or path end is PATH;
+    /// PATH#N takes the Nth of several such (repeated prefab cells share their paths).</summary>
     static T Lookup<T>(string path) where T : Component
     {
+        int cut = path.LastIndexOf('#'), nth = 1, nthByName;
+        if (cut > 0 && int.TryParse(path.Substring(cut + 1), out nth)) path = path.Substring(0, cut); else nth = 1;
+        nthByName = nth;
         T byName = null;
         foreach (GameObject g in EngineHost.AllGameObjects())
         {
@@ -94,8 +99,8 @@ public class PlayerCommands
             T c = g.GetComponents<T>().Length > 0 ? g.GetComponents<T>()[0] : null;
             if (c == null) continue;
             string p = EngineHost.PathOf(g);
-            if (p == path) return c;
-            if (byName == null && (g.name == path || p.EndsWith("/" + path))) byName = c;
+            if (p == path) { if (--nth == 0) return c; continue; }
+            if (byName == null && (g.name == path || p.EndsWith("/" + path)) && --nthByName == 0) byName = c;
         }
         return byName;
     }
@@ -130,6 +135,15 @@ public class PlayerCommands
         f.text = typed;
         f.onEndEdit.Invoke(f.text);
         return "typed into " + EngineHost.PathOf(f.gameObject) + ": \"" + f.text + "\"";
+    }
+
+    /// <summary>Sets the vertical position of the ScrollRect at PATH (1 = top, 0 = end).</summary>
+    static string Scroll(string path, float v)
+    {
+        ScrollRect r = Lookup<ScrollRect>(path);
+        if (r == null) return "no scroll view at " + path;
+        r.verticalNormalizedPosition = v;
+        return "scrolled " + EngineHost.PathOf(r.gameObject) + " to " + v.ToString(CultureInfo.InvariantCulture);
     }
 
     static string HitName(float x, float y)

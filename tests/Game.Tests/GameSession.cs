@@ -13,9 +13,11 @@ public sealed class GameSession : System.IDisposable
 	public readonly PlayerCommands Player = new PlayerCommands();
 	public readonly string DataDir = Path.Combine(Path.GetTempPath(), "game-test-" + System.Guid.NewGuid().ToString("N"));
 
-	public GameSession(string dataDir = null)
+	public GameSession(string dataDir = null, [System.Runtime.CompilerServices.CallerFilePath] string source = "")
 	{
 		if (dataDir != null) { DataDir = dataDir; }
+		// The server finds data/master.sql above the current folder: the repository this file is in.
+		System.Environment.CurrentDirectory = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(source), "..", ".."));
 		Server.Start(0, Path.Combine(DataDir, "server"));
 		System.Environment.SetEnvironmentVariable("GAME_SERVER", Server.BaseUrl);
 		Restart();

@@ -45,7 +45,7 @@ public class InfrastructureTests
 	}
 
 	[Fact]
-	public void WavHeaderGivesFormatAndSampleStartPastOtherChunks()
+	public void DownloadedWavBecomesAnAudioClip()
 	{
 		// 16-bit stereo 22050 Hz, a LIST chunk of odd size (padded) before the 3 sample frames
 		var ms = new MemoryStream();
@@ -67,5 +67,20 @@ public class InfrastructureTests
 		Assert.Equal(raw.Length - 12, info.TrueWavBufIdx);
 
 		Assert.Throws<FormatException>(() => info.Analyze(Encoding.ASCII.GetBytes("<html>404</html>")));
+
+		// the saved bytes become a clip of the same samples, handed over with the caller's data
+		UnityEngine.EngineHost.Reset();
+		var host = new UnityEngine.GameObject("host").AddComponent<UnityEngine.MonoBehaviour>();
+		UnityEngine.AudioClip made = null;
+		int type = 0, no = 0;
+		var maker = Singleton<AudioClipMakeManage>.GetInstance();
+		maker.Create("se_ui_1", raw, host, (t, n, clip) => { type = t; no = n; made = clip; }, 5, 1);
+		UnityEngine.EngineHost.Step(3);
+		Assert.True(maker.isAllEndCreat());
+		Assert.Equal((5, 1), (type, no));
+		Assert.Equal((3, 2, 22050), (made.samples, made.channels, made.frequency));
+		float[] samples = new float[6];
+		made.GetData(samples, 0);
+		Assert.Equal(5000 / 32768f, samples[5]);
 	}
 }

@@ -34,6 +34,7 @@ public class MasterDataTests : IDisposable
 		SingletonDestroyer.RemoveAllInheritancedClass();
 		_server.Stop();
 		EngineHost.Reset();
+		try { Directory.Delete(_dir, true); } catch (IOException) { }
 	}
 
 	// What Title does before its check: domain/get, then Common takes the data domain and dataCacheVersion.
@@ -115,7 +116,9 @@ public class MasterDataTests : IDisposable
 		// the garage as Main builds it: every car at lv 1, plus the owned car at its level and its max level
 		GarageData garage = Singleton<GarageData>.GetInstance();
 		CarData cars = Singleton<CarData>.GetInstance();
-		garage.SetGarageData(1, 2);
+		UserData user = Singleton<UserData>.GetInstance();
+		user.setCarData(1, new List<CarResponse> { new CarResponse { carId = 1, carLv = 2 } });
+		garage.setGarageDataFromHaveCar(user.HaveCarData);
 		garage.loadCarData(true);
 		Assert.Equal(new[] { 1, 2, 3 }, new List<int>(garage.CarDataList.Keys).ToArray());
 		Assert.Equal(new[] { 1, 2, 3 }, new List<int>(garage.CarDataList[1].Keys).ToArray());
@@ -135,7 +138,7 @@ public class MasterDataTests : IDisposable
 		Assert.False(Singleton<lm_car_data>.GetInstance().isExistsUnlockCar(9));
 
 		// battle side: the selected car at its level, main weapon first, main and sub of different type and attribute
-		Singleton<UserData>.GetInstance().setCarData(2, new List<CarResponse> { new CarResponse { carId = 2, carLv = 3 } });
+		user.setCarData(2, new List<CarResponse> { new CarResponse { carId = 2, carLv = 3 } });
 		cars.setSelectCarData();
 		Assert.Equal(3, cars.getSelectCarData().lv);
 		WeaponParamManage weapons = Singleton<WeaponParamManage>.GetInstance();

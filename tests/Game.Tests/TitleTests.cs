@@ -1,0 +1,41 @@
+using UnityEngine;
+using Xunit;
+
+// Title: domain/get, the master database, the data lists, then login and the way on.
+public class TitleTests
+{
+	[Fact]
+	public void FirstStartCreatesTheUserAndGoesToTheFirstBattleALaterStartLogsInToMain()
+	{
+		using var s = new GameSession();
+		s.Boot();
+		s.Do("wait 3", "tap 100 200");
+		Assert.True(s.RunUntil(() => s.Scene == "Battle"));
+		long userId = Singleton<UserData>.GetInstance().UserId;
+		Assert.True(userId > 0);
+		Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "amz1504.db")));
+		Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "load_image", "bg_1")));
+		Assert.True(PlayerPrefs.HasKey("FIRST_PLAY_END"));
+
+		s.Restart();
+		DateTime dbTime = File.GetLastWriteTimeUtc(Path.Combine(Application.persistentDataPath, "amz1504.db"));
+		s.Boot();
+		s.Do("wait 3", "tap 100 200");
+		Assert.True(s.RunUntil(() => s.Scene == "Main"));
+		Assert.Equal(userId, Singleton<UserData>.GetInstance().UserId);
+		Assert.Equal(dbTime, File.GetLastWriteTimeUtc(Path.Combine(Application.persistentDataPath, "amz1504.db")));
+	}
+
+	[Fact]
+	public void CacheClearDeletesTheDatabaseAndDownloadsItAgain()
+	{
+		using var s = new GameSession();
+		s.Boot();
+		s.Do("wait 3");
+		string db = Path.Combine(Application.persistentDataPath, "amz1504.db");
+		File.WriteAllText(db, "stale");
+		s.Do("click _cacheClearButton", "run 2", "click _okButton", "wait 3");
+		Assert.Equal("Title", s.Scene);
+		Assert.NotEqual("stale", File.ReadAllText(db).Substring(0, 5));
+	}
+}
