@@ -26,6 +26,7 @@ INSERT INTO lm_car_data VALUES
 (3, 3, 'Elephant', 'A strong beast.', 300, 250, 28, 7000, 5, 6, 3, 1, 3000, 2);
 
 -- type = bullet type (1 rifle, 2 gatling, 3 rocket, 4 flame, 5 grenade); main and sub of a car differ in type and attribute.
+-- reload of a sub weapon: its gauge fills in reload * 2 frames of holding the touch.
 CREATE TABLE lm_weapon (weapon_id INTEGER PRIMARY KEY, lv INTEGER, name TEXT, info TEXT, type INTEGER, attribute INTEGER,
     power INTEGER, size INTEGER, bomb_image_rate INTEGER, bomb_range INTEGER, shake INTEGER, knock_back INTEGER,
     hit_num INTEGER, lock_on_type INTEGER, lock_on_num INTEGER, once_attack_num INTEGER, once_attack_delay INTEGER,
@@ -33,11 +34,11 @@ CREATE TABLE lm_weapon (weapon_id INTEGER PRIMARY KEY, lv INTEGER, name TEXT, in
     unlock_game_lv INTEGER, cost_type INTEGER, cost INTEGER);
 INSERT INTO lm_weapon VALUES
 (1, 1, 'Rifle',   'Shoots straight.', 1, 1, 100, 100, 10000, 5000, 0, 0, 1, 0, 1, 1, 0, 10, 0, 0, 1000, 0, 1, 1, 0),
-(2, 1, 'Rocket',  'Blows up.',        3, 2, 300, 100, 10000, 8000, 0, 0, 1, 0, 1, 1, 0, 30, 0, 0,  800, 0, 1, 1, 0),
+(2, 1, 'Rocket',  'Blows up.',        3, 2, 300, 100, 10000, 8000, 0, 0, 1, 0, 1, 1, 0, 30, 0, 30,  800, 0, 1, 1, 0),
 (3, 1, 'Gatling', 'Shoots fast.',     2, 1,  60, 100, 10000, 5000, 0, 0, 1, 0, 1, 1, 0,  5, 0, 0, 1200, 0, 2, 1, 0),
-(4, 1, 'Grenade', 'Blows up.',        5, 3, 250, 100, 10000, 8000, 0, 0, 1, 0, 1, 1, 0, 30, 0, 0,  700, 0, 2, 1, 0),
+(4, 1, 'Grenade', 'Blows up.',        5, 3, 250, 100, 10000, 8000, 0, 0, 1, 0, 1, 1, 0, 30, 0, 30,  700, 0, 2, 1, 0),
 (5, 1, 'Rifle',   'Shoots straight.', 1, 1, 150, 100, 10000, 5000, 0, 0, 1, 0, 1, 1, 0, 10, 0, 0, 1000, 0, 3, 1, 0),
-(6, 1, 'Flame',   'Burns.',           4, 2, 200, 100, 10000, 6000, 0, 0, 1, 0, 1, 1, 0, 20, 0, 0,  900, 0, 3, 1, 0);
+(6, 1, 'Flame',   'Burns.',           4, 2, 200, 100, 10000, 6000, 0, 0, 1, 0, 1, 1, 0, 20, 0, 30,  900, 0, 3, 1, 0);
 
 -- Enemies: id digits read by the client: last 4 = image, 3rd = dead image (0 = enemy), 4th 0 = entry animation,
 -- 6th non-zero = moves. reward_type 0 = gold of reward_num.
@@ -82,11 +83,11 @@ INSERT INTO lm_wave_turning_point VALUES
 (2, 1, '0,0,12000,10|0,2,12000,10|1,0,12000,10|1,4,12000,10|2,5,12000,10'),
 (3, 1, '0,0,12000,10|0,2,12000,10|1,0,12000,10|1,4,12000,10|2,5,12000,10');
 
--- 1-99 normal chests, 100-103 gold chests (fever icons), 201-299 big chest of level (id - 200).
+-- 1-99 normal chests, 201-299 big chest of level (id - 200). The gold chests 100-103 are fever icons, not
+-- clear-bonus chests (ClearBonus loads sprites only for drop_1..5 and drop_20<lv>).
 CREATE TABLE lm_treasure_chest (treasure_chest_id INTEGER PRIMARY KEY, gold INTEGER, weight INTEGER);
 INSERT INTO lm_treasure_chest VALUES
 (1, 10, 10), (2, 50, 5), (3, 100, 1),
-(100, 20, 10), (101, 20, 10), (102, 20, 10), (103, 20, 10),
 (201, 300, 1), (202, 500, 1), (203, 800, 1);
 
 -- Frame layout of the enemy image sheets load_image/object/<image_id 5 digits>_0/_1/_2 (ObjectImageSliceManage):
@@ -176,7 +177,7 @@ INSERT INTO lm_text (name, text) VALUES
 ('Next', 'Next'),
 ('PLAYERNAME_BUTTON_CAN_NOT_USE_OK', 'OK'),
 ('PLAYERNAME_LABEL_CAN_NOT_USE', 'This name cannot be used.'),
-('PLAYERNAME_LABEL_INPUT_LIMIT', 'Up to 10 characters'),
+('PLAYERNAME_LABEL_INPUT_LIMIT', 'Up to 24 characters'),
 ('PLAYERNAME_LABEL_INPUT_MESSAGE', 'Enter your name.'),
 ('PLAYERNAME_LABEL_PLAYERNAME', 'Player name'),
 ('RANKING_LABEL_SCORE_RANKING', 'Score ranking'),

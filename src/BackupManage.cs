@@ -45,6 +45,13 @@ public class BackupManage : MonoBehaviourCustom
         // The serialized reference is overwritten from the object, so the navigation object's
         // component is the one used.
         _navigationController = _navigationControllerObj.GetComponent<BackupNavigationViewController>();
+        // The create and input views sit hidden beside the backup view in the scene; Push shows them.
+        foreach (string view in new[] { "_backupCreateView", "_backupInputView" })
+        {
+            Transform t = _backupView.transform.Find(view);
+            t.SetParent(_backupView.transform.parent);
+            t.gameObject.SetActive(false);
+        }
         
         _loadScene = SingletonMonoBehaviour<LoadScene>.GetInstance();
         _dataLoaderMgr = Singleton<DataLoaderMgr>.GetInstance();

@@ -136,6 +136,10 @@ public class BattleManage : MonoBehaviourCustom {
 		LocalDataBase.GetInstance().checkVersionAndUpdate( checkEndCb );
 		_weaponManage	= GameObject.Find( "WeaponManage").GetComponent<WeaponManage>();
 		_playerMove		= GameObject.Find( "OwnUnit" ).GetComponent<PlayerMove>();
+		//車はシーン上でタグ Unit・当たり判定・剛体を持つ
+		_playerMove.tag	= "Unit";
+		_playerMove.gameObject.AddComponent<CircleCollider2D>();
+		_playerMove.gameObject.AddComponent<Rigidbody2D>().isKinematic	= true;
 		GameObject.Find( "Result" ).GetComponent<ResultManage>();
 		GameObject.Find( "EnemyManage" ).GetComponent<EnemyManage>();
 		GameObject.Find( "FeverIconManage" ).GetComponent<FeverIconManage>();
@@ -551,12 +555,12 @@ public class BattleManage : MonoBehaviourCustom {
 				{ 0, "se_object_bomb_0" } }
 			},
 			{ 1, new Dictionary<int, string>() {
-				{ (int)weaponParamList[0].type, "se_weapon_" + weaponParamList[0].type },
-				{ (int)weaponParamList[1].type, "se_weapon_" + weaponParamList[1].type } }
+				[(int)weaponParamList[0].type] = "se_weapon_" + weaponParamList[0].type,
+				[(int)weaponParamList[1].type] = "se_weapon_" + weaponParamList[1].type }
 			},
 			{ 2, new Dictionary<int, string>() {
-				{ (int)weaponParamList[0].attribute, "se_hit_" + weaponParamList[0].attribute },
-				{ (int)weaponParamList[1].attribute, "se_hit_" + (int)weaponParamList[1].attribute } }
+				[(int)weaponParamList[0].attribute] = "se_hit_" + weaponParamList[0].attribute,
+				[(int)weaponParamList[1].attribute] = "se_hit_" + (int)weaponParamList[1].attribute }
 			},
 			{ 5, new Dictionary<int, string>() {
 				{ 1, "se_ui_" + 1 } }

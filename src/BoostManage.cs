@@ -32,6 +32,9 @@ public class BoostManage : MonoBehaviour {
       _boostButton.image.sprite = _mainMgr.LoadSpriteList["main_ui_button_boost"] as Sprite;
       _boostButton.image.SetNativeSize();
       _boostButton.onClick.AddListener(OnBoostButton);
+      // The button and the countdown sit in the groups that are shown or hidden below.
+      _boostButton.transform.SetParent(_boostButtonGroup.transform, false);
+      boostTextTime.transform.SetParent(_boostImageGroup.transform, false);
 
       ///ボタンのウィンドウのイメージ
       _boostWindow.sprite = _mainMgr.LoadSpriteList["main_ui_window_boost"] as Sprite;
@@ -51,6 +54,8 @@ public class BoostManage : MonoBehaviour {
       ///ブースト不可状態 && ゴールドを持っている時
       this._boostButtonGroup.SetActive(true);
       this._boostImageGroup.SetActive(false);
+      // Usable again once a bought boost has ended (OK leaves the button off).
+      this._boostButton.interactable = true;
     } else if (isBoost) {
       ///ブースト有効時
       this._boostButtonGroup.SetActive(false);

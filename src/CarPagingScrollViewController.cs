@@ -425,7 +425,8 @@ public class CarPagingScrollViewController : UI.PagingScrollViewController
 			}
 			cars = builder.ToString();
 			garageUpgradeApi.Request.cars = cars;
-			StartCoroutine(garageUpgradeApi.RequestStart());
+			// Runs on the main manager: leaving the garage (back or ride) has already hidden this view.
+			_mainMgr.StartCoroutine(garageUpgradeApi.RequestStart());
 			
 			while(true){
 				// 通信終了なら抜ける

@@ -1122,7 +1122,8 @@ public class ClearBonusManage : MonoBehaviourCustom
 		DebugLogger.Log("actionReviewSupportYes()");
 		this._tapTreasureObj.setActiveButtonNext(true);
 		this._tapTreasureObj.setInteractableButtonNext(true);
-		// The next button now leads to Main, while the mail composer opens on top of this scene.
+		// The next button now leads only to Main, while the mail composer opens on top of this scene.
+		this._tapTreasureObj.ButtonNext.onClick.RemoveAllListeners();
 		this._tapTreasureObj.ButtonNext.onClick.AddListener(delegate
 		{
 			this.transitionMainScene();
@@ -1164,6 +1165,7 @@ public class ClearBonusManage : MonoBehaviourCustom
 		DebugLogger.Log("actionReviewStoreYes()");
 		this._tapTreasureObj.setActiveButtonNext(true);
 		this._tapTreasureObj.setInteractableButtonNext(true);
+		this._tapTreasureObj.ButtonNext.onClick.RemoveAllListeners();
 		this._tapTreasureObj.ButtonNext.onClick.AddListener(delegate
 		{
 			this.transitionMainScene();

@@ -98,11 +98,12 @@ public static class Common
 	}
 
 	/// <summary>
-	/// Base of the API and web pages (webDomain + webFolder), ending in "/".
+	/// Base of the API and web pages (webDomain + webFolder), ending in "/"; the domain/get server
+	/// until domain/get has answered (a scene started without Title, e.g. DebugMenu).
 	/// </summary>
 	public static string RequestWebDomain
 	{
-		get { return _webRoot; }
+		get { return _webRoot.Length > 0 ? _webRoot : RequestBeginDomain(GetEnvironmentServer()); }
 	}
 
 	/// <summary>

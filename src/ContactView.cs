@@ -50,6 +50,10 @@ public class ContactView : ViewController
         UITextFactory.setTextUI(_buttonDefect.gameObject, "Text", _contactMgr.TextData.getTextData("CONTACT_BUTTON_DEFECT"));
         UITextFactory.setTextUI(_buttonShopUse.gameObject, "Text", _contactMgr.TextData.getTextData("CONTACT_BUTTON_SHOP_USE"));
         UITextFactory.setTextUI(_buttonOthers.gameObject, "Text", _contactMgr.TextData.getTextData("CONTACT_BUTTON_OTHERS"));
+        _buttonRequest.onClick.AddListener(OnPressRequestButton);
+        _buttonDefect.onClick.AddListener(OnPressDefectButton);
+        _buttonShopUse.onClick.AddListener(OnPressShopUseButton);
+        _buttonOthers.onClick.AddListener(OnPressOthersButton);
     }
 
     /// <summary>

@@ -82,6 +82,9 @@ public class EnemyManage : MonoBehaviour {
 												   , Quaternion.identity);
 			obj.transform.parent = this.transform;
 			 obj.name = "Enemy" + Common.fillZero (index, 3);
+			// The Enemy prefab is tagged and layered Enemy (bullets and the car find it by these).
+			obj.tag = "Enemy";
+			obj.layer = LayerMask.NameToLayer ("Enemy");
 			GameObject particle_coin = GameObject.Instantiate (coin_prefab) as GameObject;
 			particle_coin.transform.parent = obj.transform;
 			particle_coin.name = "ParticleCoin";

@@ -172,9 +172,9 @@ public class EnemyMove : MonoBehaviourCustom {
 			// first takes itself out of the wave count, or the wave could never advance.
 			if( !MathUtil.isInDistance2D( _localPos, HIDE_DISTANCE ) ){
 				//	必ず撃破の場合
-				if( _status.need_kill ){
+				if( _status.need_kill && _waveData.killNeedNextWaveLv() ){
 					//	撃破数不足を追加
-					_waveData.killNeedNextWaveLv();
+					_battleData.getPlayerMove().changeMoveModeWaveLvUp( 25, 0 );
 				}
 				hideDead();
 			}

@@ -78,7 +78,7 @@ public class GameLvPagingScrollViewController : PagingScrollViewController
 		// The selection is stored before the play button state is decided, so a locked level still
 		// becomes the selected one.
 		this._mainMgr.UserData.setSelectGameLv(gameLvData.game_lv_id);
-		// Level 1 is always playable; any other level whose state is NONE disables play and dims
+		// Level 1 is always playable; any other level whose state is UNPURCHASED (locked) disables play and dims
 		// its icon to half alpha.
 		if (gameLvData.game_lv_id != 1 && this._mainMgr.UserData.getGameLvState(gameLvData.game_lv_id, -1) == GameLvData.STATE.UNPURCHASED)
 		{

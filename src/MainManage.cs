@@ -291,8 +291,9 @@ public class MainManage : MonoBehaviourCustom
     {
         _canvasObj = Common.getGameObject("Canvas");
         _navigationController = _navigationControllerObj.GetComponent<MainNavigationViewController>();
-        // The garage view sits beside the level view (not inside it), so pushing one does not hide the other.
+        // The garage view sits beside the level view (not inside it) and stays hidden until the garage is pushed.
         _carSelectController.transform.SetParent(_gameLvSelectController.transform.parent, false);
+        _carSelectController.gameObject.SetActive(false);
 
         // 各パーツの読み込み
         _loadScene = SingletonMonoBehaviour<LoadScene>.GetInstance();
@@ -993,13 +994,11 @@ public class MainManage : MonoBehaviourCustom
 
             TimeSpan pastTime = (dt - now);
 
-            // Only the minute and second parts are read, so with 1h 05m left this shows 5 minutes,
-            // and hours are never shown.
-            minute = pastTime.Minutes;
+            // Whole minutes, hours included, so with 1h 05m left this shows 65:00.
+            minute = (int)pastTime.TotalMinutes;
             second = pastTime.Seconds;
 
-            // Ends when both parts reach zero, and also ends early at any whole hour mark, such as
-            // 1:00:00 left.
+            // Ends when the boost ends (less than a second left).
             if (minute == 0 && second == 0)
             {
                 break;

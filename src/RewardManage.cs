@@ -36,21 +36,17 @@ public class RewardManage : SingletonMonoBehaviour<RewardManage>
 	//====ゴールドブースト
 	private bool _isGoldBoost;
 
-	void Start()
-	{
-		// Start also clears the drop tally and kill dictionaries, so setting() and
-		// setSuspensionData() rely on it having run first.
-		_tortalDropNum = 0;
-		_dropNumDic = new Dictionary<int, int>();
-		_killNumDic = new Dictionary<uint, int>();
-		_killScoreDic = new Dictionary<uint, long>();
-	}
-
 	/// <summary>
 	/// 初期設定
 	/// </summary>
 	public void setting()
 	{
+		// Also clears the drop tally and kill dictionaries, so setSuspensionData() must run after it.
+		_tortalDropNum = 0;
+		_dropNumDic = new Dictionary<int, int>();
+		_killNumDic = new Dictionary<uint, int>();
+		_killScoreDic = new Dictionary<uint, long>();
+
 		GameObject score_obj = GameObject.Find("Reward");
 		GameObject gold_panel = Common.getChildGameObject(score_obj, "Gold");
 		Text gold_num = Common.getChildComponent<Text>(gold_panel, "Num");

@@ -82,6 +82,7 @@ public class ShopManage : MonoBehaviourCustom {
 		// gold control under it, so it must exist before that runs.
 		_canvasObj = Common.getGameObject("Canvas");
 		_navigationController = _navigationControllerObj.GetComponent<ShopNavigationViewController>();
+		_shopAgeConfirmView.gameObject.SetActive(false);	// hidden in the scene until startShopAgeConfirmView
 		_loadScene = SingletonMonoBehaviour<LoadScene>.GetInstance();
 
 		// データ制御

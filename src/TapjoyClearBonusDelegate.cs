@@ -94,10 +94,12 @@ public class TapjoyClearBonusDelegate : AdvertiseTapjoy.AdvertiseTapjoySceneDele
 	public override void HandlePlacementContentDismiss (TJPlacement placement)
 	{
 		EndLoadingPanel();
-		// The reward runs on dismissal only after a completed video, so closing the ad early gives
-		// nothing. The flag is never reset, so this delegate instance must not be reused.
+		// The reward runs on dismissal only after a completed video; closing the ad early goes on
+		// without it. The flag is never reset, so this delegate instance must not be reused.
 		if(_isVideoComplete && _clearBonusManage != null)
 			_clearBonusManage.exeFinishAdsAction();
+		else if(_clearBonusManage != null)
+			_clearBonusManage.skipAdsAction();
 	}
 
 	#endregion

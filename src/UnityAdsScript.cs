@@ -44,8 +44,8 @@ public class UnityAdsScript : MonoBehaviour {
 
 	// show
     public void show(UnityAction skipAction, UnityAction finishAction) {
-		// With no ad ready this returns silently, and neither callback ever runs.
-		if (!Advertisement.IsReady()) { return; }
+		// With no ad ready the ad counts as skipped: the chests go on without the bonus.
+		if (!Advertisement.IsReady()) { skipAction(); return; }
 
 		// Callbacks are stored per call. A second show before the result arrives replaces the
 		// pending ones.
@@ -63,8 +63,8 @@ public class UnityAdsScript : MonoBehaviour {
         switch (result)
         {
             case ShowResult.Finished:
-                // finishAction and skipAction must not be null when that result arrives. On
-                // Failed, neither callback runs.
+                // finishAction and skipAction must not be null when that result arrives. Failed
+                // goes on as Skipped.
                 finishAction();
 				break;
         	case ShowResult.Skipped:
@@ -72,6 +72,7 @@ public class UnityAdsScript : MonoBehaviour {
 				break;
 			case ShowResult.Failed:
 				UnityEngine.Debug.LogError("The ad failed to be shown.");
+				skipAction();
 				break;
         }
     }

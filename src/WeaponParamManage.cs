@@ -23,8 +23,7 @@ public class WeaponParamManage : Singleton<WeaponParamManage>
     /// </summary>
     public void setParam(){
 
-        // Each call appends to _weaponList without clearing it, so calling this twice duplicates
-        // the equipped set.
+        _weaponList.Clear();
         CarData.Data data = Singleton<CarData>.GetInstance().getSelectCarData();
         DataTable table = Singleton<lm_weapon>.GetInstance().getUserEquipWeaponData(data);
 

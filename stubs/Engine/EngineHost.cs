@@ -49,7 +49,7 @@ namespace UnityEngine
             Errors.Clear();
         }
 
-        /// <summary>One frame: Starts, FixedUpdate, Update, coroutines, physics contacts, LateUpdate, OnGUI, destroys, scene switch.</summary>
+        /// <summary>One frame: Starts, FixedUpdate, bodies moved, Update, coroutines, physics contacts, LateUpdate, OnGUI, destroys, scene switch.</summary>
         public static void Step()
         {
             AwaitRequests();
@@ -62,6 +62,7 @@ namespace UnityEngine
             foreach (MonoBehaviour mb in Behaviours())
                 if (!mb.started && Runs(mb)) { mb.started = true; Call(mb, "Start", null, false); }
             Broadcast("FixedUpdate");
+            Physics2D.Move(FrameTime);
             Broadcast("Update");
             Coroutines.Tick();
             Physics2D.Contacts();
@@ -231,6 +232,7 @@ namespace UnityEngine
             {
                 if (ft == typeof(Component) || ft == typeof(Behaviour) || ft == typeof(MonoBehaviour)) return null;
                 if (ft.IsInstanceOfType(owner)) return null; // a field of the owner's own type (a link to a peer) stays unwired
+                if ((owner.gameObject.prefab || owner.gameObject.asset) && ft == SceneType(ActiveScene)) return null; // a prefab cannot hold the scene's manager: the script sets it after Instantiate
                 if (IsProjectType(ft) && !owner.gameObject.prefab && !owner.gameObject.asset && FindOfType(ft, false) is Component one) return one;
                 GameObject go = NewPlaceholder(name, parent);
                 return go.AddComponent(ft);

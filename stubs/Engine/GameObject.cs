@@ -91,7 +91,7 @@ namespace UnityEngine
             if (placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(MonoBehaviour))
             {
                 if (!prefab && !asset && EngineHost.IsProjectType(type) && EngineHost.FindOfType(type, false) is Component one) return one;
-                Component added = AddComponent(type);
+                Component added = AddComponent(type == typeof(Collider2D) ? typeof(CircleCollider2D) : type); // a bare Collider2D cannot be added: the placeholder's is round
                 if (prefab && !asset) EngineHost.Awaken(added); // the copy's part was awake since Instantiate, even if the copy is inactive now
                 return added;
             }

@@ -144,6 +144,20 @@ namespace UnityEngine
             return hit;
         }
 
+        // Once a frame after FixedUpdate: a body that is not kinematic falls by its gravityScale and moves by its
+        // velocity (there is no collision response).
+        internal static void Move(float dt)
+        {
+            foreach (GameObject g in EngineHost.LiveObjects())
+                if (g.activeInHierarchy)
+                    foreach (Component c in g.components)
+                        if (c is Rigidbody2D rb && !rb.isKinematic && !rb.destroyed)
+                        {
+                            rb.velocity += new Vector2(0f, -9.81f) * (rb.gravityScale * dt);
+                            g.transform.position += (Vector3)(rb.velocity * dt);
+                        }
+        }
+
         // Once a frame: OnCollisionEnter2D (OnTriggerEnter2D for triggers) when two colliders start to overlap
         // and one of them has a Rigidbody2D.
         internal static void Contacts()
