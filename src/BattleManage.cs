@@ -133,6 +133,9 @@ public class BattleManage : MonoBehaviourCustom {
 		_battleData.setMainCamera();
 
 		//ローカルデータベースチェック
+		DataLoaderMgr.GetInstance().setup( this );
+		LocalFileManage.GetInstance().setup( this );
+		LocalDataBase.GetInstance().setup( this );
 		LocalDataBase.GetInstance().checkVersionAndUpdate( checkEndCb );
 		_weaponManage	= GameObject.Find( "WeaponManage").GetComponent<WeaponManage>();
 		_playerMove		= GameObject.Find( "OwnUnit" ).GetComponent<PlayerMove>();

@@ -232,7 +232,7 @@ namespace UnityEngine
             {
                 if (ft == typeof(Component) || ft == typeof(Behaviour) || ft == typeof(MonoBehaviour)) return null;
                 if (ft.IsInstanceOfType(owner)) return null; // a field of the owner's own type (a link to a peer) stays unwired
-                if ((owner.gameObject.prefab || owner.gameObject.asset) && ft == SceneType(ActiveScene)) return null; // a prefab cannot hold the scene's manager: the script sets it after Instantiate
+                if ((owner.gameObject.prefab || owner.gameObject.asset) && ActiveScene != null && ft == SceneType(ActiveScene)) return null; // a prefab cannot hold the scene's manager: the script sets it after Instantiate
                 if (IsProjectType(ft) && !owner.gameObject.prefab && !owner.gameObject.asset && FindOfType(ft, false) is Component one) return one;
                 GameObject go = NewPlaceholder(name, parent);
                 return go.AddComponent(ft);

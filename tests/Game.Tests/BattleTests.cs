@@ -76,10 +76,15 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void LostBattle_EnemiesReachingTheCarEndItWithEnemyWin()
+	public void LostBattle_FromMainsPlay_EnemiesReachingTheCarEndItWithEnemyWin()
 	{
 		using var s = new GameSession();
-		StartFirstBattle(s);
+		PlayerPrefs.SetString("FIRST_PLAY_END", "true");	// past the tutorial: Title leads to Main
+		s.Boot("Title");
+		s.Do("wait 3", "tap 100 200");
+		Assert.True(s.RunUntil(() => s.Scene == "Main", 60));
+		s.Do("wait 5", "click MainManage/_gameLvSelectController/_gameLvScrollController/_playButton");
+		Assert.True(s.RunUntil(() => s.Scene == "Battle" && BattleData.GetInstance().isGameNow(), 90), "Play did not start the battle");
 		// Nobody shoots: wave 1's three zombies hit the car for 10 each.
 		Assert.True(s.RunUntil(() => Shown(ReturnButton)?.GetComponent<Button>().interactable == true, 60), "wave 1 did not end at the turning point");
 		Assert.Equal(70, CarData.GetInstance().getHp());
@@ -154,11 +159,9 @@ public class BattleTests
 		s.Restart();
 		s.Boot("Title");
 		s.Do("wait 3", "tap 100 200", "wait 2");
-		string resume = TextData.GetInstance().data["RESUME_DATA_START"];
-		GameObject ok = EngineHost.AllGameObjects().First(g => g.activeInHierarchy && g.GetComponent<Button>() != null && g.GetComponentInChildren<Text>()?.text == resume);
-		Assert.Contains("clicked", s.Do("click " + EngineHost.PathOf(ok)));
-		bool ok2 = s.RunUntil(() => s.Scene == "Battle" && BattleData.GetInstance().isGameNow(), 90);
-		if (!ok2) throw new System.Exception(s.Scene + "\n" + s.Do("show") + string.Join("\n", EngineHost.Errors));
+		Assert.Equal(TextData.GetInstance().data["RESUME_DATA_START"], TextOf("SceneCameraAlertView(Clone)/_okButtonLabel"));
+		Assert.Contains("clicked", s.Do("click SceneCameraAlertView(Clone)/_okButton"));
+		Assert.True(s.RunUntil(() => s.Scene == "Battle" && BattleData.GetInstance().isGameNow(), 90));
 		s.Do("wait 1");
 
 		Assert.Equal(kills, RewardManage.GetInstance().getKillAndScoreSaveInfo());

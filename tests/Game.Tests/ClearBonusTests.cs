@@ -33,16 +33,15 @@ public class ClearBonusTests
 	}
 
 	/// <summary>
-	/// The battle's end as the result screen leaves it: 3 kills and the drops counted by RewardManage,
-	/// BattleEndData.create, the scene change to ClearBonus and the battle's singletons freed.
+	/// The battle's end as the result screen leaves it: once the battle has set up its reward counters,
+	/// 3 kills and the drops counted by RewardManage, BattleEndData.create, the scene change to ClearBonus
+	/// and the battle's singletons freed.
 	/// </summary>
 	static void EndBattle(GameSession s, bool clear, params int[] drops)
 	{
-		s.Do("wait 5");	// the battle's images (RewardManage's drop icon) are loaded
+		Assert.True(s.RunUntil(() => SingletonMonoBehaviour<RewardManage>.checkInstance() && SingletonMonoBehaviour<RewardManage>.GetInstance().getKillDic() != null),
+			"the battle did not set up its rewards");
 		RewardManage reward = SingletonMonoBehaviour<RewardManage>.GetInstance();
-		EngineHost.Step();
-		Singleton<CarData>.GetInstance().setSelectCarData();
-		reward.setting();
 		for (int i = 0; i < 3; i++) { reward.addKill(100001); }
 		foreach (int drop in drops) { reward.addDrop(drop); }
 		SingletonMonoBehaviour<BattleEndData>.GetInstance().create(clear);

@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// One run of the game for a job test: the server stand-in in-process on a free loopback port,
-/// a fresh data folder, the engine and the scripts' static state reset, and the Player's commands.
+/// a fresh data folder, the engine and the scripts' and plugins' static state reset, and the Player's commands.
 /// </summary>
 public sealed class GameSession : System.IDisposable
 {
@@ -52,7 +52,7 @@ public sealed class GameSession : System.IDisposable
 
 	static void ResetStatics()
 	{
-		var fields = typeof(launch).Assembly.GetTypes()
+		var fields = typeof(launch).Assembly.GetTypes().Concat(typeof(TapjoyUnity.Tapjoy).Assembly.GetTypes())
 			.Where(t => !t.ContainsGenericParameters)
 			.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			.Where(f => !f.IsLiteral && !f.IsInitOnly);

@@ -19,17 +19,24 @@ public class SideMenuTests
 		PlayerPrefs.SetString("FIRST_PLAY_END", "true");
 		s.Boot("Title");
 		s.Do("wait 5", "tap 100 200");
-		Assert.True(s.RunUntil(() => EngineHost.AllGameObjects().Any(g => g.name == "ButtonSideMenu")));
+		Ready(s, "Main");
 		return id;
+	}
+
+	/// <summary>Runs until the scene is loaded and its loading screen has gone.</summary>
+	static void Ready(GameSession s, string scene)
+	{
+		bool ok = s.RunUntil(() => s.Scene == scene && !SingletonMonoBehaviour<LoadScene>.GetInstance().isLoading());
+		if (!ok) File.WriteAllText("/tmp/h-side/dbg.txt", s.Do("show") + string.Join("\n", EngineHost.Errors));
+		Assert.True(ok);
 	}
 
 	/// <summary>Opens the side menu, presses one of its buttons and shows the scene it loads.</summary>
 	static string Open(GameSession s, string button, string scene)
 	{
-		Assert.True(s.RunUntil(() => EngineHost.AllGameObjects().Any(g => g.name == "ButtonSideMenu")));
 		s.Do("click ButtonSideMenu", "run 2", "click SideMenu(Clone)/" + button);
-		Assert.True(s.RunUntil(() => s.Scene == scene));
-		return s.Do("wait 5", "show");
+		Ready(s, scene);
+		return s.Do("show");
 	}
 
 	static string Printed(GameSession s, params string[] lines)
@@ -50,6 +57,7 @@ public class SideMenuTests
 	public void SideMenuPrintsTheNewsUrlClosesAndEachButtonLoadsItsScene()
 	{
 		using var s = new GameSession();
+		var log = new StreamWriter("/tmp/h-side/log.txt") { AutoFlush = true }; System.Console.SetOut(log);
 		Login(s);
 		string printed = Printed(s, "click ButtonSideMenu", "run 2", "click SideMenu(Clone)/_newsButton", "run 2");
 		Assert.Contains("open URL: " + s.Server.BaseUrl + "news", printed);
@@ -64,7 +72,7 @@ public class SideMenuTests
 			string button = "_" + char.ToLower(scene[0]) + scene.Substring(1) + "Button";
 			Assert.Contains(scene + "Manage/_navigationController/_backButton", Open(s, button, scene));
 			s.Do("click _backButton");
-			Assert.True(s.RunUntil(() => s.Scene == "Main"));
+			Ready(s, "Main");
 		}
 		Assert.Contains("ShopManage", Open(s, "_shopButton", "Shop"));
 	}
