@@ -297,14 +297,14 @@ public class ClearBonusManage : MonoBehaviourCustom
 		while (!load_end);
         Debug.Log("全ての読み込みが完了！");
         this.loadAllEndSetting();
-        this._loadScene.endLoading();
         if (_createTreasureChestNum == 0)
         {
-            // 読み込み終了
+            // 読み込み終了 (the loading screen stays up: fading it out would fight the fade-in to Main)
             transitionMainScene();
         }
         else
         {
+            this._loadScene.endLoading();
             // BGM再生
             SingletonMonoBehaviour<AudioManage>.GetInstance().playBgm(4);
         }

@@ -7,8 +7,10 @@ using Xunit;
 // The clear bonus after a battle: battle/end, the treasure chests, the ad offer and the review reward.
 public class ClearBonusTests
 {
-	// Level 1 drops 1,1,2 and the level's big chest 201 (10+10+50+300 gold); 3 zombies give 30 gold and 300 points.
-	static readonly int[] Drops = { 1, 1, 2, 201 };
+	// Level 1 drops 1,1,2, a fever icon 100 (no chest) and the level's big chest 201 (10+10+50+300 gold);
+	// 3 zombies give 30 gold and 300 points.
+	static readonly int[] Drops = { 1, 1, 2, 100, 201 };
+	const int ChestNum = 4;
 	const long ChestGold = 370, KillGold = 30;
 
 	/// <summary>First start through Title: user/create, then battle/start of the first play and the Battle scene.</summary>
@@ -83,6 +85,7 @@ public class ClearBonusTests
 		EndBattle(s, true, Drops);
 
 		Assert.True(s.RunUntil(() => Shows(s, "No thanks")), "no ad offer");
+		Assert.DoesNotContain("_buttonNext", s.Do("show"));	// the chests can be tapped only after the offer
 		// battle/end ended the battle on the server: gold, best score/gold, clear and the next level.
 		JsonData user = ServerUser(s);
 		Assert.Equal(goldBefore + KillGold + ChestGold, (long)user["gold"]);
@@ -91,7 +94,7 @@ public class ClearBonusTests
 		Assert.Equal(300, (int)user["gameLvs"][0]["gameLvCars"][0]["bestScore"]);
 		Assert.Equal(2, (int)user["gameLvs"][1]["gameLvId"]);
 		Assert.Equal(2, PlayerPrefs.GetInt("UNLOCK_GAME_LV_ID"));
-		Assert.Equal(Drops.Length, Chests().Length);
+		Assert.Equal(ChestNum, Chests().Length);
 
 		s.Do("click _cancelButton", "wait 2");
 		TreasureChest first = Chests().OrderBy(c => c.transform.position.x).First();
@@ -151,7 +154,7 @@ public class ClearBonusTests
 			s.Do("wait 5");
 
 			long bonus = rewarded ? ChestGold : 0;
-			Assert.Equal(Drops.Length * (rewarded ? 2 : 1), Chests().Length);
+			Assert.Equal(ChestNum * (rewarded ? 2 : 1), Chests().Length);
 			Assert.Equal(goldBefore + KillGold + ChestGold + bonus, (long)ServerUser(s)["gold"]);
 			Assert.Equal(goldBefore + KillGold + ChestGold + bonus, Singleton<UserData>.GetInstance().Gold);
 			s.Do("click _buttonNext");

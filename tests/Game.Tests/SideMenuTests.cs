@@ -8,8 +8,9 @@ public class SideMenuTests
 	static JsonData Ret(string reply) { return JsonMapper.ToObject(reply)["ret"]; }
 
 	/// <summary>A user made on the server (with free ingots), set in PlayerPrefs as one that has played, logged in to Main.</summary>
-	static int Login(GameSession s, long freeIngot = 0)
+	static int Login(GameSession s, long freeIngot = 0, [System.Runtime.CompilerServices.CallerMemberName] string test = "")
 	{
+		System.Console.SetOut(new StreamWriter("/tmp/h-side/log-" + test + ".txt") { AutoFlush = true });
 		JsonData user = Ret(s.Server.CallApi("user/create", "", "{}"));
 		int id = (int)user["userId"];
 		s.Server.CallApi("debug/addfreeingot", id.ToString(), "{\"freeIngot\":" + freeIngot + "}");
@@ -27,7 +28,7 @@ public class SideMenuTests
 	static void Ready(GameSession s, string scene)
 	{
 		bool ok = s.RunUntil(() => s.Scene == scene && !SingletonMonoBehaviour<LoadScene>.GetInstance().isLoading());
-		if (!ok) File.WriteAllText("/tmp/h-side/dbg.txt", s.Do("show") + string.Join("\n", EngineHost.Errors));
+		if (!ok) File.AppendAllText("/tmp/h-side/dbg.txt", "=== " + scene + " " + System.DateTime.Now + "\n" + s.Do("show") + string.Join("\n", EngineHost.Errors) + "\n" + Singleton<DataLoaderMgr>.GetInstance().NowLoadingListCount + "\n");
 		Assert.True(ok);
 	}
 
@@ -57,7 +58,6 @@ public class SideMenuTests
 	public void SideMenuPrintsTheNewsUrlClosesAndEachButtonLoadsItsScene()
 	{
 		using var s = new GameSession();
-		var log = new StreamWriter("/tmp/h-side/log.txt") { AutoFlush = true }; System.Console.SetOut(log);
 		Login(s);
 		string printed = Printed(s, "click ButtonSideMenu", "run 2", "click SideMenu(Clone)/_newsButton", "run 2");
 		Assert.Contains("open URL: " + s.Server.BaseUrl + "news", printed);

@@ -38,4 +38,23 @@ public class TitleTests
 		Assert.Equal("Title", s.Scene);
 		Assert.NotEqual("stale", File.ReadAllText(db).Substring(0, 5));
 	}
+
+	[Fact]
+	public void DeletingASavedBattleCancelsItOnTheServerAndGoesToMain()
+	{
+		using var s = new GameSession();
+		s.Boot();
+		s.Do("wait 3", "tap 100 200");
+		Assert.True(s.RunUntil(() => s.Scene == "Battle"));
+		string userId = Singleton<UserData>.GetInstance().UserId.ToString();
+		PlayerPrefs.SetString("BATTLE_SUSPENSION_INFO", "1,1,1,0,0,0");
+
+		s.Restart();
+		s.Boot();
+		s.Do("wait 3", "tap 100 200", "wait 2", "click _cancelButton");
+		Assert.True(s.RunUntil(() => s.Scene == "Main"));
+		Assert.False(PlayerPrefs.HasKey("BATTLE_SUSPENSION_INFO"));
+		// The open battle is gone: a second cancel finds none.
+		Assert.Contains("\"status\":0", s.Server.CallApi("battle/cancel", userId, "{}"));
+	}
 }
