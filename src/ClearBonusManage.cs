@@ -583,10 +583,8 @@ public class ClearBonusManage : MonoBehaviourCustom
 
     private IEnumerator ExeTreasureChest()
     {
-        // Integer division: 10 / 40 gives 0, and 10 / 3 gives 3, which the cap lowers to 0.3. So
-        // with more than ten chests the random wait is zero and all chests spawn on consecutive
-        // frames.
-        float interval = this._createTreasureChestNum <= 0 ? 0.5f : 10 / this._createTreasureChestNum;
+        // 10 / 40 gives 0.25, and 10 / 3 gives 3.3, which the cap lowers to 0.3.
+        float interval = this._createTreasureChestNum <= 0 ? 0.5f : 10f / this._createTreasureChestNum;
         if(interval > TREASURE_CHEST_INTERVAL_MAX) {
             interval = TREASURE_CHEST_INTERVAL_MAX;
         }
@@ -1011,7 +1009,7 @@ public class ClearBonusManage : MonoBehaviourCustom
             this.addTreasureChest(dropId, gold, weight, this._createTreasureChestCount);
             this._coinPrefabList.Add(UnityEngine.Object.Instantiate<GameObject>(this._coinPrefab));
             this._createTreasureChestCount++;
-            float interval = this._createTreasureChestNum <= 0 ? 0.5f : 10 / this._createTreasureChestNum;
+            float interval = this._createTreasureChestNum <= 0 ? 0.5f : 10f / this._createTreasureChestNum;
             if (interval > TREASURE_CHEST_INTERVAL_MAX)
             {
                 interval = TREASURE_CHEST_INTERVAL_MAX;

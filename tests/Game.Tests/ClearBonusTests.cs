@@ -66,7 +66,7 @@ public class ClearBonusTests
 		s.Do(FormattableString.Invariant($"tap {p.x} {p.y}"));
 	}
 
-	static string GoldLabel(GameSession s)
+	static string GoldLabel()
 	{
 		return GameObject.Find("ClearBonusManage/_canvasObj/LabelGetGold").GetComponent<UnityEngine.UI.Text>().text;
 	}
@@ -101,11 +101,11 @@ public class ClearBonusTests
 		TapChest(s, first);
 		s.Do("wait 1");
 		Assert.False(first.gameObject.activeSelf);
-		Assert.NotEqual("0", GoldLabel(s));
+		Assert.NotEqual("0", GoldLabel());
 		s.Do("click _buttonNext");
 		Assert.True(s.RunUntil(() => Shows(s, "Are you enjoying the game?")), "no review prompt after the chests");
 		Assert.Empty(Chests());
-		Assert.Equal(ChestGold.ToString(), GoldLabel(s));
+		Assert.Equal(ChestGold.ToString(), GoldLabel());
 
 		s.Do("click _cancelButton", "run 1", "click _cancelButton");	// not enjoying, no support mail
 		Assert.True(s.RunUntil(() => s.Scene == "Main"));
@@ -159,7 +159,7 @@ public class ClearBonusTests
 			Assert.Equal(goldBefore + KillGold + ChestGold + bonus, Singleton<UserData>.GetInstance().Gold);
 			s.Do("click _buttonNext");
 			Assert.True(s.RunUntil(() => Shows(s, "Are you enjoying the game?")), "Next did not go on");
-			Assert.Equal((ChestGold + bonus).ToString("#,0"), GoldLabel(s));
+			Assert.Equal((ChestGold + bonus).ToString("#,0"), GoldLabel());
 		}
 		finally
 		{

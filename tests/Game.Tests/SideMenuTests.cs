@@ -28,7 +28,7 @@ public class SideMenuTests
 	static void Ready(GameSession s, string scene)
 	{
 		bool ok = s.RunUntil(() => s.Scene == scene && !SingletonMonoBehaviour<LoadScene>.GetInstance().isLoading());
-		if (!ok) File.AppendAllText("/tmp/h-side/dbg.txt", "=== " + scene + " " + System.DateTime.Now + "\n" + s.Do("show") + string.Join("\n", EngineHost.Errors) + "\n" + Singleton<DataLoaderMgr>.GetInstance().NowLoadingListCount + "\n");
+		if (!ok) File.AppendAllText("/tmp/h-side/dbg.txt", "=== " + scene + " " + System.DateTime.Now + "\n" + s.Do("show") + string.Join("\n", EngineHost.Errors) + "\n" + Singleton<DataLoaderMgr>.GetInstance().NowLoadingListCount + " exec=" + typeof(HttpRequest).GetField("s_is_exec", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(null) + " err=" + typeof(HttpRequest).GetField("s_is_error", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(null) + "\n" + string.Join(",", EngineHost.AllGameObjects().Where(g => g.transform.parent == null).Select(g => g.name + (g.activeInHierarchy ? "" : "(off)"))) + "\n");
 		Assert.True(ok);
 	}
 
