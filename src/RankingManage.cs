@@ -157,7 +157,7 @@ public class RankingManage : MonoBehaviourCustom
         // 基本的にここでシーンの初期化を行う。負荷のかかる処理はこっそり行う感じで。
         // エラー処理などはこの下に。
         _canvasObj = Common.getGameObject("Canvas");
-        _rankingListController.transform.Find("_cellBase").GetComponent<RankingListCell>();
+        _rankingListController.transform.Find("_cellBase").GetComponent<RankingListCell>().gameObject.SetActive(false);
 
 		//各データクラスをシングルトン化
         _loadScene          = SingletonMonoBehaviour<LoadScene>.GetInstance();

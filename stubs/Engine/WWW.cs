@@ -16,6 +16,7 @@ namespace UnityEngine
 
         readonly CancellationTokenSource cancel = new CancellationTokenSource();
         volatile bool done;
+        readonly int startFrame = EngineHost.frameCount;
         byte[] m_Bytes = new byte[0];
         string m_Error;
         Dictionary<string, string> m_Headers = new Dictionary<string, string>();
@@ -74,9 +75,10 @@ namespace UnityEngine
         }
 
         public string url { get; private set; }
-        public bool isDone { get { return done; } }
-        public override bool keepWaiting { get { return !done; } }
-        public string error { get { return done ? m_Error : null; } }
+        // As in Unity, a request is never seen finished in the frame it started, however fast the answer came.
+        public bool isDone { get { return done && EngineHost.frameCount > startFrame; } }
+        public override bool keepWaiting { get { return !isDone; } }
+        public string error { get { return isDone ? m_Error : null; } }
         public byte[] bytes { get { return m_Bytes; } }
         public Dictionary<string, string> responseHeaders { get { return m_Headers; } }
 

@@ -8,9 +8,8 @@ public class SideMenuTests
 	static JsonData Ret(string reply) { return JsonMapper.ToObject(reply)["ret"]; }
 
 	/// <summary>A user made on the server (with free ingots), set in PlayerPrefs as one that has played, logged in to Main.</summary>
-	static int Login(GameSession s, long freeIngot = 0, [System.Runtime.CompilerServices.CallerMemberName] string test = "")
+	static int Login(GameSession s, long freeIngot = 0)
 	{
-		System.Console.SetOut(new StreamWriter("/tmp/h-side/log-" + test + ".txt") { AutoFlush = true });
 		JsonData user = Ret(s.Server.CallApi("user/create", "", "{}"));
 		int id = (int)user["userId"];
 		s.Server.CallApi("debug/addfreeingot", id.ToString(), "{\"freeIngot\":" + freeIngot + "}");
@@ -27,9 +26,7 @@ public class SideMenuTests
 	/// <summary>Runs until the scene is loaded and its loading screen has gone.</summary>
 	static void Ready(GameSession s, string scene)
 	{
-		bool ok = s.RunUntil(() => s.Scene == scene && !SingletonMonoBehaviour<LoadScene>.GetInstance().isLoading());
-		if (!ok) File.AppendAllText("/tmp/h-side/dbg.txt", "=== " + scene + " " + System.DateTime.Now + "\n" + s.Do("show") + string.Join("\n", EngineHost.Errors) + "\n" + Singleton<DataLoaderMgr>.GetInstance().NowLoadingListCount + " exec=" + typeof(HttpRequest).GetField("s_is_exec", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(null) + " err=" + typeof(HttpRequest).GetField("s_is_error", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(null) + "\n" + string.Join(",", EngineHost.AllGameObjects().Where(g => g.transform.parent == null).Select(g => g.name + (g.activeInHierarchy ? "" : "(off)"))) + "\n");
-		Assert.True(ok);
+		Assert.True(s.RunUntil(() => s.Scene == scene && !SingletonMonoBehaviour<LoadScene>.GetInstance().isLoading()));
 	}
 
 	/// <summary>Opens the side menu, presses one of its buttons and shows the scene it loads.</summary>
