@@ -457,7 +457,7 @@ public class HttpRequest
         if (loadSceneObj != null) {
             DebugLogger.Log("HttpRequest Startup() sys:LoadScene Exists!!!");
             var loadCameraObj = Common.getChildGameObject(loadSceneObj, "LoadCamera");
-            if (loadCameraObj != null && loadCameraObj.activeSelf) {
+            if (loadCameraObj.activeSelf) {
                 camera = loadCameraObj.GetComponent<Camera>();
                 layer = "Load";
                 order  = 10;

@@ -101,6 +101,7 @@ public class TitleManage : MonoBehaviourCustom
 
 	private void drawTitle()
 	{
+		GameObject.Find("LoadScene").GetComponent<LoadScene>();
 		GameObject childGameObject = Common.getChildGameObject("Canvas", "VersionLabel");
 		GameObject childGameObject2 = Common.getChildGameObject("Canvas", "CopyrightLabel");
 		Text component = childGameObject.GetComponent<Text>();
