@@ -26,9 +26,15 @@ public sealed class GameSession : System.IDisposable
 	/// <summary>Clears the engine and the scripts' statics, keeping the data folder (a new start of the app).</summary>
 	public void Restart()
 	{
+		ResetWorld();
+		Application.persistentDataPath = Path.Combine(DataDir, "player");
+	}
+
+	/// <summary>An empty engine and the scripts' statics as at the first start, for tests that build their own objects.</summary>
+	public static void ResetWorld()
+	{
 		EngineHost.Reset();
 		ResetStatics();
-		Application.persistentDataPath = Path.Combine(DataDir, "player");
 	}
 
 	/// <summary>Boots like the Player: launch, then the scene.</summary>

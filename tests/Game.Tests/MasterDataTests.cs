@@ -22,7 +22,7 @@ public class MasterDataTests : IDisposable
 
 	public MasterDataTests()
 	{
-		EngineHost.Reset();
+		GameSession.ResetWorld();
 		Application.persistentDataPath = Path.Combine(_dir, "client");
 		SingletonDestroyer.RemoveAllInheritancedClass();
 		_server.Start(0, Path.Combine(_dir, "server"));
@@ -33,7 +33,7 @@ public class MasterDataTests : IDisposable
 	{
 		SingletonDestroyer.RemoveAllInheritancedClass();
 		_server.Stop();
-		EngineHost.Reset();
+		GameSession.ResetWorld();
 		try { Directory.Delete(_dir, true); } catch (IOException) { }
 	}
 

@@ -18,7 +18,7 @@ public class UIFrameworkTests
     [Fact]
     public void PushShowsTheNewViewAndPopReturnsWithTheMainBackButtonHiddenAtTheRoot()
     {
-        EngineHost.Reset();
+        GameSession.ResetWorld();
         MainNavigationViewController nav = NewObject<MainNavigationViewController>("Navigation");
         RankingListController root = NewObject<RankingListController>("Root");   // Title "Ranking"
         ViewController garage = NewObject<ViewController>("Garage");
@@ -55,7 +55,7 @@ public class UIFrameworkTests
     [Fact]
     public void TheBackButtonPopsThroughTheShopControllerAndKeepsAFixedLabel()
     {
-        EngineHost.Reset();
+        GameSession.ResetWorld();
         ShopNavigationViewController nav = NewObject<ShopNavigationViewController>("Navigation");
         ViewController items = NewObject<ViewController>("Items");
         ViewController detail = NewObject<ViewController>("Detail");
@@ -76,7 +76,7 @@ public class UIFrameworkTests
     [Fact]
     public void MovePageAndADragEndSlideToThePageAndRunTheEndActionOnce()
     {
-        EngineHost.Reset();
+        GameSession.ResetWorld();
         GameLvPagingScrollViewController pager = NewObject<GameLvPagingScrollViewController>("Pager");
         ScrollRect scroll = pager.gameObject.AddComponent<ScrollRect>();
         ((RectTransform)pager.transform).sizeDelta = new Vector2(450f, 800f);
@@ -113,7 +113,7 @@ public class UIFrameworkTests
     [Fact]
     public void AnAlertButtonCallsItsDelegateOnceAndDismissesTheAlert()
     {
-        EngineHost.Reset();
+        GameSession.ResetWorld();
         int ok = 0, cancel = 0;
         AlertViewOptions options = new AlertViewOptions
         {
