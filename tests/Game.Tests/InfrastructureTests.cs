@@ -69,7 +69,7 @@ public class InfrastructureTests
 		Assert.Throws<FormatException>(() => info.Analyze(Encoding.ASCII.GetBytes("<html>404</html>")));
 
 		// the saved bytes become a clip of the same samples, handed over with the caller's data
-		UnityEngine.GameSession.ResetWorld();
+		GameSession.ResetWorld();
 		var host = new UnityEngine.GameObject("host").AddComponent<UnityEngine.MonoBehaviour>();
 		UnityEngine.AudioClip made = null;
 		int type = 0, no = 0;
