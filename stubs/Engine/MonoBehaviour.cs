@@ -85,7 +85,7 @@ namespace UnityEngine
 
         internal static Coroutine Start(MonoBehaviour mb, IEnumerator routine, string method)
         {
-            if (routine == null) return null;
+            if (routine == null || mb.destroyed) return null;   // a destroyed behaviour runs nothing more
             if (!mb.gameObject.activeInHierarchy)
             {
                 Console.WriteLine("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");

@@ -20,8 +20,8 @@ public class DebugMenuTests
 
 		s.Restart();
 		s.Boot("DebugMenu");
-		s.Do("run 2", "type AddGoldInputField 1234", "click AddGoldButton", "type AddFreeIngotInputField 50", "click AddFreeIngotButton",
-			"type UpdateCarIdInputField 2", "type UpdateCarLvInputField 3", "click UpdateCarButton", "click BoostEndButton", "wait 2");
+		s.Do("run 2", "type AddGoldInputField 1234", "click AddGoldButton", "wait 1", "type AddFreeIngotInputField 50", "click AddFreeIngotButton", "wait 1",
+			"type UpdateCarIdInputField 2", "type UpdateCarLvInputField 3", "click UpdateCarButton", "wait 1", "click BoostEndButton", "wait 1");
 		UserData user = Singleton<UserData>.GetInstance();
 		Assert.Equal((long)before["gold"] + 1234, user.Gold);
 		Assert.Equal((long)before["freeIngot"] + 50, user.FreeIngot);

@@ -13,11 +13,17 @@ public sealed class GameSession : System.IDisposable
 	public readonly PlayerCommands Player = new PlayerCommands();
 	public readonly string DataDir = Path.Combine(Path.GetTempPath(), "game-test-" + System.Guid.NewGuid().ToString("N"));
 
-	public GameSession(string dataDir = null, [System.Runtime.CompilerServices.CallerFilePath] string source = "")
+	// The server finds data/master.sql above the current folder: the repository this file is in.
+	static GameSession() { System.Environment.CurrentDirectory = RepositoryFolder(); }
+
+	static string RepositoryFolder([System.Runtime.CompilerServices.CallerFilePath] string source = "")
+	{
+		return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(source), "..", ".."));
+	}
+
+	public GameSession(string dataDir = null)
 	{
 		if (dataDir != null) { DataDir = dataDir; }
-		// The server finds data/master.sql above the current folder: the repository this file is in.
-		System.Environment.CurrentDirectory = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(source), "..", ".."));
 		Server.Start(0, Path.Combine(DataDir, "server"));
 		System.Environment.SetEnvironmentVariable("GAME_SERVER", Server.BaseUrl);
 		Restart();
@@ -26,6 +32,8 @@ public sealed class GameSession : System.IDisposable
 	/// <summary>Clears the engine and the scripts' statics, keeping the data folder (a new start of the app).</summary>
 	public void Restart()
 	{
+		// Local files load on worker threads: let the loads in flight end before the world is cleared.
+		RunUntil(() => Singleton<DataLoaderMgr>.GetInstance().isLoadingEnd(), 10);
 		ResetWorld();
 		Application.persistentDataPath = Path.Combine(DataDir, "player");
 	}

@@ -78,6 +78,7 @@ public class UIFrameworkTests
     {
         GameSession.ResetWorld();
         GameLvPagingScrollViewController pager = NewObject<GameLvPagingScrollViewController>("Pager");
+        UnityEngine.Object.FindObjectOfType<MainManage>().enabled = false;   // the scene's manager (its loading and requests) is not under test
         ScrollRect scroll = pager.gameObject.AddComponent<ScrollRect>();
         ((RectTransform)pager.transform).sizeDelta = new Vector2(450f, 800f);
         scroll.content = NewObject<RectTransform>("Content");
