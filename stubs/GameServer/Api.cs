@@ -128,6 +128,15 @@ public partial class Server
         _db.Exec("UPDATE users SET free_ingot = @p0, ingot = @p1 WHERE id = @p2", free - fromFree, paid - (cost - fromFree), user["id"]);
     }
 
+    /// <summary>Takes gold; refuses when the player has too little. Returns what is left.</summary>
+    private long SpendGold(Dictionary<string, object> user, long cost)
+    {
+        long gold = L(user, "gold") - cost;
+        if (gold < 0) throw new Refusal("not enough gold");
+        _db.Exec("UPDATE users SET gold = @p0 WHERE id = @p1", gold, user["id"]);
+        return gold;
+    }
+
     private Dictionary<string, object> Reload(Dictionary<string, object> user) { return _db.Row("SELECT * FROM users WHERE id = @p0", user["id"]); }
 
     private List<object> CarList(long userId)
@@ -221,10 +230,8 @@ public partial class Server
         if (_db.Long("SELECT COUNT(*) FROM cars WHERE user_id = @p0 AND car_id = @p1", user["id"], carId) > 0)
             throw new Refusal("car already owned");
         if (L(car, "unlock_game_lv") > MaxUnlockedLv(L(user, "id"))) throw new Refusal("car still locked");
-        long gold = L(user, "gold") - L(car, "gold");
-        if (gold < 0) throw new Refusal("not enough gold");
+        long gold = SpendGold(user, L(car, "gold"));
         _db.Exec("INSERT INTO cars VALUES (@p0, @p1, 1)", user["id"], carId);
-        _db.Exec("UPDATE users SET gold = @p0 WHERE id = @p1", gold, user["id"]);
         return J("carId", carId, "carLv", 1, "gold", gold);
     }
 
@@ -242,10 +249,8 @@ public partial class Server
             if (t.Value < lv || t.Value > max) throw new Refusal("bad level " + t.Value + " for car " + t.Key);
             cost += _master.Long("SELECT SUM(gold) FROM lm_car_data WHERE car_id = @p0 AND lv > @p1 AND lv <= @p2", t.Key, lv, t.Value);
         }
-        long gold = L(user, "gold") - cost;
-        if (gold < 0) throw new Refusal("not enough gold");
+        long gold = SpendGold(user, cost);
         foreach (var t in targets) _db.Exec("UPDATE cars SET lv = @p0 WHERE user_id = @p1 AND car_id = @p2", t.Value, user["id"], t.Key);
-        _db.Exec("UPDATE users SET gold = @p0 WHERE id = @p1", gold, user["id"]);
         return J("gold", gold);
     }
 
@@ -259,11 +264,7 @@ public partial class Server
         if (_db.Long("SELECT COUNT(*) FROM game_lvs WHERE user_id = @p0 AND game_lv_id = @p1", user["id"], lvId) > 0)
             throw new Refusal("game level already unlocked");
         if (L(lv, "cost_type") == 2) SpendIngots(user, L(lv, "cost"));
-        else
-        {
-            if (L(user, "gold") < L(lv, "cost")) throw new Refusal("not enough gold");
-            _db.Exec("UPDATE users SET gold = gold - @p0 WHERE id = @p1", L(lv, "cost"), user["id"]);
-        }
+        else SpendGold(user, L(lv, "cost"));
         _db.Exec("INSERT INTO game_lvs (user_id, game_lv_id) VALUES (@p0, @p1)", user["id"], lvId);
         user = Reload(user);
         return J("gameLvId", lvId, "gold", L(user, "gold"), "freeGold", 0L);
