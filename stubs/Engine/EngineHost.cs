@@ -31,7 +31,7 @@ namespace UnityEngine
         /// <summary>Exceptions thrown by script code (messages, coroutines), as "where: message"; cleared by Reset.</summary>
         public static readonly List<string> Errors = new List<string>();
 
-        /// <summary>Wipes every object, coroutine, input and the clock, for a fresh run.</summary>
+        /// <summary>Wipes every object, coroutine, input, the clock and the random numbers, for a fresh run.</summary>
         public static void Reset()
         {
             foreach (GameObject g in objects) { g.destroyed = true; foreach (Component c in g.components) c.destroyed = true; }
@@ -42,6 +42,7 @@ namespace UnityEngine
             Physics2D.contacts.Clear();
             Resources.cache.Clear();
             frameCount = 0; now = 0;
+            Random.rng = new System.Random(0);
             pendingScene = null; pendingOp = null; ActiveScene = null;
             touching = wasTouching = touchDown = touchUp = false;
             pointer = Vector3.zero;
@@ -53,6 +54,7 @@ namespace UnityEngine
         public static void Step()
         {
             AwaitRequests();
+            inFrame.Value = FrameMark;
             frameCount++;
             now = frameCount * (double)FrameTime;
             touchDown = touching && !wasTouching;
@@ -70,6 +72,7 @@ namespace UnityEngine
             CallOnGUI();
             ProcessDestroys();
             if (pendingScene != null && (pendingOp == null || pendingOp.allowSceneActivation)) SwitchScene();
+            inFrame.Value = null;
         }
 
         public static void Step(int frames) { for (int i = 0; i < frames; i++) Step(); }
@@ -98,7 +101,7 @@ namespace UnityEngine
             Broadcast("OnGUI");
         }
 
-        // ---- network requests: each one started before a frame has ended when the next frame begins, so runs repeat ----
+        // ---- network requests and the scripts' threads: each one started before a frame has ended when the next frame begins, so runs repeat ----
         static readonly List<System.Threading.Tasks.Task> requests = new List<System.Threading.Tasks.Task>();
 
         /// <summary>WWW hands its running request here; Step waits for it (up to 30 s of real time) before the next frame.</summary>
@@ -109,7 +112,18 @@ namespace UnityEngine
             System.Threading.Tasks.Task[] pending;
             lock (requests) { pending = requests.ToArray(); requests.Clear(); }
             if (pending.Length > 0) System.Threading.Tasks.Task.WaitAll(pending, TimeSpan.FromSeconds(30));
+            System.Threading.SpinWait.SpinUntil(() => System.Threading.Volatile.Read(ref frameWork) == 0, TimeSpan.FromSeconds(30));
         }
+
+        // Work the scripts start in a frame on other threads (LocalFileManage's file reads) carries the frame's execution
+        // context: frameWork counts what of it is running now, and the next frame waits (up to 30 s) until none is.
+        static readonly object FrameMark = new object();
+        static readonly System.Threading.AsyncLocal<object> inFrame = new System.Threading.AsyncLocal<object>(a =>
+        {
+            if (!a.ThreadContextChanged || (a.PreviousValue == null) == (a.CurrentValue == null)) return;
+            System.Threading.Interlocked.Add(ref frameWork, a.CurrentValue != null ? 1 : -1);
+        });
+        static int frameWork;
 
         // ---- scene bookkeeping ----
         internal static IEnumerable<GameObject> LiveObjects() { return objects.ToArray(); }

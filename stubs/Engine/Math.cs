@@ -303,10 +303,10 @@ namespace UnityEngine
         internal static string F2(float f) { return f.ToString("F2", CultureInfo.InvariantCulture); }
     }
 
-    // Seeded once, so runs repeat exactly.
+    // Seeded at the start and by EngineHost.Reset, so runs repeat exactly.
     public sealed class Random
     {
-        static readonly System.Random rng = new System.Random(0);
+        internal static System.Random rng = new System.Random(0);
 
         public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
         public static int Range(int min, int max)

@@ -21,6 +21,10 @@ public sealed class GameSession : System.IDisposable
 		return Path.GetFullPath(Path.Combine(Path.GetDirectoryName(source), "..", ".."));
 	}
 
+	// The scripts' statics as they start, saved when the test assembly loads: before any test (in whatever order they run) changes one.
+	[System.Runtime.CompilerServices.ModuleInitializer]
+	internal static void SaveStatics() { ResetStatics(); }
+
 	public GameSession(string dataDir = null)
 	{
 		if (dataDir != null) { DataDir = dataDir; }
