@@ -31,7 +31,7 @@ namespace UnityEngine
         /// <summary>Exceptions thrown by script code (messages, coroutines), as "where: message"; cleared by Reset.</summary>
         public static readonly List<string> Errors = new List<string>();
 
-        /// <summary>Wipes every object, coroutine, input, the clock and the random numbers, for a fresh run.</summary>
+        /// <summary>Wipes every object, coroutine, input, the clock, the random numbers and the launch link, for a fresh run.</summary>
         public static void Reset()
         {
             foreach (GameObject g in objects) { g.destroyed = true; foreach (Component c in g.components) c.destroyed = true; }
@@ -43,6 +43,7 @@ namespace UnityEngine
             Resources.cache.Clear();
             frameCount = 0; now = 0;
             Random.rng = new System.Random(0);
+            AndroidJavaObject.Link = null;
             pendingScene = null; pendingOp = null; ActiveScene = null;
             touching = wasTouching = touchDown = touchUp = false;
             pointer = Vector3.zero;

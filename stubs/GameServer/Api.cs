@@ -40,6 +40,16 @@ public partial class Server
         (2, "INGOT10", 0, 10),
     };
 
+    /// <summary>
+    /// Banners user/create and user/info hand the client, drawn by rate: type 1 the image common/banner/NNNN, whose tap opens
+    /// its url (a page of this server), type 2 the Eball native banner.
+    /// </summary>
+    private static readonly (int bannerId, int bannerType, int bannerImageId, string url, int rate)[] Banners =
+    {
+        (1, 1, 1, "info/banner/1", 9),
+        (2, 2, 0, "", 1),
+    };
+
     /// <summary>Names of the client's SystemLanguage values, shown as the ranking's country.</summary>
     private static readonly string[] Languages = ("Afrikaans,Arabic,Basque,Belarusian,Bulgarian,Catalan,Chinese,Czech,Danish,Dutch,English," +
         "Estonian,Faroese,Finnish,French,German,Greek,Hebrew,Hungarian,Icelandic,Indonesian,Italian,Japanese,Korean,Latvian," +
@@ -161,7 +171,9 @@ public partial class Server
         var ret = J("userId", id, "userName", user["name"], "gameLvId", MaxUnlockedLv(id),
             "gold", L(user, "gold"), "freeIngot", L(user, "free_ingot"), "ingot", L(user, "ingot"),
             "selectGameLv", L(user, "select_game_lv"), "selectCarId", L(user, "select_car_id"),
-            "gameLvs", lvs, "cars", CarList(id), "ageType", L(user, "age_type"), "banners", new List<object>());
+            "gameLvs", lvs, "cars", CarList(id), "ageType", L(user, "age_type"),
+            "banners", Banners.Select(b => (object)J("bannerId", b.bannerId, "bannerType", b.bannerType, "bannerImageId", b.bannerImageId,
+                "url", b.url.Length > 0 ? BaseUrl + b.url : "", "rate", b.rate)).ToList());
         if (withKey)
         {
             ret["key"] = user["key"];

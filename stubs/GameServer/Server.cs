@@ -241,6 +241,7 @@ public partial class Server
         if (rel.Contains("9pachi_Button")) return (54, 96);    // 9-slice, 18x32 cells
         if (rel.Contains("ui_tensen")) return (360, 8);        // lines cut 360x8 and 180x8
         if (rel.Contains("ui_arc")) return (450, 152);         // drawn with a 450x152 rect
+        if (rel.StartsWith("common/banner/")) return (640, 100); // banners, tapped to open their url
         if (rel.StartsWith("load_image/unit/")) return (144, 96); // car sheets, 72x96 frames
         if (rel.StartsWith("load_image/object/") && int.TryParse(Path.GetFileName(rel).Split('_')[0], out int image)
             && _objectFrames.TryGetValue(image, out var frame))

@@ -1,7 +1,7 @@
 // Stand-in for the Unity player: starts the game (launch + first scene) and reads commands from stdin or a script.
 using UnityEngine;
 
-string server = null, data = "PlayerData", scene = "Title", script = null;
+string server = null, data = "PlayerData", scene = "Title", script = null, link = null;
 for (int i = 0; i + 1 < args.Length; i += 2)
 {
     switch (args[i])
@@ -10,11 +10,13 @@ for (int i = 0; i + 1 < args.Length; i += 2)
         case "--data": data = args[i + 1]; break;
         case "--scene": scene = args[i + 1]; break;
         case "--script": script = args[i + 1]; break;
+        case "--link": link = args[i + 1]; break;
         default: System.Console.Error.WriteLine("unknown option " + args[i]); return 2;
     }
 }
 if (server != null) System.Environment.SetEnvironmentVariable("GAME_SERVER", server);
 Application.persistentDataPath = data;
+AndroidJavaObject.Link = link;
 
 var player = new PlayerCommands();
 PlayerCommands.Boot(scene);

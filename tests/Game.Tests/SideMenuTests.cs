@@ -8,7 +8,7 @@ public class SideMenuTests
 	static JsonData Ret(string reply) { return JsonMapper.ToObject(reply)["ret"]; }
 
 	/// <summary>A user made on the server (with free ingots), set in PlayerPrefs as one that has played, logged in to Main.</summary>
-	static int Login(GameSession s, long freeIngot = 0)
+	internal static int Login(GameSession s, long freeIngot = 0)
 	{
 		JsonData user = Ret(s.Server.CallApi("user/create", "", "{}"));
 		int id = (int)user["userId"];
@@ -37,7 +37,7 @@ public class SideMenuTests
 		return s.Do("show");
 	}
 
-	static string Printed(GameSession s, params string[] lines)
+	internal static string Printed(GameSession s, params string[] lines)
 	{
 		var old = System.Console.Out;
 		var w = new StringWriter();

@@ -57,4 +57,35 @@ public class TitleTests
 		// The open battle is gone: a second cancel finds none.
 		Assert.Contains("\"status\":0", s.Server.CallApi("battle/cancel", userId, "{}"));
 	}
+
+	[Fact]
+	public void AStartFromALinkRedeemsItsCodeOnceAndDropsALinkWithoutACode()
+	{
+		using var s = new GameSession();
+		AndroidJavaObject.Link = "app://open?code_id=1&code=WELCOME";
+		int id = SideMenuTests.Login(s);
+		Assert.Equal(1000, Singleton<UserData>.GetInstance().Gold);
+
+		s.Restart();
+		AndroidJavaObject.Link = "app://open?code_id=1&code=WELCOME";
+		s.Boot();
+		Assert.Contains("codeExecApi.Response.status = 0", SideMenuTests.Printed(s, "wait 3"));
+
+		s.Restart();
+		AndroidJavaObject.Link = "app://open?code_id=1";
+		s.Boot();
+		s.Do("wait 3");
+		Assert.Null(AndroidJavaObject.Link);
+		Assert.Contains("\"gold\":1000,", s.Server.CallApi("user/info", id.ToString(), "{}"));
+	}
+
+	[Fact]
+	public void ALoginShowsABannerOfTheServersAndItsTapOpensItsUrl()
+	{
+		using var s = new GameSession();
+		SideMenuTests.Login(s);
+		Assert.True(s.RunUntil(() => SingletonMonoBehaviour<BannerManager>.GetInstance().IsDisplayBanner()));
+		Vector3 p = Camera.main.WorldToScreenPoint(GameObject.Find("Banner").transform.position);
+		Assert.Contains("open URL: " + s.Server.BaseUrl + "info/banner/1", SideMenuTests.Printed(s, FormattableString.Invariant($"tap {p.x} {p.y}")));
+	}
 }
