@@ -86,7 +86,10 @@ public class AudioBgmManage
 		{
 			if( _bgmDic.ContainsKey( type_name ) )
 			{
-				_manage.StartCoroutine( crossFadePlay( type_name ) );
+				if( LOAD_BGM_NAME_ARRAY[_nowPlayType] == type_name )
+				{
+					_manage.StartCoroutine( crossFadePlay( type_name ) );
+				}
 				break;
 			}
 			yield return null;
