@@ -12,7 +12,10 @@ public class AudioClipMakeManage : Singleton<AudioClipMakeManage>
 
 	public void stop()
 	{
-		_mono.StopCoroutine ("WaiteRangedRawData");
+		if (_mono != null)
+		{
+			_mono.StopCoroutine ("WaiteRangedRawData");
+		}
 
 		if (_createList != null) 
 		{
