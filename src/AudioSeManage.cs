@@ -90,7 +90,11 @@ public class AudioSeManage
 				{
 					req_list[i].end = true;
 					done_num++;
-					entrySeClip( req_list[i].type, req_list[i].no, (AudioClip)req_list[i].req.asset );
+					AudioClip clip = req_list[i].req.asset as AudioClip;
+					if( clip != null )
+					{
+						entrySeClip( req_list[i].type, req_list[i].no, clip );
+					}
 				}
 			}
 			if( done_num >= req_num )
@@ -126,7 +130,10 @@ public class AudioSeManage
 	// 鳴らす (タイプと番号を指定)
 	public void play( int type, int no )
 	{
-		_entrySeClipTypeList.play( type, no,_manage );
+		if( _entrySeClipTypeList != null )
+		{
+			_entrySeClipTypeList.play( type, no,_manage );
+		}
 	}
 
 	internal AudioClip getClip( int type, int no )
@@ -190,7 +197,10 @@ internal class EntrySeClipTypeList
 	// 指定されたタイプとIDのクリップを鳴らす
 	internal void play( int type, int no, MonoBehaviour mono )
 	{
-		_typeList[type].play( no, _source, mono );
+		if( isEntry( type, no ) )
+		{
+			_typeList[type].play( no, _source, mono );
+		}
 	}
 }
 
