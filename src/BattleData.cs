@@ -621,9 +621,9 @@ public class BattleData : Singleton<BattleData> {
         System.Text.StringBuilder info = new System.Text.StringBuilder();
         info.Append(weapon + ",");
         info.Append(param_type + ",");
-        // The float is written with the current culture's ToString. float.Parse in
+        // The float is written with the invariant culture. float.Parse in
         // parseSelectPanel must read it back under the same culture.
-        info.Append(up_rate + ",");
+        info.Append(up_rate.ToString(System.Globalization.CultureInfo.InvariantCulture) + ",");
 
         string select = info.ToString();
         // Drops the trailing comma so that joining with the "," above never produces an empty
@@ -815,7 +815,7 @@ public class BattleData : Singleton<BattleData> {
             for(int i = 0; i < 3; ++i) {
                 info.Append(weapon[i] + ",");
                 info.Append(param_type[i] + ",");
-                info.Append(up_rate[i] + ",");
+                info.Append(up_rate[i].ToString(System.Globalization.CultureInfo.InvariantCulture) + ",");
             }
             string save = info.ToString();
             save = save.Remove(save.Length - 1);
@@ -1142,7 +1142,7 @@ public class BattleData : Singleton<BattleData> {
             while(i < splitEnd) {
                 turningPoint[index].weapon = byte.Parse(splitInfo[i++]);
                 turningPoint[index].paramType = byte.Parse(splitInfo[i++]);
-                turningPoint[index].upRate = float.Parse(splitInfo[i++]);
+                turningPoint[index].upRate = float.Parse(splitInfo[i++], System.Globalization.CultureInfo.InvariantCulture);
                 index++;
             }
         }
@@ -1162,7 +1162,7 @@ public class BattleData : Singleton<BattleData> {
             while(i < splitEnd) {
                 selectPanel[index].weapon = byte.Parse(splitInfo[i++]);
                 selectPanel[index].paramType = byte.Parse(splitInfo[i++]);
-                selectPanel[index].upRate = float.Parse(splitInfo[i++]);
+                selectPanel[index].upRate = float.Parse(splitInfo[i++], System.Globalization.CultureInfo.InvariantCulture);
                 index++;
             }
         }

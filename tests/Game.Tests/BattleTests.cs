@@ -148,6 +148,15 @@ public class BattleTests
 	public void ResumedBattle_KeepsItsKillsScoreAndTurningPoint()
 	{
 		using var s = new GameSession();
+		// A device whose locale writes decimals with a comma: the saved turning point keeps its rates apart.
+		var culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+		try { ResumeAtTheTurningPoint(s); }
+		finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
+	}
+
+	static void ResumeAtTheTurningPoint(GameSession s)
+	{
 		StartFirstBattle(s);
 		for (int i = 0; i < 40 && Shown(ReturnButton) == null; i++) { Shoot(s); }
 		Assert.NotNull(Shown(ReturnButton));
