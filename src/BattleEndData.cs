@@ -62,8 +62,8 @@ public class BattleEndData : SingletonMonoBehaviour<BattleEndData> {
 		// This replaces dropInfo, so the non-ad drops string is lost afterwards.
 		dropInfo = response.dropObjectStr;
 		dropAdsDic = new Dictionary<int, int>();
-		// Expects every entry to be "id,count"; an empty string or a duplicate id throws.
-		var splitData = dropInfo.Split('|');
+		// Expects every entry to be "id,count"; empty entries are skipped, a duplicate id throws.
+		var splitData = dropInfo.Split(new char[] { '|' }, System.StringSplitOptions.RemoveEmptyEntries);
 		for (int index = 0; index < splitData.Length; index++) {
 			var obj = splitData[index].Split(',');
 			int objChipId = int.Parse(obj[0]);
