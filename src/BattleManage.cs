@@ -172,12 +172,13 @@ public class BattleManage : MonoBehaviourCustom {
 	private void checkEndCb( LocalDataBase.ResultCode code ) {
 		DebugLogger.Log( "ローカルデータベースチェック終了。\ncode：" + code );
 		// Only a hash match or a successful download goes on to load the scene; any other code
-		// only logs an error and leaves the scene waiting on the loading screen.
+		// logs an error and runs the load error handling.
 		if( code == LocalDataBase.ResultCode.HashMatch ||
 			code == LocalDataBase.ResultCode.DownLoadSuccess ) {
 			StartCoroutine( getSceneData() );
 		} else {
 			Debug.LogError( "ローカルデータベースのダウンロードに失敗" );
+			LoadScene.GetInstance().loadError( loadError );
 		}
 	}
 
