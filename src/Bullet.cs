@@ -308,7 +308,7 @@ public class Bullet : MonoBehaviourCustom {
 				    float decay_rate = 1;
                     if( decay_flg) {
 					    float base_decay_rate = 1.4f;
-					    float distance = MathUtil.getDistance2D( (Vector2)cl.transform.localPosition, base_hit_pos);
+					    float distance = MathUtil.getDistance2D( (Vector2)cl.transform.position, base_hit_pos);
 					    // 1.4 minus the relative distance, capped at 1: full damage out to 40% of
 					    // the radius, then falling to 0.4 at the edge, e.g. at 70% it is 0.7.
 					    decay_rate = base_decay_rate - distance / damage_size;
