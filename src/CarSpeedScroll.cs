@@ -9,8 +9,8 @@ public class CarSpeedScroll : MonoBehaviourCustom {
 	private void Update () {
         if ( Singleton<BattleData>.GetInstance().isGameNow() ) {
             _pos = Vector3.zero;
-            // The position was just reset to zero, so this check never hides the object.
-            if ( _pos.y > 10 ) {
+            // Hide the object once it has moved above the height limit.
+            if ( transform.position.y > 10 ) {
                 gameObject.SetActive( false );
             }
             _pos.y = Singleton<CarData>.GetInstance().getSpeed();
