@@ -202,7 +202,7 @@ public class ClearBonusManage : MonoBehaviourCustom
         this._localFileMgr.setup(this);
         this._localDataBase.setup(this);
         // Scene data is fetched only in the callback after the local database check. On failure it
-        // is only logged and the scene stays on the loading screen.
+        // is logged and reported as a load error.
         this._localDataBase.checkVersionAndUpdate(checkEndCb);
 	}
 
@@ -217,6 +217,7 @@ public class ClearBonusManage : MonoBehaviourCustom
         else
         {
             Debug.LogError("ローカルデータベースのダウンロードに失敗");
+            this._loadScene.loadError(null);
         }
     }
 
