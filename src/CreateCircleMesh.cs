@@ -64,9 +64,10 @@ public class CreateCircleMesh : MonoBehaviour {
 	public void on(){
 		if (_displayFlg)
 			return;
-		if (mesh != null) {
+		StopAllCoroutines ();
+		if (_meshMaterial != null) {
 			// Until makeMesh has run with a positive degree and range, _meshMaterial is null, so
-			// this line throws; mesh itself is never null after Awake.
+			// the colour is not set; mesh itself is never null after Awake.
 			_meshMaterial[0].color = _meshColor;
 		}
 		_displayFlg = true;
@@ -76,7 +77,8 @@ public class CreateCircleMesh : MonoBehaviour {
 	public void off(){
 		if (!_displayFlg)
 			return;
-		if (mesh != null) {
+		StopAllCoroutines ();
+		if (_meshMaterial != null) {
 			_meshMaterial[0].color = Color.clear;
 		}
 		_displayFlg = false;
@@ -88,7 +90,7 @@ public class CreateCircleMesh : MonoBehaviour {
 			tex_col.a = _maxAlpha;
 		}
 		_meshColor = tex_col;
-		if (mesh != null) {
+		if (_meshMaterial != null && _displayFlg) {
 			_meshMaterial[0].color = _meshColor;
 		}
 	}
