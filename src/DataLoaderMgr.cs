@@ -236,7 +236,7 @@ public class DataLoaderMgr : Singleton<DataLoaderMgr>
 				WaitAsync waitAsync = new WaitAsync(onLocalLoadImageDone, _belong);
 				localFileManage.requestLoadAsync (LOAD_IMAGE_PATH, oneData._name, oneData, waitAsync, onLocalLoadImageAsyncDone);
 				// The request takes a slot even on the local path. If the local read fails, it
-				// stays in _nowLoadingList and that slot is never freed.
+				// is removed from _nowLoadingList and that slot is freed.
 				_nowLoadingList.Add(oneData);
 			} else if (localFileManage.isFile(LOAD_SOUND_PATH, oneData._name)) {
 				// Soundのローカルデータあり
@@ -257,7 +257,9 @@ public class DataLoaderMgr : Singleton<DataLoaderMgr>
 			// キャッシュにあるデータをストックへ
 			_loadingDataStock[oneData._dataType].Add(oneData._name, loadingData);
 			// コールバックでは読み込んだ情報を返す
-			oneData._onEndCb(true, oneData._dataType, oneData._url, loadingData, oneData._data);
+			if (oneData._onEndCb != null) {
+				oneData._onEndCb(true, oneData._dataType, oneData._url, loadingData, oneData._data);
+			}
 			// 特に後処理なく読みこみ完了
 			onDoneOne(oneData, loadingData, true);
 		}
@@ -305,6 +307,10 @@ public class DataLoaderMgr : Singleton<DataLoaderMgr>
 			// 失敗
 			_failedCnt ++;
 			DebugLogger.Log("DataLoaderLocal Failed("+_failedCnt +"):load_image/"+ oneData._name);
+			if (oneData._onEndCb != null) {
+				oneData._onEndCb(false, oneData._dataType, oneData._url, null, oneData._data);
+			}
+			onDoneOne(oneData, null, false);
 		}
 	}
 	private void onLocalLoadImageDone(System.Object obj, byte[] loadingData)
@@ -362,6 +368,10 @@ public class DataLoaderMgr : Singleton<DataLoaderMgr>
 			// 失敗
 			_failedCnt ++;
 			DebugLogger.Log("DataLoaderLocal Failed("+_failedCnt +"):load_sound/"+ oneData._name);
+			if (oneData._onEndCb != null) {
+				oneData._onEndCb(false, oneData._dataType, oneData._url, null, oneData._data);
+			}
+			onDoneOne(oneData, null, false);
 		}
 	}
 
