@@ -89,9 +89,11 @@ public class EnemyKnocBack {
     /// <returns>ノックバックできたかどうか</returns>
     public bool knockBack( float knock_back, Vector3 target_pos, bool shake_flg = false ) {
 
-        // reset() zeroes _knockBackTimeEnd, so the rate check below always sees 0 and never halves
-        // the new knockback.
+        // reset() zeroes _knockBackTimeEnd, so the leftover is kept across it for the rate check
+        // below, which halves the new knockback.
+        float left_time_end = _knockBackTimeEnd;
         reset();
+        _knockBackTimeEnd = left_time_end;
 
         if ( !_gameObject.activeSelf ) {
             return false;
