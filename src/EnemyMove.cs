@@ -79,6 +79,7 @@ public class EnemyMove : MonoBehaviourCustom {
 	/// </summary>
 	private void OnDisable(){
 		StopAllCoroutines();
+		_damageAnimCor	= null;
 		_setupReserveFlg	= false;
 		_moveFlg			= false;
 		_deadFlg			= false;
@@ -768,6 +769,7 @@ public class EnemyMove : MonoBehaviourCustom {
 
 		if( _damageAnimCor != null ){
 			StopCoroutine( _damageAnimCor );
+			_damageAnimCor	= null;
 		}
 		_animManage.stopAnim();
 		_coll.enabled	= false;
