@@ -497,9 +497,9 @@ public class GarageData : Singleton<GarageData>
 	public bool isBuy(int carId)
 	{
 		UserData userData = Singleton<UserData>.GetInstance();
-		// Ownership is judged by holding level 1; SetGarageData keeps only the newest level, so an
-		// upgraded car can pass this check.
-		if( GarageDataList.ContainsKey(carId) && GarageDataList[carId].ContainsKey(1) )
+		// Ownership is judged by holding any level; SetGarageData keeps only the newest level, so
+		// level 1 alone cannot be relied on.
+		if( GarageDataList.ContainsKey(carId) && GarageDataList[carId].Count > 0 )
 		{
 			DebugLogger.Log("isBuy already bought");
 			return false;
