@@ -119,7 +119,9 @@ public class GaugeUI : MonoBehaviourCustom {
 			_nowValue = _maxValue;
 		}
 		_rateUp = _nowValue / _maxValue;
-		// No mode change happens here, so both layers snap to the new value at once.
+		_rateDown = _rateUp;
+		// Any running animation is stopped here, so both layers snap to the new value at once.
+		_mode = 0;
 		_subRate = _rateUp;
 		_gaugeUp.localScale = new Vector3(_rateUp , 1f , 1f);
 		_gaugeDown.localScale = new Vector3(_rateUp , 1f , 1f);
