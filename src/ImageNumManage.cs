@@ -51,7 +51,7 @@ public class ImageNumManage : MonoBehaviour {
 				}else{
 					img.enabled = false;
 				}
-				draw = Mathf.FloorToInt(draw / 10);
+				draw = draw / 10;
 
 				if(draw == 0)
 					flg = true;
@@ -87,7 +87,7 @@ public class ImageNumManage : MonoBehaviour {
 			}else{
 				img.enabled = false;
 			}
-			draw = Mathf.FloorToInt(draw / 10);
+			draw = draw / 10;
 			
 			if(draw == 0)
 				flg = true;
@@ -99,7 +99,7 @@ public class ImageNumManage : MonoBehaviour {
 		_value = value;
 		// Each frame moves a tenth of the starting gap: from 0 to 250 the step is 25, so ten
 		// frames; gaps under 10 still move by at least 1.
-		_addValue = Mathf.FloorToInt((_value - _drawValue) * 0.1f);
+		_addValue = (long)System.Math.Floor((_value - _drawValue) * 0.1);
 		if (_value > _drawValue) {
 			if(_addValue < 1)
 				_addValue = 1;
@@ -117,7 +117,7 @@ public class ImageNumManage : MonoBehaviour {
 			}else{
 				img.enabled = false;
 			}
-			draw = Mathf.FloorToInt(draw / 10);
+			draw = draw / 10;
 			
 			if(draw == 0)
 				flg = true;
