@@ -31,12 +31,16 @@ public class LocalFileManage : Singleton<LocalFileManage> {
 
 		void loadAsync(){
 			byte[] loadingData	= null;
+			bool isSuccess = false;
 			// _path already carries the trailing slash added by requestLoadAsync; a missing file
-			// throws here on the worker thread and the callback is never invoked.
-			loadingData = File.ReadAllBytes( _path+_name );
+			// yields isSuccess false with null data.
+			if (File.Exists( _path+_name )) {
+				loadingData = File.ReadAllBytes( _path+_name );
+				isSuccess = true;
+			}
 
 			if (_endFunc != null) {
-				_endFunc (true, _name, loadingData, _obj, _waitSsync);
+				_endFunc (isSuccess, _name, loadingData, _obj, _waitSsync);
 			}
 		}
 	}
