@@ -190,6 +190,7 @@ public class PlayerMove : MonoBehaviourCustom {
 		if(_damageAnimCor != null) {
 			StopCoroutine(_damageAnimCor);
 		}
+		_bombParticle.transform.SetParent(transform.parent, true);
 		_bombParticle.Play();
 		_bd.getResultManage().endGame(ResultManage.ResultCode.ENEMY_WIN);
 		gameObject.SetActive(false);
@@ -350,6 +351,10 @@ public class PlayerMove : MonoBehaviourCustom {
 				_anim.getSpriteRenderer().color = Color.white;
 			}
 
+			if(transform.localPosition != pos) {
+				base_pos = transform.localPosition;
+			}
+			pos = base_pos;
 			if(cnt % 2 == 0) {
 				pos.x = base_pos.x - 0.01f;
 			} else {
@@ -360,7 +365,10 @@ public class PlayerMove : MonoBehaviourCustom {
 			cnt++;
 			yield return null;
 		}
-		// Restore the pre-hit x so the shake leaves no drift.
+		// Restore the unshaken position so the shake leaves no drift.
+		if(transform.localPosition != pos) {
+			base_pos = transform.localPosition;
+		}
 		transform.localPosition = base_pos;
 		if(gameObject.activeSelf) {
 			_anim.getSpriteRenderer().color = Color.white;
