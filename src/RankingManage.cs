@@ -198,6 +198,8 @@ public class RankingManage : MonoBehaviourCustom
         else
         {
             Debug.LogError("ローカルデータベースのダウンロードに失敗");
+            //メッセージとボタン表示する。
+            _loadScene.loadError();
         }
     }
 
