@@ -171,20 +171,12 @@ public class SliceWindow : MonoBehaviour
         {
             base_pos = basePos;
             base_pos.x += 0.5f * sprite_width;
-            if(!_uiFlg)
-            {
-                base_pos *= 0.01f;
-            }
 
             createSliceWindowScalableParts(sprite_list, 1, base_pos, new Vector2(0.0f, 0.5f), new Vector3((float)(row - 2), 1f, 1f), color);
 
             base_pos = basePos;
             base_pos.x += 0.5f * sprite_width;
             base_pos.y -= sprite_height * (column - 1);
-            if (!_uiFlg)
-            {
-                base_pos *= 0.01f;
-            }
 
             createSliceWindowScalableParts(sprite_list, 7, base_pos, new Vector2(0.0f, 0.5f), new Vector3((float)(row - 2), 1f, 1f), color);
         }
@@ -193,10 +185,6 @@ public class SliceWindow : MonoBehaviour
         {
             base_pos = basePos;
             base_pos.y -= 0.5f * sprite_height;
-            if (!_uiFlg)
-            {
-                base_pos *= 0.01f;
-            }
 
             // Left and right edges use a top pivot and are stretched by column - 2, starting half
             // a tile below the top corner center.
@@ -205,10 +193,6 @@ public class SliceWindow : MonoBehaviour
             base_pos = basePos;
             base_pos.x += sprite_width * (row - 1);
             base_pos.y -= 0.5f * sprite_height;
-            if (!_uiFlg)
-            {
-                base_pos *= 0.01f;
-            }
 
             createSliceWindowScalableParts(sprite_list, 5, base_pos, new Vector2(0.5f, 1f), new Vector3(1f, (float)(column - 2), 1f), color);
         }
@@ -219,10 +203,6 @@ public class SliceWindow : MonoBehaviour
             base_pos = basePos;
             base_pos.x += 0.5f * sprite_width;
             base_pos.y -= 0.5f * sprite_height;
-            if (!_uiFlg)
-            {
-                base_pos *= 0.01f;
-            }
 
             // The center has a top-left pivot and is stretched by (row - 2, column - 2) from the
             // inner corner of the top-left piece.
