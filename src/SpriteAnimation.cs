@@ -219,7 +219,7 @@ public class SpriteAnimation
         }
 
         // Continues from the current index and counters.
-        _spriteAnim.color = _clearColor;
+        _spriteAnim.color = (_startWaitCnt < startWait) ? _clearColor : _defaultColor;
         animFlg = true;
     }
 
