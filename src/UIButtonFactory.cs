@@ -62,7 +62,7 @@ public class UIButtonFactory {
 	                         		bool outline_flg,
 	                         		Transform parent ) {
 		// A white tint shows the sprite in its own colours.
-		return create( obj_name, tag, layer, sprite, Color.white, button_text, font_size, text_anchor, text_color, outline_color, pos, scale, true, parent );
+		return create( obj_name, tag, layer, sprite, Color.white, button_text, font_size, text_anchor, text_color, outline_color, pos, scale, outline_flg, parent );
 	}
 
 	public static Button create(	string obj_name,
@@ -182,7 +182,7 @@ public class UIButtonFactory {
 	                         		bool outline_flg,
 	                         		Transform parent,
 							 		UnityAction action ) {
-		return create( obj_name, tag, layer, sprite, Color.white, button_text, font_size, text_anchor, text_color, outline_color, pos, scale, true, parent, action );
+		return create( obj_name, tag, layer, sprite, Color.white, button_text, font_size, text_anchor, text_color, outline_color, pos, scale, outline_flg, parent, action );
 	}
 
 	public static Button create(	string obj_name,
@@ -252,7 +252,7 @@ public class UIButtonFactory {
 	                         		Transform parent,
 							 		UnityAction<int> action,
 							 		int action_value ) {
-		return create( obj_name, tag, layer, sprite, Color.white, button_text, font_size, text_anchor, text_color, outline_color, pos, scale, true, parent, action, action_value );
+		return create( obj_name, tag, layer, sprite, Color.white, button_text, font_size, text_anchor, text_color, outline_color, pos, scale, outline_flg, parent, action, action_value );
 	}
 
 	public static Button create(	string obj_name,
