@@ -176,7 +176,7 @@ public class UIImageAnimation
         if (!_gameObject.activeSelf) {
             _gameObject.SetActive (true);
         }
-        _spriteAnim.color = _clearColor;
+        _spriteAnim.color = (_startWaitCnt < startWait) ? _clearColor : _defaultColor;
         animFlg = true;
     }
 
