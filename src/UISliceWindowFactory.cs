@@ -240,10 +240,9 @@ public class UISliceWindowFactory {
 		sw.createSliceCutInWindowUI (window_sprite, rect, window_color);
 
 		// 座標を設定(追加前に設定しないと親コンポーネントからの値を継承してしまい、中央によってしまう)
-		Vector3 pos = parent.localPosition;
-		// pos is the parent's own localPosition, read before parenting and then reused as the
-		// window's offset inside that parent. A parent at (0, 120, 0) puts the window at (0, 120,
-		// 0) relative to it.
+		Vector3 pos = Vector3.zero;
+		// pos is the window's offset inside the parent, so the window sits at the parent's
+		// origin.
 		window.transform.SetParent (parent);
 
 		// Zero scale hides the window at creation.
