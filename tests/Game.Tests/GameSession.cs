@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public sealed class GameSession : System.IDisposable
 {
-	static List<(FieldInfo field, object value)> _statics;
+	static List<(FieldInfo field, object value, object[] items)> _statics;
 
 	public readonly GameServer.Server Server = new GameServer.Server();
 	public readonly PlayerCommands Player = new PlayerCommands();
@@ -76,14 +76,19 @@ public sealed class GameSession : System.IDisposable
 			.Where(f => !f.IsLiteral && !f.IsInitOnly);
 		if (_statics == null)
 		{
-			_statics = fields.Select(f => (f, f.GetValue(null))).ToList();
+			// A collection keeps the items it starts with (e.g. the dialog texts), which each reset puts back.
+			_statics = fields.Select(f => (f, f.GetValue(null), Items(f.GetValue(null)))).ToList();
 			return;
 		}
-		foreach (var (field, value) in _statics)
+		foreach (var (field, value, items) in _statics)
 		{
 			field.SetValue(null, value);
-			if (value is System.Collections.IList list && !list.IsFixedSize) { list.Clear(); }
-			else if (value is System.Collections.IDictionary dic) { dic.Clear(); }
+			if (value is System.Collections.IList list && !list.IsFixedSize) { list.Clear(); foreach (object item in items) { list.Add(item); } }
+			else if (value is System.Collections.IDictionary dic)
+			{
+				dic.Clear();
+				foreach (System.Collections.DictionaryEntry e in items) { dic.Add(e.Key, e.Value); }
+			}
 		}
 		// Closed generic singletons (Singleton<T>, SingletonMonoBehaviour<T>) keep their instance in a static of each T.
 		foreach (var t in typeof(launch).Assembly.GetTypes().Where(t => !t.IsAbstract && !t.ContainsGenericParameters))
@@ -99,6 +104,12 @@ public sealed class GameSession : System.IDisposable
 				}
 			}
 		}
+	}
+
+	static object[] Items(object value)
+	{
+		if (value is System.Collections.IDictionary dic) { return dic.Keys.Cast<object>().Select(k => (object)new System.Collections.DictionaryEntry(k, dic[k])).ToArray(); }
+		return value is System.Collections.IList list ? list.Cast<object>().ToArray() : null;
 	}
 
 	public void Dispose()
