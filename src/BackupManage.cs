@@ -75,7 +75,7 @@ public class BackupManage : MonoBehaviourCustom
     {
         Debug.Log("ローカルデータベースチェック終了。\ncode：" + code);
         // Only a matching hash or a successful download continues; any other result logs an error
-        // and the screen never finishes loading.
+        // and reports it as a load error.
         if (code == LocalDataBase.ResultCode.HashMatch || code == LocalDataBase.ResultCode.DownLoadSuccess)
         {
             StartCoroutine(getSceneData());
@@ -83,6 +83,7 @@ public class BackupManage : MonoBehaviourCustom
         else
         {
             Debug.LogError("ローカルデータベースのダウンロードに失敗");
+            _loadScene.loadError();
         }
     }
 

@@ -78,8 +78,8 @@ public class ContactManage : MonoBehaviourCustom
     private void checkEndCb(LocalDataBase.ResultCode code)
     {
         Debug.Log("ローカルデータベースチェック終了。\n" + "code：" + code);
-        // Only a hash match or a finished download lets the scene load; any other code stops here
-        // and the scene never leaves its loading state.
+        // Only a hash match or a finished download lets the scene load; any other code is
+        // reported as a load error.
         if (code == LocalDataBase.ResultCode.HashMatch || code == LocalDataBase.ResultCode.DownLoadSuccess)
         {
             //画面データの取得開始
@@ -88,6 +88,7 @@ public class ContactManage : MonoBehaviourCustom
         else
         {
             Debug.LogError("ローカルデータベースのダウンロードに失敗");
+            _loadScene.loadError(null);
         }
     }
 

@@ -99,12 +99,13 @@ public class HaveIngotManage : MonoBehaviourCustom {
 		Debug.Log("ローカルデータベースチェック終了。\n" + "code：" + code);
 
 		// Only a hash match or a successful download lets loading continue; any other result logs
-		// an error and the screen never leaves the loading state.
+		// an error and reports it as a load error.
 		if (code == LocalDataBase.ResultCode.HashMatch || code == LocalDataBase.ResultCode.DownLoadSuccess) {
 			//ローカルデータベースの取得
 			StartCoroutine (this.getSceneData());
 		} else {
 			Debug.LogError ("ローカルデータベースのダウンロードに失敗");
+			_loadScene.loadError (null);
 		}
 	}
 

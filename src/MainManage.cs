@@ -316,7 +316,7 @@ public class MainManage : MonoBehaviourCustom
         _localFileMgr.setup(this);
         _localDataBase.setup(this);
         // Everything after this runs from checkEndCb; on any result other than HashMatch or
-        // DownLoadSuccess only an error is logged and the scene stays on its loading state.
+        // DownLoadSuccess an error is logged and reported as a load error.
         _localDataBase.checkVersionAndUpdate(this.checkEndCb);
     }
 
@@ -335,6 +335,7 @@ public class MainManage : MonoBehaviourCustom
         else
         {
             Debug.LogError("ローカルデータベースのダウンロードに失敗");
+            _loadScene.loadError(null);
         }
     }
 

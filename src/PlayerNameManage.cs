@@ -99,9 +99,9 @@ public partial class PlayerNameManage : MonoBehaviourCustom
         }
         else
         {
-            // Any other result stops here with no retry and no error screen, so the scene stays on
-            // the loading display.
+            // Any other result is reported as a load error.
             UnityEngine.Debug.LogError("ローカルデータベースのダウンロードに失敗");
+            _loadScene.loadError(null);
         }
     }
 

@@ -108,8 +108,8 @@ public class ShopManage : MonoBehaviourCustom {
 	private void checkEndCb(LocalDataBase.ResultCode code)
 	{
 		Debug.Log("ローカルデータベースチェック終了。\ncode：" + code);
-		// Only a matching hash or a fresh download counts as usable. Any other result stops the
-		// scene here with the loading screen still up.
+		// Only a matching hash or a fresh download counts as usable. Any other result is reported
+		// as a load error.
 		if (code == LocalDataBase.ResultCode.HashMatch || code == LocalDataBase.ResultCode.DownLoadSuccess)
 		{
 			StartCoroutine(getSceneData());
@@ -117,6 +117,7 @@ public class ShopManage : MonoBehaviourCustom {
 		else
 		{
 			Debug.LogError("ローカルデータベースのダウンロードに失敗");
+			_loadScene.loadError(null);
 		}
 	}
 

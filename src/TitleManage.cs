@@ -319,6 +319,7 @@ public class TitleManage : MonoBehaviourCustom
 		else
 		{
 			Debug.LogError("ローカルデータベースのダウンロードに失敗");
+			SingletonMonoBehaviour<LoadScene>.GetInstance().loadError(null);
 		}
 	}
 

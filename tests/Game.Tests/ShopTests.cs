@@ -57,6 +57,20 @@ public class ShopTests
 	}
 
 	[Fact]
+	public void AMasterDataDownloadThatFailsShowsTheErrorAndItsOkGoesBackToTitle()
+	{
+		using var s = new GameSession();
+		Login(s, 0);
+		PlayerPrefs.SetString(PlayerPrefsKey.HASH_KEY, "stale");
+		s.Server.Stop();
+		s.Do("click _shopButton");
+		Assert.True(s.RunUntil(() => s.Scene == "Shop"));
+		Assert.Contains(InAppliTextData.getInAppliText(InAppliTextData.IN_APPLI_TEXT_KEY.HTTP_ERROR_MESSAGE), s.Do("wait 3", "show"));
+		s.Do("click _okButton");
+		Assert.True(s.RunUntil(() => s.Scene == "Title"));
+	}
+
+	[Fact]
 	public void FirstVisitAsksTheAgeThenIngotsBuyGold()
 	{
 		using var s = new GameSession();
