@@ -27,6 +27,21 @@ public class TitleTests
 	}
 
 	[Fact]
+	public void AFailedRequestShowsTheRetryDialogAndItsRetrySendsItAgain()
+	{
+		using var s = new GameSession();
+		int port = s.Server.Port;
+		s.Server.Stop();
+		s.Boot();
+		Assert.Contains(InAppliTextData.getInAppliText(InAppliTextData.IN_APPLI_TEXT_KEY.HTTP_RETRY_MESSAGE), s.Do("wait 3", "show"));
+
+		s.Server.Start(port, s.Server.DataDir);
+		s.Do("click _okButton", "wait 3", "tap 100 200");
+		Assert.True(s.RunUntil(() => s.Scene == "Battle"));
+		Assert.Empty(EngineHost.Errors);
+	}
+
+	[Fact]
 	public void CacheClearDeletesTheDatabaseAndDownloadsItAgain()
 	{
 		using var s = new GameSession();
