@@ -23,7 +23,7 @@ public class AddScoreManage : MonoBehaviour {
 
 		private float addY;
 		private Coroutine _cor;
-		private int _threadCnt;
+		private int _frameCnt;
 
 		public AddScoreText(int no,Transform parent)
 		{
@@ -41,7 +41,7 @@ public class AddScoreManage : MonoBehaviour {
 			_scoreText.text = string.Empty + score;
 			_tr.position = pos;
 			_pos = pos;
-			_threadCnt = 0;
+			_frameCnt = 0;
 			addY = 0.03f;
 			_tr.gameObject.SetActive(true);
 
@@ -64,9 +64,9 @@ public class AddScoreManage : MonoBehaviour {
 				_tr.position = _pos;
 
 				addY *= 0.92f;
-				_threadCnt++;
+				_frameCnt++;
 
-				if(_threadCnt >= 20)
+				if(_frameCnt >= 20)
 				{
 					break;
 				}

@@ -66,7 +66,7 @@ public class AspectCamera : MonoBehaviour
         
     }
  
-    bool isChangeAspect()
+    bool isTargetAspect()
     {
         return _camera.aspect == aspectRate;
     }

@@ -27,10 +27,10 @@ public class AssetBundleLoad_Unity5 : MonoBehaviour
 
 				foreach(string GameObjectName in allAssetNames)
 				{
-					GameObject TestGameObject = childAssetBundle.LoadAsset<GameObject>(GameObjectName);
+					GameObject prefab = childAssetBundle.LoadAsset<GameObject>(GameObjectName);
 
 					//本体作成
-					Instantiate(TestGameObject);
+					Instantiate(prefab);
 				}
 			}
 		}

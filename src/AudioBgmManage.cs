@@ -107,14 +107,14 @@ public class AudioBgmManage
 			return;
 		}
 		_nowPlayType = type;
-		string get = LOAD_BGM_NAME_ARRAY[type];
-		if( _bgmDic.ContainsKey( get ) )
+		string bgmName = LOAD_BGM_NAME_ARRAY[type];
+		if( _bgmDic.ContainsKey( bgmName ) )
 		{
-			_manage.StartCoroutine( crossFadePlay( get ) );
+			_manage.StartCoroutine( crossFadePlay( bgmName ) );
 		}
 		else
 		{
-			_manage.StartCoroutine( PlayWait( get ) );
+			_manage.StartCoroutine( PlayWait( bgmName ) );
 		}
 	}
 

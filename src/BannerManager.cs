@@ -328,8 +328,8 @@ public class BannerManager : SingletonMonoBehaviour<BannerManager>
 
 	private string GetBannerImagePath(int bannerImageId)
 	{
-		string imgKey = string.Format("common/banner/{0:D4}", bannerImageId);
-		return imgKey;
+		string imgPath = string.Format("common/banner/{0:D4}", bannerImageId);
+		return imgPath;
 	}
 
 	public bool CanDisplayBanner()
@@ -393,8 +393,8 @@ public class BannerManager : SingletonMonoBehaviour<BannerManager>
 			_isBannerTouch = false;
 			_bannerTouchTimer = 0;
 		}
-		int max = Input.touchCount;
-		if (max == 0)
+		int touchCount = Input.touchCount;
+		if (touchCount == 0)
 		{
 			return;
 		}

@@ -97,11 +97,11 @@ public class BattleManage : MonoBehaviourCustom {
 						_enemyManage.deadTimerAll();
 					}
 					// The remaining distance is split into whole and hundredths parts for display,
-					// e.g. 12.347 gives iValue1 = 12 and iValue2 = FloorToInt(0.347 * 100) = 34,
+					// e.g. 12.347 gives wholeMeters = 12 and hundredths = FloorToInt(0.347 * 100) = 34,
 					// so the text reads "12.34 m".
-					int	iValue1 = Mathf.FloorToInt( _remainingDistanceValue );
-					int	iValue2 = Mathf.FloorToInt( (_remainingDistanceValue - iValue1) * 100 );
-					_remainingDistanceText.text	= iValue1 + "." + Common.fillZero(iValue2, 2) + " m";
+					int	wholeMeters = Mathf.FloorToInt( _remainingDistanceValue );
+					int	hundredths = Mathf.FloorToInt( (_remainingDistanceValue - wholeMeters) * 100 );
+					_remainingDistanceText.text	= wholeMeters + "." + Common.fillZero(hundredths, 2) + " m";
 					// _popWait is a byte that is reset above 30, so it never wraps and an enemy
 					// pops every 31 frames of the drive home, placed by the total mileage so far.
 					_popWait++;
@@ -384,7 +384,7 @@ public class BattleManage : MonoBehaviourCustom {
 		uint					car_id			= CarData.GetInstance().getSelectCarData().car_id;
 
 		//背景画像
-		Dictionary<string, string>	imageUrlList = new Dictionary<string, string>() {
+		Dictionary<string, string>	spriteUrlList = new Dictionary<string, string>() {
 			{ "bg_" + select_game_lv, "load_image/bg/bg" + Common.fillZero(select_game_lv, 3) },
 			{ "bg_" + (select_game_lv + 100), "load_image/bg/bg" + Common.fillZero(select_game_lv + 100, 3) },
 			{ "wave_wipe", "load_image/bg_eff/wave_wipe" },
@@ -432,7 +432,7 @@ public class BattleManage : MonoBehaviourCustom {
 
 		//使用される武器
 		foreach( WeaponParam param in weaponParamList ) {
-			imageUrlList.Add( "weapon_" + param.weapon_id, "load_image/weapon/weapon" + Common.fillZero(param.weapon_id, 6) );
+			spriteUrlList.Add( "weapon_" + param.weapon_id, "load_image/weapon/weapon" + Common.fillZero(param.weapon_id, 6) );
 		}
 
 		//使用される敵
@@ -441,21 +441,21 @@ public class BattleManage : MonoBehaviourCustom {
 			// requested only once for each digit; otherwise Add would throw on the duplicate key.
 			byte keyNo	= Common.getDigitValue( enemyId, 3 );
 			//同じ画像ならスキップ
-			if( imageUrlList.ContainsKey( "object_dead" + keyNo + "_0" ) == true ) {
+			if( spriteUrlList.ContainsKey( "object_dead" + keyNo + "_0" ) == true ) {
 				continue;
 			}
 			for( int j=0; j<3; j++ ) {
-				imageUrlList.Add( "object_dead" + keyNo + "_" + j, "load_image/object_dead/dead" + keyNo + "_" + Common.fillZero(j,2) );
+				spriteUrlList.Add( "object_dead" + keyNo + "_" + j, "load_image/object_dead/dead" + keyNo + "_" + Common.fillZero(j,2) );
 			}
 		}
 
 		//チュートリアル時のみの画像
 		if( select_game_lv == 1 ) {
-			imageUrlList.Add( "hand", "load_image/battle_ui_info/hand" );
+			spriteUrlList.Add( "hand", "load_image/battle_ui_info/hand" );
 		}
 
 
-		Dictionary<string, string>	imageUrlList2	= new Dictionary<string, string>() {
+		Dictionary<string, string>	textureUrlList	= new Dictionary<string, string>() {
 			//プレイヤーのテクスチャ
 			{ "unit_" + car_id + "_0", "load_image/unit/" + Common.fillZero(car_id, 7) + "_0" },
 			{ "unit_" + car_id + "_1", "load_image/unit/" + Common.fillZero(car_id, 7) + "_1" },
@@ -485,22 +485,22 @@ public class BattleManage : MonoBehaviourCustom {
 			uint		lvAdjustId	= (uint)Mathf.FloorToInt( enemyId % 10000 );
 			ushort		giftType	= (ushort)Mathf.FloorToInt( lvAdjustId / 1000 );
 			if( giftType == 0 ) {
-				imageUrlList2.Add( "object_" + lvAdjustId + "_0", "load_image/object/" + Common.fillZero(lvAdjustId, 5) + "_0" );
+				textureUrlList.Add( "object_" + lvAdjustId + "_0", "load_image/object/" + Common.fillZero(lvAdjustId, 5) + "_0" );
 			}
-			imageUrlList2.Add( "object_" + lvAdjustId + "_1", "load_image/object/" + Common.fillZero(lvAdjustId, 5) + "_1" );
-			imageUrlList2.Add( "object_" + lvAdjustId + "_2", "load_image/object/" + Common.fillZero(lvAdjustId, 5) + "_2" );
+			textureUrlList.Add( "object_" + lvAdjustId + "_1", "load_image/object/" + Common.fillZero(lvAdjustId, 5) + "_1" );
+			textureUrlList.Add( "object_" + lvAdjustId + "_2", "load_image/object/" + Common.fillZero(lvAdjustId, 5) + "_2" );
 		}
 
 		//画像の一括リクエスト
 		//SpriteRenderer用
-		foreach( KeyValuePair<string, string> keyValue in imageUrlList ) {
+		foreach( KeyValuePair<string, string> keyValue in spriteUrlList ) {
 			string				url		= Common.GetDataImgServerURL( keyValue.Value );
 			Dictionary<string, object>	addData	= setRequestSpriteAddData( keyValue.Key );
 			DataLoaderMgr.GetInstance().requestLoad( DataLoaderMgr.EDataType.DATA_TYPE_IMG_SPRITE, keyValue.Key, url, addData, onEndLoadImage );
 		}
 
 		//スライスが必要な画像
-		foreach( KeyValuePair<string, string> keyValue in imageUrlList2 ) {
+		foreach( KeyValuePair<string, string> keyValue in textureUrlList ) {
 			string				url		= Common.GetDataImgServerURL( keyValue.Value );
 			DataLoaderMgr.GetInstance().requestLoad( DataLoaderMgr.EDataType.DATA_TYPE_IMG_TEXTURE, keyValue.Key, url, null, onEndLoadImage );
 		}
@@ -890,9 +890,9 @@ public class BattleManage : MonoBehaviourCustom {
 		RectTransform				rect		= distGo.GetComponent<RectTransform>();
 		rect.localPosition = Vector3.zero;
 		rect.sizeDelta			= new Vector2(100, 40);
-		int							iValue1		= Mathf.FloorToInt( _remainingDistanceValue );
-		int							iValue2		= Mathf.FloorToInt( (_remainingDistanceValue - iValue1) * 100 );
-		string						text		= iValue1 + "." + Common.fillZero(iValue2, 2) + " m";
+		int							wholeMeters		= Mathf.FloorToInt( _remainingDistanceValue );
+		int							hundredths		= Mathf.FloorToInt( (_remainingDistanceValue - wholeMeters) * 100 );
+		string						text		= wholeMeters + "." + Common.fillZero(hundredths, 2) + " m";
 		_remainingDistanceText					= UITextFactory.addText( distGo, text, 30, Color.white, Color.black, TextAnchor.MiddleCenter );
 		_remainingDistanceText.alignment		= TextAnchor.MiddleCenter;
 

@@ -28,14 +28,14 @@ public class BlinkerOutline : MonoBehaviour
             return;
         }
 
-        Color alpha = _start.GetComponent<Outline>().effectColor;
-		float a = alpha.g;
-        if (a < 0 || a > 1)
+        Color color = _start.GetComponent<Outline>().effectColor;
+		float green = color.g;
+        if (green < 0 || green > 1)
         {
             _step = _step * -1;
         }
 
-		_start.GetComponent<Outline>().effectColor = new Color(alpha.r, a + _step, alpha.b, alpha.a);
+		_start.GetComponent<Outline>().effectColor = new Color(color.r, green + _step, color.b, color.a);
 
 
     }

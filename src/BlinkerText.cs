@@ -22,14 +22,14 @@ public class BlinkerText : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        Color alpha = _start.GetComponent<Text>().color;
-        float a = alpha.a;
+        Color color = _start.GetComponent<Text>().color;
+        float a = color.a;
         if (a < 0 || a > 1)
         {
             _step = _step * -1;
         }
 
-        _start.GetComponent<Text>().color = new Color(alpha.r, alpha.g, alpha.b, a + _step) ;
+        _start.GetComponent<Text>().color = new Color(color.r, color.g, color.b, a + _step) ;
 
     }
 }

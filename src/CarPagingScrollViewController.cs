@@ -269,22 +269,22 @@ public class CarPagingScrollViewController : UI.PagingScrollViewController
 		// ローカル座標設定
 		Vector3 arrowLeftLoc = _parentController.arrowLeftObj.transform.localPosition;
 		Vector3 arrowRightLoc = _parentController.arrowRightObj.transform.localPosition;
-		float arrowLeftX = 0f;
-		float arrowRightX = 0f;
+		float arrowLeftY = 0f;
+		float arrowRightY = 0f;
 		// 最初のページ
 		if(PageControl.CurrentPageIndex == 0){
 			// Moves an arrow off screen on the edge page by pushing it 800 down its y axis. On any
 			// other page, both arrows go back to y 0. With only one page, only the left arrow is
 			// moved.
-			arrowLeftX = arrowLeftLoc.y - 800f;
+			arrowLeftY = arrowLeftLoc.y - 800f;
 		}
 		// 最後のページ
 		else if(PageControl.CurrentPageIndex == (PageNum - 1)){
-			arrowRightX = arrowRightLoc.y - 800f;
+			arrowRightY = arrowRightLoc.y - 800f;
 		}
 		
-		_parentController.arrowLeftObj.transform.localPosition = new Vector3(arrowLeftLoc.x, arrowLeftX, arrowLeftLoc.z);
-		_parentController.arrowRightObj.transform.localPosition = new Vector3(arrowRightLoc.x, arrowRightX, arrowRightLoc.z);
+		_parentController.arrowLeftObj.transform.localPosition = new Vector3(arrowLeftLoc.x, arrowLeftY, arrowLeftLoc.z);
+		_parentController.arrowRightObj.transform.localPosition = new Vector3(arrowRightLoc.x, arrowRightY, arrowRightLoc.z);
 	}
 	
 	// カー購入ボタンが押された時

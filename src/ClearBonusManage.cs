@@ -313,10 +313,10 @@ public class ClearBonusManage : MonoBehaviourCustom
 
 	private void loadAllEndSetting()
 	{
-		Dictionary<string, object> data = this._dataLoaderMgr.getDataStock(DataLoaderMgr.EDataType.DATA_TYPE_IMG_SPRITE);
-		Dictionary<string, object> data2 = this._dataLoaderMgr.getDataStock(DataLoaderMgr.EDataType.DATA_TYPE_IMG_TEXTURE);
-		this._loadSpriteList = this._stockImageData.setLoadSpriteData(data);
-		this._loadTextureList = this._stockImageData.setLoadTextureData(data2);
+		Dictionary<string, object> spriteData = this._dataLoaderMgr.getDataStock(DataLoaderMgr.EDataType.DATA_TYPE_IMG_SPRITE);
+		Dictionary<string, object> textureData = this._dataLoaderMgr.getDataStock(DataLoaderMgr.EDataType.DATA_TYPE_IMG_TEXTURE);
+		this._loadSpriteList = this._stockImageData.setLoadSpriteData(spriteData);
+		this._loadTextureList = this._stockImageData.setLoadTextureData(textureData);
 		this.settingImage();
 		this.changeTreasureChestGoldUnitLabel();
 	}
@@ -331,7 +331,7 @@ public class ClearBonusManage : MonoBehaviourCustom
 	private void requestImageLoad()
 	{
 		byte selectGameLv = this._userData.SelectGameLv;
-		Dictionary<string, string> dictionary = new Dictionary<string, string>
+		Dictionary<string, string> spriteUrlList = new Dictionary<string, string>
 		{
 			{
 				"drop_1",
@@ -366,7 +366,7 @@ public class ClearBonusManage : MonoBehaviourCustom
                 "common/icon/doubleboost01"
             }
 		};
-		Dictionary<string, string> dictionary2 = new Dictionary<string, string>
+		Dictionary<string, string> textureUrlList = new Dictionary<string, string>
 		{
 			{
 				"clear_bonus_ui_window_ui_arc",
@@ -421,16 +421,16 @@ public class ClearBonusManage : MonoBehaviourCustom
 				"load_image/texture/slash00"
 			}
 		};
-		foreach (KeyValuePair<string, string> current in dictionary)
+		foreach (KeyValuePair<string, string> spriteEntry in spriteUrlList)
 		{
-			string dataImgServerURL = Common.GetDataImgServerURL(current.Value);
-			Dictionary<string, object> addData = this.setRequestSpriteAddData(current.Key);
-            this._dataLoaderMgr.requestLoad(DataLoaderMgr.EDataType.DATA_TYPE_IMG_SPRITE, current.Key, dataImgServerURL, addData, new DataLoaderMgr.onEndCb(this.onEndLoadImage));
+			string dataImgServerURL = Common.GetDataImgServerURL(spriteEntry.Value);
+			Dictionary<string, object> addData = this.setRequestSpriteAddData(spriteEntry.Key);
+            this._dataLoaderMgr.requestLoad(DataLoaderMgr.EDataType.DATA_TYPE_IMG_SPRITE, spriteEntry.Key, dataImgServerURL, addData, new DataLoaderMgr.onEndCb(this.onEndLoadImage));
 		}
-		foreach (KeyValuePair<string, string> current2 in dictionary2)
+		foreach (KeyValuePair<string, string> textureEntry in textureUrlList)
 		{
-			string dataImgServerURL2 = Common.GetDataImgServerURL(current2.Value);
-            this._dataLoaderMgr.requestLoad(DataLoaderMgr.EDataType.DATA_TYPE_IMG_TEXTURE, current2.Key, dataImgServerURL2, null, new DataLoaderMgr.onEndCb(this.onEndLoadImage));
+			string textureUrl = Common.GetDataImgServerURL(textureEntry.Value);
+            this._dataLoaderMgr.requestLoad(DataLoaderMgr.EDataType.DATA_TYPE_IMG_TEXTURE, textureEntry.Key, textureUrl, null, new DataLoaderMgr.onEndCb(this.onEndLoadImage));
 		}
 	}
 
@@ -480,9 +480,9 @@ public class ClearBonusManage : MonoBehaviourCustom
 		this._treasureChestGoldLabel = this._canvasObj.getChildComponent<Text>("LabelGetGold");
 		this._treasureChestGoldLabel.font = Common.DEFAULT_FONT;
 		this._treasureChestGoldLabel.text = Common.getValueCommaStr(this.treasureChestGoldStart);
-		Text component = this._canvasObj.getChildComponent<Text>("LabelBonusGold");
-		component.font = Common.DEFAULT_FONT;
-		component.text = this._textData.getTextData("CLEAR_BONUS_LABEL_GOLD");
+		Text bonusGoldLabel = this._canvasObj.getChildComponent<Text>("LabelBonusGold");
+		bonusGoldLabel.font = Common.DEFAULT_FONT;
+		bonusGoldLabel.text = this._textData.getTextData("CLEAR_BONUS_LABEL_GOLD");
 		this._treasureChestGoldUnitLabel = this._canvasObj.getChildComponent<Text>("LabelGoldUnit");
 		this._treasureChestGoldUnitLabel.font = Common.DEFAULT_FONT;
 		this._treasureChestGoldUnitLabel.text = this._textData.getTextData("MAIN_LABEL_GOLD_UNIT");

@@ -177,9 +177,8 @@ public class DataLoaderMgr : Singleton<DataLoaderMgr>
 	/**
 	 * @brief ローディング中かどうか
 	 */
-	public bool isNowLoading()
+	public bool isNotLoading()
 	{
-		// Returns true when nothing is loading, the reverse of what the name suggests.
 		if (_nowLoadingList.Count == 0) {
 			return true;
 		}

@@ -6,7 +6,7 @@ using UnityEngine;
 public class DeadObjectManage : Singleton<DeadObjectManage> {
 
     private const int FADE_OUT_START_TIME = 100;
-    private const int FADE_OUT_TIME = 20;
+    private const int POOL_SIZE = 20;
     private int _index;
     private SpriteRenderer[] _spriteList;
     private Color[] _spriteColorList;
@@ -17,10 +17,10 @@ public class DeadObjectManage : Singleton<DeadObjectManage> {
     /// 設定
     /// </summary>
     public void setting( Transform parent ) {
-        _spriteList = new SpriteRenderer[FADE_OUT_TIME];
-        _spriteColorList = new Color[FADE_OUT_TIME];
-        _fadeOutCntList = new int[FADE_OUT_TIME];
-        for ( int i = 0; i < FADE_OUT_TIME; ++ i ) {
+        _spriteList = new SpriteRenderer[POOL_SIZE];
+        _spriteColorList = new Color[POOL_SIZE];
+        _fadeOutCntList = new int[POOL_SIZE];
+        for ( int i = 0; i < POOL_SIZE; ++ i ) {
             GameObject go = GameObjectFactory.create( "obj" + i, "Enemy", 18, parent );
             _spriteList[i] = SpriteRendererFactory.addSpriteRenderer( go, null, Vector3.one, "EnemyUnder", 1 );
             go.SetActive( false );
@@ -52,7 +52,7 @@ public class DeadObjectManage : Singleton<DeadObjectManage> {
         trans.gameObject.SetActive( true );
 
         ++_index;
-        if ( _index >= FADE_OUT_TIME ) {
+        if ( _index >= POOL_SIZE ) {
             _index = 0;
         } 
         
@@ -65,7 +65,7 @@ public class DeadObjectManage : Singleton<DeadObjectManage> {
     /// スクロールスクリプトを全てにつける
     /// </summary>
     public void addCompCarScrollScript() {
-        for ( int i = 0; i < FADE_OUT_TIME; ++ i ) {
+        for ( int i = 0; i < POOL_SIZE; ++ i ) {
             _spriteList[i].gameObject.AddComponent<CarSpeedScroll>();
         }
     }
@@ -74,7 +74,7 @@ public class DeadObjectManage : Singleton<DeadObjectManage> {
     /// 全て非表示化
     /// </summary>
     public void hideAll() {
-        for ( int i = 0; i < FADE_OUT_TIME; ++ i ) {
+        for ( int i = 0; i < POOL_SIZE; ++ i ) {
             _spriteList[i].gameObject.SetActive( false );
         }
     }

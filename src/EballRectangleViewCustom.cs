@@ -18,8 +18,8 @@ public class EballRectangleViewCustom : MonoBehaviour
 		_rectangle = new GameObject("EballRectangleViewObject").AddComponent<EballRectangleViewObject_Android>();
 
         // No load result is needed, so an empty callback is passed.
-        System.Action<string> hi = delegate(string m){ };//空デリゲード
-		_rectangle.Init(hi,
+        System.Action<string> ignoreLoadResult = delegate(string m){ };//空デリゲード
+		_rectangle.Init(ignoreLoadResult,
               EballRectanglePosition.middle,	//レクタングルの位置
               "DEFAULT");							//指定のBannerIdがあればそれを指定、なければ、NULLまたは空文字指定
 

@@ -110,8 +110,8 @@ public class GameLvPagingScrollViewController : PagingScrollViewController
 	{
 		foreach (GameLvData.TableInfo gameLvData in this._mainMgr.GameLvData.GameLvDataList.Values)
 		{
-			GameLvCell component = this.GameLvCellList[gameLvData.game_lv_id].GetComponent<GameLvCell>();
-			component.drawGameLvButton(gameLvData, this._mainMgr);
+			GameLvCell cell = this.GameLvCellList[gameLvData.game_lv_id].GetComponent<GameLvCell>();
+			cell.drawGameLvButton(gameLvData, this._mainMgr);
 		}
 	}
 
@@ -143,8 +143,8 @@ public class GameLvPagingScrollViewController : PagingScrollViewController
 		this._gameLvCellList = new Dictionary<int, GameObject>();
 		foreach (GameLvData.TableInfo gameLvData in this._mainMgr.GameLvData.GameLvDataList.Values)
 		{
-			GameObject[] array = GameObjectFactory.createFromPrefab("GameLvCell", "ObjGameLvCell", 1, "UI", 5, this._scrollContentParentObj.transform);
-			this._gameLvCellList.Add(gameLvData.game_lv_id, array[0]);
+			GameObject[] cellObjects = GameObjectFactory.createFromPrefab("GameLvCell", "ObjGameLvCell", 1, "UI", 5, this._scrollContentParentObj.transform);
+			this._gameLvCellList.Add(gameLvData.game_lv_id, cellObjects[0]);
 			GameLvCell cell = this._gameLvCellList[gameLvData.game_lv_id].GetComponent<GameLvCell>();
 			cell.drawGameLvCell(gameLvData, this._mainMgr, this._gameLvCellList[gameLvData.game_lv_id]);
 		}
@@ -204,17 +204,17 @@ public class GameLvPagingScrollViewController : PagingScrollViewController
 			SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(5, 1);
 			this._mainMgr.transitionShopScene();
 		});
-		Text childComponent = Common.getChildComponent<Text>(this._garageButton.gameObject, "ButtonGarageText");
-		childComponent.text = this._mainMgr.TextData.getTextData("MAIN_BUTTON_GARAGE");
-		Image childComponent2 = Common.getChildComponent<Image>(this._garageButton.gameObject, "ButtonGarageImage");
-		childComponent2.sprite = (this._mainMgr.LoadSpriteList["main_ui_icon_btn_garge"] as Sprite);
-		Image childComponent3 = Common.getChildComponent<Image>(this._garageButton.gameObject, "ButtonGarageNewImage");
-		childComponent3.sprite = (this._mainMgr.LoadSpriteList["main_ui_icon_btn_garge_new"] as Sprite);
-		childComponent = Common.getChildComponent<Text>(this._shopButton.gameObject, "ButtonShopText");
-		childComponent.text = this._mainMgr.TextData.getTextData("MAIN_BUTTON_SHOP");
-		childComponent2 = Common.getChildComponent<Image>(this._shopButton.gameObject, "ButtonShopImage");
-		childComponent2.sprite = (this._mainMgr.LoadSpriteList["main_ui_icon_btn_shop"] as Sprite);
-		this._garageNewImageObject = childComponent3.gameObject;
+		Text buttonText = Common.getChildComponent<Text>(this._garageButton.gameObject, "ButtonGarageText");
+		buttonText.text = this._mainMgr.TextData.getTextData("MAIN_BUTTON_GARAGE");
+		Image buttonIcon = Common.getChildComponent<Image>(this._garageButton.gameObject, "ButtonGarageImage");
+		buttonIcon.sprite = (this._mainMgr.LoadSpriteList["main_ui_icon_btn_garge"] as Sprite);
+		Image garageNewImage = Common.getChildComponent<Image>(this._garageButton.gameObject, "ButtonGarageNewImage");
+		garageNewImage.sprite = (this._mainMgr.LoadSpriteList["main_ui_icon_btn_garge_new"] as Sprite);
+		buttonText = Common.getChildComponent<Text>(this._shopButton.gameObject, "ButtonShopText");
+		buttonText.text = this._mainMgr.TextData.getTextData("MAIN_BUTTON_SHOP");
+		buttonIcon = Common.getChildComponent<Image>(this._shopButton.gameObject, "ButtonShopImage");
+		buttonIcon.sprite = (this._mainMgr.LoadSpriteList["main_ui_icon_btn_shop"] as Sprite);
+		this._garageNewImageObject = garageNewImage.gameObject;
 		// The garage "new" badge starts hidden and is toggled later through
 		// setActiveGarageNewImageObj.
 		this._garageNewImageObject.SetActive(false);
@@ -248,21 +248,21 @@ public class GameLvPagingScrollViewController : PagingScrollViewController
 	{
 		this._parentController.arrowLeftObj.SetActive(true);
 		this._parentController.arrowRightObj.SetActive(true);
-		Vector3 localPosition = this._parentController.arrowLeftObj.transform.localPosition;
-		Vector3 localPosition2 = this._parentController.arrowRightObj.transform.localPosition;
-		float y = 0f;
-		float y2 = 0f;
+		Vector3 leftArrowPos = this._parentController.arrowLeftObj.transform.localPosition;
+		Vector3 rightArrowPos = this._parentController.arrowRightObj.transform.localPosition;
+		float leftArrowY = 0f;
+		float rightArrowY = 0f;
 		if (this.PageControl.CurrentPageIndex == 0)
 		{
 			// With a single page only the left arrow is moved, since the first branch wins.
-			y = localPosition.y - 500f;
+			leftArrowY = leftArrowPos.y - 500f;
 		}
 		else if (this.PageControl.CurrentPageIndex == this.PageNum - 1)
 		{
-			y2 = localPosition2.y - 500f;
+			rightArrowY = rightArrowPos.y - 500f;
 		}
-		this._parentController.arrowLeftObj.transform.localPosition = new Vector3(localPosition.x, y, localPosition.z);
-		this._parentController.arrowRightObj.transform.localPosition = new Vector3(localPosition2.x, y2, localPosition2.z);
+		this._parentController.arrowLeftObj.transform.localPosition = new Vector3(leftArrowPos.x, leftArrowY, leftArrowPos.z);
+		this._parentController.arrowRightObj.transform.localPosition = new Vector3(rightArrowPos.x, rightArrowY, rightArrowPos.z);
 	}
 
 	public void setActiveGarageNewImageObj(bool active)

@@ -59,20 +59,20 @@ public class GameObjectFactory
         // Instantiate throws.
         GameObject origin = (GameObject)Resources.Load("Prefabs/" + prefab_name);
         // creat_num of 0 returns an empty array, and a negative value throws.
-        GameObject[] parent_parts = new GameObject[creat_num];
+        GameObject[] instances = new GameObject[creat_num];
 
         for (int i = 0; i < creat_num; ++i)
         {
-            parent_parts[i] = (GameObject)GameObject.Instantiate(origin, Vector3.zero, Quaternion.identity);
+            instances[i] = (GameObject)GameObject.Instantiate(origin, Vector3.zero, Quaternion.identity);
             // Names get a three-digit index from Common.fillZero, e.g. name + "000" for the first
             // clone.
-            parent_parts[i].name = name + Common.fillZero(i, 3);
-            parent_parts[i].transform.SetParent(parent);
-            parent_parts[i].transform.localPosition = pos;
-            parent_parts[i].transform.localScale = scale;
+            instances[i].name = name + Common.fillZero(i, 3);
+            instances[i].transform.SetParent(parent);
+            instances[i].transform.localPosition = pos;
+            instances[i].transform.localScale = scale;
         }
 
-        return parent_parts;
+        return instances;
     }
 
     public static GameObject createGameObjectUIText(string obj_name, string tag, int layer, string label_text, Vector2 label_size, int font_size,
@@ -105,10 +105,10 @@ public class GameObjectFactory
                                                     TextAnchor text_anchor, Color text_color, Vector3 pos, Vector2 piv, Vector3 scale, Color outline_color, Transform parent = null)
     {
         GameObject obj = GameObjectFactory.createGameObjectUIText(obj_name, tag, layer, label_text, label_size, font_size, text_anchor, text_color, pos, piv, scale, parent);
-        Outline text = obj.AddComponent<Outline>();
+        Outline outline = obj.AddComponent<Outline>();
         // Offsets the outline one unit right and one down, a drop-shadow-like edge.
-        text.effectDistance = new Vector2(1, -1);
-        text.effectColor = outline_color;
+        outline.effectDistance = new Vector2(1, -1);
+        outline.effectColor = outline_color;
 
         return obj;
     }

@@ -71,20 +71,20 @@ public class LoadingPanelMgr {
 	/// インスタンスをリリースする
 	public void releaseObj(GameObject obj) {
 		Data data = getFindDataFromInstance(obj);
-		tmpReleaseObj(data);
+		releaseData(data);
 	}
 
 	public void releaseObjFromKey(string key) {
 		Data data = getData(key);
-		tmpReleaseObj(data);
+		releaseData(data);
 	}
 
 	public void releaseObjFromKeyForce(string key) {
 		Data data = getData(key);
-		tmpReleaseObj(data, true);
+		releaseData(data, true);
 	}
 
-	private void tmpReleaseObj(Data data, bool force = false) {
+	private void releaseData(Data data, bool force = false) {
 		// Releasing an unknown key or a panel already destroyed leaves the count as it is, so it
 		// never drops below zero.
 		if (data == null || data.instance == null) {

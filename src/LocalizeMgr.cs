@@ -32,9 +32,9 @@ public class LocalizeMgr {
 	
 	public static void debugSystemLanguage() {
 		string masse = string.Empty;
-		foreach (SystemLanguage foo in System.Enum.GetValues(typeof(SystemLanguage))) {
-			DebugLogger.Log(foo + " : " + (int)foo);
-			masse += foo + " : " + (int)foo + "\n";
+		foreach (SystemLanguage language in System.Enum.GetValues(typeof(SystemLanguage))) {
+			DebugLogger.Log(language + " : " + (int)language);
+			masse += language + " : " + (int)language + "\n";
 		}
 
 		// The path is relative to the working directory, so this writes into the project's Assets

@@ -399,9 +399,9 @@ public class MainManage : MonoBehaviourCustom
         {
             if (_dataLoaderMgr.isLoadingEnd())
             {
-                var createInstance = Singleton<AudioClipMakeManage>.GetInstance();
+                var audioClipMakeManage = Singleton<AudioClipMakeManage>.GetInstance();
 
-                if (createInstance.isAllEndCreat())
+                if (audioClipMakeManage.isAllEndCreat())
                 {
                     load_end = true;
                 }
@@ -600,19 +600,19 @@ public class MainManage : MonoBehaviourCustom
         }
 
         // Sprite画像の設定
-        foreach (KeyValuePair<string, string> ss in normalSpriteImageKeyList)
+        foreach (KeyValuePair<string, string> spriteEntry in normalSpriteImageKeyList)
         {
-            string url = Common.GetDataImgServerURL(ss.Value);
-            Dictionary<string, object> additonalData = setRequestSpriteAddData(ss.Key);
+            string url = Common.GetDataImgServerURL(spriteEntry.Value);
+            Dictionary<string, object> additonalData = setRequestSpriteAddData(spriteEntry.Key);
             // Every sprite request passes null extra data, because setRequestSpriteAddData always
             // returns null.
-            _dataLoaderMgr.requestLoad(DataLoaderMgr.EDataType.DATA_TYPE_IMG_SPRITE, ss.Key, url, additonalData, this.onEndLoadImage);
+            _dataLoaderMgr.requestLoad(DataLoaderMgr.EDataType.DATA_TYPE_IMG_SPRITE, spriteEntry.Key, url, additonalData, this.onEndLoadImage);
         }
         // Texture画像の設定
-        foreach (KeyValuePair<string, string> tt in cutImageKeyList)
+        foreach (KeyValuePair<string, string> textureEntry in cutImageKeyList)
         {
-            string url = Common.GetDataImgServerURL(tt.Value);
-            _dataLoaderMgr.requestLoad(DataLoaderMgr.EDataType.DATA_TYPE_IMG_TEXTURE, tt.Key, url, null, this.onEndLoadImage);
+            string url = Common.GetDataImgServerURL(textureEntry.Value);
+            _dataLoaderMgr.requestLoad(DataLoaderMgr.EDataType.DATA_TYPE_IMG_TEXTURE, textureEntry.Key, url, null, this.onEndLoadImage);
         }
     }
 
@@ -704,8 +704,8 @@ public class MainManage : MonoBehaviourCustom
 
             this.lvupPrefab = Instantiate(lvupPrefab);
 
-            Vector3 a = new Vector3(0.0f, 2.0f, -70.0f);
-            this.lvupPrefab.transform.localPosition = a;
+            Vector3 lvupPosition = new Vector3(0.0f, 2.0f, -70.0f);
+            this.lvupPrefab.transform.localPosition = lvupPosition;
 
 
             Transform[] transformArr = this.lvupPrefab.transform.GetComponentsInChildren<Transform>();
@@ -993,11 +993,11 @@ public class MainManage : MonoBehaviourCustom
             DateTime dt = MathUtil.conversionUnixTimeToDateTime(_garageData.boostEndTime).ToUniversalTime();
             DateTime now = DateTime.Now.ToUniversalTime();
 
-            TimeSpan pastTime = (dt - now);
+            TimeSpan remainingTime = (dt - now);
 
             // Whole minutes, hours included, so with 1h 05m left this shows 65:00.
-            minute = (int)pastTime.TotalMinutes;
-            second = pastTime.Seconds;
+            minute = (int)remainingTime.TotalMinutes;
+            second = remainingTime.Seconds;
 
             // Ends when the boost ends (less than a second left).
             if (minute == 0 && second == 0)

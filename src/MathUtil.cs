@@ -328,16 +328,16 @@ public class MathUtil
 	}
 
 	/// <summary>
-	/// Gets the now unixtime.
+	/// Gets the unixtime of dt.
 	/// </summary>
-	/// <returns>The now unixtime.</returns>
+	/// <returns>The unixtime of dt.</returns>
 	/// <param name="dt">Dt.</param>
-	public static long getNowUnixTime(DateTime dt){
-		DateTime cTime = new DateTime(1970,1,1,0,0,0,DateTimeKind.Utc);
+	public static long getUnixTime(DateTime dt){
+		DateTime epoch = new DateTime(1970,1,1,0,0,0,DateTimeKind.Utc);
 		// Local DateTime values are converted to UTC first; a DateTimeKind.Unspecified value is
 		// treated as local time.
 		dt = dt.ToUniversalTime();
-		return (long)dt.Subtract(cTime).TotalSeconds;
+		return (long)dt.Subtract(epoch).TotalSeconds;
 	}
 
 	#endregion

@@ -15,7 +15,7 @@ public class PjCommon
 	/// </summary>
 	/// <returns>鑑賞対象マテリアル名（拡張子抜き名称）。マテリアルファイルはResourcesフォルダ内の各マテリアルフォルダ内に存在する必要があります</returns>
 	/// <param name="particle_name">Particle name.</param>
-	private static string[] setMaterial( string particle_name )
+	private static string[] getMaterialNames( string particle_name )
 	{
 		// Maps a particle prefab name to the material names its children need; each name must
 		// exist under Resources/Materials and, unless it contains "glow", have a matching texture
@@ -141,7 +141,7 @@ public class PjCommon
 				// otherwise get the flash00 material.
 				if( child.name.Contains("coin00") )
 				{
-					// Each lookup throws KeyNotFoundException when setMaterial did not list that
+					// Each lookup throws KeyNotFoundException when getMaterialNames did not list that
 					// material for this particle, so both tables must be kept in step.
 					child_renderer.material = material_list[ "coin00" ];
 				}
@@ -249,7 +249,7 @@ public class PjCommon
 		GameObject prefab = (GameObject)Resources.Load("Prefabs/particle/" + particle_name);
 
 		Material mat;
-		string[] mat_names = setMaterial( particle_name );
+		string[] mat_names = getMaterialNames( particle_name );
 		int mat_names_len = mat_names.Length;
 		for( int i=0;i<mat_names_len;i++ )
 		{
@@ -288,7 +288,7 @@ public class PjCommon
 			GameObject prefab = (GameObject)Resources.Load("Prefabs/particle/" + particle_name);
 
 			Material mat;
-			string[] mat_names = setMaterial( particle_name );
+			string[] mat_names = getMaterialNames( particle_name );
 			int mat_names_len = mat_names.Length;
 			for( int i=0;i<mat_names_len;i++ )
 			{

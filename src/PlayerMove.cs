@@ -157,9 +157,9 @@ public class PlayerMove : MonoBehaviourCustom {
 			CarData.Data data = Singleton<CarData>.GetInstance().getSelectCarData();
 			// Gauge width scales with max HP: 4000 HP gives 300, clamped to 50-300, then added to
 			// the base width 100.
-			float hp = (float)data.hp_max / 4000f * 250f + 50f;
-			Common.Clamp(ref hp, 50f, 300f);
-			_gaugeSize.x += hp;
+			float hpGaugeWidth = (float)data.hp_max / 4000f * 250f + 50f;
+			Common.Clamp(ref hpGaugeWidth, 50f, 300f);
+			_gaugeSize.x += hpGaugeWidth;
 
 			_hpGauge.setting(data.hp_max, _gaugeSize);
 

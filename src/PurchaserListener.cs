@@ -214,18 +214,18 @@ public class PurchaserListener : IStoreListener
 		// anything else is left pending.
 		DebugLogger.Log ("##########ProcessPurchase##########");
 
-		bool isAdd = false;
+		bool isKnownProduct = false;
 		foreach ( ProductData productData in _productDataList )
 		{
 			if ( string.Equals( e.purchasedProduct.definition.id, productData.ProductId ) )
 			{
 				DebugLogger.Log ("##########ProcessPurchase > findProduct(" + productData.ProductId + ")##########");
-				isAdd = true;
+				isKnownProduct = true;
 				break;
 			}
 		}
 
-		if ( isAdd )
+		if ( isKnownProduct )
 		{
 			// 課金をして購入できるようになったら保存
 			PlayerPrefs.SetString( "PURCHASE_RECEIPT", e.purchasedProduct.receipt );

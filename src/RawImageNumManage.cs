@@ -4,7 +4,7 @@ using UnityEngine.UI;
 
 public class RawImageNumManage : MonoBehaviour {
 
-    private Texture _sprite;
+    private Texture _digitTexture;
     private List<RawImage> _imageList;
     private Rect _uvRect;
 
@@ -57,7 +57,7 @@ public class RawImageNumManage : MonoBehaviour {
             // which suppresses leading zeros while 0 still shows one digit.
             bool zero_disp_fin_flg = false;
             long int_value = _drawValue;
-            foreach (RawImage sprite in _imageList)
+            foreach (RawImage digitImage in _imageList)
             {
                 if (!zero_disp_fin_flg)
                 {
@@ -67,12 +67,12 @@ public class RawImageNumManage : MonoBehaviour {
                     // The texture is a strip of ten digits 0 to 9, each one tenth wide, e.g. digit
                     // 7 uses the UV x 0.7.
                     _uvRect.x = sprite_index * 0.1f;
-                    sprite.uvRect = _uvRect;
-                    sprite.enabled = true;
+                    digitImage.uvRect = _uvRect;
+                    digitImage.enabled = true;
                 }
                 else
                 {
-                    sprite.enabled = false;
+                    digitImage.enabled = false;
                 }
 
                 // The cast to float loses precision above about 16.7 million, so very large values
@@ -92,12 +92,12 @@ public class RawImageNumManage : MonoBehaviour {
         // a RawImage or this loop throws.
         _uvRect = new Rect(Vector2.zero, new Vector2(0.1f, 1));
 
-        _sprite = Singleton<StockImageData>.GetInstance().getLoadTextureData(name) as Texture;
+        _digitTexture = Singleton<StockImageData>.GetInstance().getLoadTextureData(name) as Texture;
         _imageList = new List<RawImage>();
         foreach (Transform child in this.transform)
         {
             RawImage image = child.GetComponent<RawImage>();
-            image.texture = _sprite;
+            image.texture = _digitTexture;
             image.SetNativeSize();
             _imageList.Add(image);
         }
@@ -111,18 +111,18 @@ public class RawImageNumManage : MonoBehaviour {
         _addValue = 0;
 
         long int_value = _drawValue;
-        foreach (RawImage sprite in _imageList)
+        foreach (RawImage digitImage in _imageList)
         {
             if (!zero_disp_fin_flg)
             {
                 int sprite_index = (int)(int_value % 10);
                 _uvRect.x = sprite_index * 0.1f;
-                sprite.uvRect = _uvRect;
-                sprite.enabled = true;
+                digitImage.uvRect = _uvRect;
+                digitImage.enabled = true;
             }
             else
             {
-                sprite.enabled = false;
+                digitImage.enabled = false;
             }
 
             int_value = Mathf.FloorToInt((float)(int_value / 10));
@@ -156,18 +156,18 @@ public class RawImageNumManage : MonoBehaviour {
         }
 
         long int_value = _drawValue;
-        foreach (RawImage sprite in _imageList)
+        foreach (RawImage digitImage in _imageList)
         {
             if (!zero_disp_fin_flg)
             {
                 int sprite_index = (int)(int_value % 10);
                 _uvRect.x = sprite_index * 0.1f;
-                sprite.uvRect = _uvRect;
-                sprite.enabled = true;
+                digitImage.uvRect = _uvRect;
+                digitImage.enabled = true;
             }
             else
             {
-                sprite.enabled = false;
+                digitImage.enabled = false;
             }
 
             int_value = Mathf.FloorToInt((float)(int_value / 10));

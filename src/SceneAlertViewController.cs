@@ -111,7 +111,7 @@ public class SceneAlertViewController : AlertViewController
     // The red window behind the alert is rebuilt each time content is set, on top of the base
     // layout.
     Texture2D tex = Resources.Load<Texture2D>("Image/UI/Window/slice_window001");
-    Color tmpColor = new Color(207/255.0f, 60/255.0f, 60/255.0f, 1);
+    Color windowColor = new Color(207/255.0f, 60/255.0f, 60/255.0f, 1);
     List<Sprite> list = Common.sliceTexture2D(tex, 16, 16, new Vector2(0.5f, 0.5f));
     UISliceWindowFactory.create(
     list,
@@ -122,7 +122,7 @@ public class SceneAlertViewController : AlertViewController
     14,
     TextAnchor.MiddleCenter,
     Color.white,
-    tmpColor,
+    windowColor,
      Vector3.zero,
     new Vector2(0.5f, 0.5f),//デフォルト 
     new Vector2(0.5f, 0.5f),//アンカー

@@ -130,18 +130,18 @@ public class ShopItemView : UI.ViewController
 
 			// Format is "id,flag|id,flag"; a malformed pair or a repeated id throws, since
 			// int.Parse and Dictionary.Add both reject them.
-			string[] productAndDisableArray = canPurchaseFlags.Split(new char[]{'|'});
-			for(int i = 0; i < productAndDisableArray.Length; i++)
+			string[] productAndActiveArray = canPurchaseFlags.Split(new char[]{'|'});
+			for(int i = 0; i < productAndActiveArray.Length; i++)
 			{
-				string[] productAndDisable = productAndDisableArray[i].Split(new char[]{','});
-				int productId2 = int.Parse(productAndDisable[0]);
-				int isActive = int.Parse(productAndDisable[1]);
-				productAndActiveTable.Add(productId2, isActive);
+				string[] productAndActive = productAndActiveArray[i].Split(new char[]{','});
+				int productManId = int.Parse(productAndActive[0]);
+				int isActive = int.Parse(productAndActive[1]);
+				productAndActiveTable.Add(productManId, isActive);
 				
 				for(int j = 0; j < count; j++)
 				{
 					ShopItemCell cellPay = _shopItemObjList[j].GetComponent<ShopItemCell>();
-					if(productId2 == cellPay.ItemData.productManId)
+					if(productManId == cellPay.ItemData.productManId)
 					{
 						// Only store products are toggled here; ingot products are driven by
 						// UpdateActiveShopItemListFromIngot.

@@ -188,12 +188,12 @@ public class ShopManage : MonoBehaviourCustom {
 	private void loadAllEndSetting()
 	{   
 		// 各スプライトデータを取り出し
-		Dictionary<string, object> util = _dataLoaderMgr.getDataStock(DataLoaderMgr.EDataType.DATA_TYPE_IMG_SPRITE);
-		Dictionary<string, object> util2 = _dataLoaderMgr.getDataStock(DataLoaderMgr.EDataType.DATA_TYPE_IMG_TEXTURE);
+		Dictionary<string, object> spriteDataStock = _dataLoaderMgr.getDataStock(DataLoaderMgr.EDataType.DATA_TYPE_IMG_SPRITE);
+		Dictionary<string, object> textureDataStock = _dataLoaderMgr.getDataStock(DataLoaderMgr.EDataType.DATA_TYPE_IMG_TEXTURE);
 
 		// リストにセット
-		_loadSpriteList = _stockImageData.setLoadSpriteData(util);
-		_loadTextureList = _stockImageData.setLoadTextureData(util2);
+		_loadSpriteList = _stockImageData.setLoadSpriteData(spriteDataStock);
+		_loadTextureList = _stockImageData.setLoadTextureData(textureDataStock);
 
 		// ローカルで使用するイメージを登録
 		_loadSpriteList.Add("shop_ui_button_common_button000", Resources.Load<Sprite>(Common.GetResourcesUiButtonPath("common_button000")));

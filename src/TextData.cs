@@ -25,12 +25,12 @@ public class TextData : Singleton<TextData> {
 		else _textDic = new Dictionary<string, string>();
 
 		DataTable table = lm_text.GetInstance().getTextData();
-		foreach( DataRow data in table.Rows ) {
-			StringBuilder textBuilder = new StringBuilder( System.Convert.ToString( data["text"] ) );
+		foreach( DataRow row in table.Rows ) {
+			StringBuilder textBuilder = new StringBuilder( System.Convert.ToString( row["text"] ) );
 			// A full-width ＠ in the table text stands for a line break.
 			textBuilder.Replace( '＠', '\n' );
 			// Add throws on a repeated name, so names in the table must be unique.
-			_textDic.Add( System.Convert.ToString( data["name"] ), textBuilder.ToString() );
+			_textDic.Add( System.Convert.ToString( row["name"] ), textBuilder.ToString() );
         }
 	}
 

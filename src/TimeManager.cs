@@ -85,11 +85,11 @@ public static class TimeManager {
 	public static DateTime String2DateTime(string aTime) {
 		// Expects "yyyy-MM-dd HH:mm:ss" with exactly one space. Any other shape throws. The result
 		// has Kind Unspecified.
-		string[] tmp   = aTime.Split(' ');
-		string[] today = tmp[0].Split('-');
-		string[] now   = tmp[1].Split(':');
+		string[] dateAndTime   = aTime.Split(' ');
+		string[] dateParts = dateAndTime[0].Split('-');
+		string[] timeParts   = dateAndTime[1].Split(':');
 
-		return new DateTime(int.Parse(today[0]), int.Parse(today[1]), int.Parse(today[2]), int.Parse(now[0]), int.Parse(now[1]), int.Parse(now[2]));
+		return new DateTime(int.Parse(dateParts[0]), int.Parse(dateParts[1]), int.Parse(dateParts[2]), int.Parse(timeParts[0]), int.Parse(timeParts[1]), int.Parse(timeParts[2]));
 	}
 
 	/// <summary>

@@ -102,19 +102,19 @@ public class TitleManage : MonoBehaviourCustom
 	private void drawTitle()
 	{
 		GameObject.Find("LoadScene").GetComponent<LoadScene>();
-		GameObject childGameObject = Common.getChildGameObject("Canvas", "VersionLabel");
-		GameObject childGameObject2 = Common.getChildGameObject("Canvas", "CopyrightLabel");
-		Text component = childGameObject.GetComponent<Text>();
-		Text component2 = childGameObject2.GetComponent<Text>();
-		Outline component3 = childGameObject2.GetComponent<Outline>();
-		component.text = "Ver " + Common.GetBinVersion();
+		GameObject versionLabelObject = Common.getChildGameObject("Canvas", "VersionLabel");
+		GameObject copyrightLabelObject = Common.getChildGameObject("Canvas", "CopyrightLabel");
+		Text versionLabel = versionLabelObject.GetComponent<Text>();
+		Text copyrightLabel = copyrightLabelObject.GetComponent<Text>();
+		Outline copyrightOutline = copyrightLabelObject.GetComponent<Outline>();
+		versionLabel.text = "Ver " + Common.GetBinVersion();
 		_userPolicyButton.gameObject.SetActive(false);
-		component2.font = Common.DEFAULT_FONT;
-		component2.color = Color.white;
-		component2.alignment = TextAnchor.MiddleCenter;
-		component2.fontSize = 18;
-		component2.text = _copyrightStr;
-		component3.effectColor = Color.black;
+		copyrightLabel.font = Common.DEFAULT_FONT;
+		copyrightLabel.color = Color.white;
+		copyrightLabel.alignment = TextAnchor.MiddleCenter;
+		copyrightLabel.fontSize = 18;
+		copyrightLabel.text = _copyrightStr;
+		copyrightOutline.effectColor = Color.black;
 		StartCoroutine(moveTitleLogo());
 		_touchScreen.gameObject.SetActive(false);
 		_cacheClearButton.gameObject.SetActive(false);
@@ -275,18 +275,18 @@ public class TitleManage : MonoBehaviourCustom
 	/// </summary>
 	private void OnMouseDown()
 	{
-		Vector2 vector = Camera.main.ScreenToWorldPoint(Input.mousePosition) * 100f;
-		Vector2 vector2 = _cacheClearButton.sizeDelta * 0.5f;
-		Vector2 vector3 = _cacheClearButton.localPosition;
-		if (vector.x >= vector3.x - vector2.x && vector.x <= vector3.x + vector2.x && vector.y >= vector3.y - vector2.y && vector.y <= vector3.y + vector2.y)
+		Vector2 touchPoint = Camera.main.ScreenToWorldPoint(Input.mousePosition) * 100f;
+		Vector2 buttonHalfSize = _cacheClearButton.sizeDelta * 0.5f;
+		Vector2 buttonCenter = _cacheClearButton.localPosition;
+		if (touchPoint.x >= buttonCenter.x - buttonHalfSize.x && touchPoint.x <= buttonCenter.x + buttonHalfSize.x && touchPoint.y >= buttonCenter.y - buttonHalfSize.y && touchPoint.y <= buttonCenter.y + buttonHalfSize.y)
 		{
 			return;
 		}
 		if (_userPolicyButton.gameObject.activeSelf)
 		{
-			vector2 = _userPolicyButton.sizeDelta * 0.5f;
-			vector3 = _userPolicyButton.localPosition;
-			if (vector.x >= vector3.x - vector2.x && vector.x <= vector3.x + vector2.x && vector.y >= vector3.y - vector2.y && vector.y <= vector3.y + vector2.y)
+			buttonHalfSize = _userPolicyButton.sizeDelta * 0.5f;
+			buttonCenter = _userPolicyButton.localPosition;
+			if (touchPoint.x >= buttonCenter.x - buttonHalfSize.x && touchPoint.x <= buttonCenter.x + buttonHalfSize.x && touchPoint.y >= buttonCenter.y - buttonHalfSize.y && touchPoint.y <= buttonCenter.y + buttonHalfSize.y)
 			{
 				return;
 			}
@@ -507,131 +507,131 @@ public class TitleManage : MonoBehaviourCustom
 			byte[] src = (byte[])loadingData;
 			// The CRC of the downloaded list, as hex, is kept under a fixed key so the list's
 			// contents can be compared between runs.
-			uint num = CRC32.Compute(src);
-			string text = num.ToString("X2");
+			uint crc = CRC32.Compute(src);
+			string crcHex = crc.ToString("X2");
 			PlayerPrefs.DeleteKey("LoadImageCsv");
-			if (PlayerPrefs.HasKey("LoadImageCsv") && PlayerPrefs.GetString("LoadImageCsv") == text)
+			if (PlayerPrefs.HasKey("LoadImageCsv") && PlayerPrefs.GetString("LoadImageCsv") == crcHex)
 			{
 				return;
 			}
-			PlayerPrefs.SetString("LoadImageCsv", text);
+			PlayerPrefs.SetString("LoadImageCsv", crcHex);
 			// Replaces the dictionary each time, so the loop below queues only the files named in
 			// this list.
 			_preloadingDic = new Dictionary<string, string>();
-			string @string = System.Text.Encoding.UTF8.GetString(src);
-			string[] array = @string.Split(new string[1]
+			string csvText = System.Text.Encoding.UTF8.GetString(src);
+			string[] lines = csvText.Split(new string[1]
 			{
 				"\r\n"
 			}, StringSplitOptions.RemoveEmptyEntries);
-			foreach (string text2 in array)
+			foreach (string line in lines)
 			{
-				string[] array2 = text2.Split(new string[1]
+				string[] columns = line.Split(new string[1]
 				{
 					","
 				}, StringSplitOptions.RemoveEmptyEntries);
 				// The first CSV column holds a folder and a file name split by a backslash, and
 				// the second column holds the value compared against the stored one. A line
 				// without both parts throws out of the callback.
-				string[] array3 = array2[0].Split(new string[1]
+				string[] pathParts = columns[0].Split(new string[1]
 				{
 					"\\"
 				}, StringSplitOptions.RemoveEmptyEntries);
-				string text3 = array3[0];
-				string text4 = array3[1];
-				string text5 = array2[1];
-				string text6 = string.Empty;
-				if (text3 == "bg")
+				string folder = pathParts[0];
+				string fileName = pathParts[1];
+				string csvValue = columns[1];
+				string saveKey = string.Empty;
+				if (folder == "bg")
 				{
 					// Keeps three characters from index 2 and parses them as a number, which drops
 					// leading zeros. For "bg007.png" the key becomes "bg_7". Each branch throws if
 					// the name is shorter than its Substring range, or if the kept part is not a
 					// number.
-					string s = text4.Substring(2, 3);
-					text6 = "bg_" + int.Parse(s);
+					string number = fileName.Substring(2, 3);
+					saveKey = "bg_" + int.Parse(number);
 				}
-				else if (text3 == "object")
+				else if (folder == "object")
 				{
 					// The first five characters become a number and the next two are kept as text.
 					// For "00012ab.png" the key becomes "object_12ab".
-					string s2 = text4.Substring(0, 5);
-					string s3 = text4.Substring(5, 2);
-					text6 = "object_" + int.Parse(s2) + s3;
+					string number = fileName.Substring(0, 5);
+					string suffix = fileName.Substring(5, 2);
+					saveKey = "object_" + int.Parse(number) + suffix;
 				}
-				else if (text3 == "object_dead")
+				else if (folder == "object_dead")
 				{
-					string s4 = text4.Substring(0, 5);
-					string s5 = text4.Substring(6, 2);
-					text6 = "object_" + s4 + "_" + int.Parse(s5);
+					string id = fileName.Substring(0, 5);
+					string number = fileName.Substring(6, 2);
+					saveKey = "object_" + id + "_" + int.Parse(number);
 				}
-				else if (text3 == "texture")
+				else if (folder == "texture")
 				{
-					string[] array4 = text4.Split(new string[1]
+					string[] nameParts = fileName.Split(new string[1]
 					{
 						"."
 					}, StringSplitOptions.RemoveEmptyEntries);
-					text6 = "texture_" + array4[0];
+					saveKey = "texture_" + nameParts[0];
 				}
-				else if (text3 == "drop")
+				else if (folder == "drop")
 				{
-					string[] array5 = text4.Split(new string[1]
+					string[] nameParts = fileName.Split(new string[1]
 					{
 						"."
 					}, StringSplitOptions.RemoveEmptyEntries);
-					text6 = "drop_" + int.Parse(array5[0]);
+					saveKey = "drop_" + int.Parse(nameParts[0]);
 				}
-				else if (text3 == "weapon")
+				else if (folder == "weapon")
 				{
-					string s6 = text4.Substring(6, 6);
-					text6 = "weapon_" + int.Parse(s6);
+					string number = fileName.Substring(6, 6);
+					saveKey = "weapon_" + int.Parse(number);
 				}
-				else if (text3 == "unit")
+				else if (folder == "unit")
 				{
-					string s7 = text4.Substring(0, 7);
-					string text7 = text4.Substring(8, 1);
-					text6 = "unit_" + int.Parse(s7) + "_" + text7;
+					string number = fileName.Substring(0, 7);
+					string suffix = fileName.Substring(8, 1);
+					saveKey = "unit_" + int.Parse(number) + "_" + suffix;
 				}
-				else if (text3 == "unit_barrel")
+				else if (folder == "unit_barrel")
 				{
-					string s8 = text4.Substring(6, 7);
-					text6 = "barrel_" + int.Parse(s8);
+					string number = fileName.Substring(6, 7);
+					saveKey = "barrel_" + int.Parse(number);
 				}
-				else if (text3 == "unit_large")
+				else if (folder == "unit_large")
 				{
-					string s9 = text4.Substring(0, 7);
-					string text8 = text4.Substring(8, 1);
-					text6 = "unit_large_" + int.Parse(s9) + "_" + text8;
+					string number = fileName.Substring(0, 7);
+					string suffix = fileName.Substring(8, 1);
+					saveKey = "unit_large_" + int.Parse(number) + "_" + suffix;
 				}
-				else if (text3 == "logo")
+				else if (folder == "logo")
 				{
-					string s10 = text4.Substring(4, 2);
-					text6 = "logo_" + int.Parse(s10);
+					string number = fileName.Substring(4, 2);
+					saveKey = "logo_" + int.Parse(number);
 				}
-				else if (text3 == "menu")
+				else if (folder == "menu")
 				{
-					string s11 = text4.Substring(4, 2);
-					text6 = "menu_" + int.Parse(s11);
+					string number = fileName.Substring(4, 2);
+					saveKey = "menu_" + int.Parse(number);
 				}
-				else if (text3 == "main_ui_game_lv")
+				else if (folder == "main_ui_game_lv")
 				{
-					text6 = "main_ui_game_lv_" + text4.Substring(5, 2);
+					saveKey = "main_ui_game_lv_" + fileName.Substring(5, 2);
 				}
 				else
 				{
-					string[] array6 = text4.Split(new string[1]
+					string[] nameParts = fileName.Split(new string[1]
 					{
 						"."
 					}, StringSplitOptions.RemoveEmptyEntries);
-					text6 = array6[0];
+					saveKey = nameParts[0];
 				}
 				// The key is also the save name passed to the loader and stored in PlayerPrefs
 				// with the CSV value. Dictionary.Add throws if two lines map to the same key.
-				if (!(text6 == string.Empty))
+				if (!(saveKey == string.Empty))
 				{
-					PlayerPrefs.DeleteKey(text6);
-					if (!PlayerPrefs.HasKey(text6) || PlayerPrefs.GetString(text6) != text5)
+					PlayerPrefs.DeleteKey(saveKey);
+					if (!PlayerPrefs.HasKey(saveKey) || PlayerPrefs.GetString(saveKey) != csvValue)
 					{
-						PlayerPrefs.SetString(text6, text5);
-						_preloadingDic.Add(text6, text3 + "/" + text4);
+						PlayerPrefs.SetString(saveKey, csvValue);
+						_preloadingDic.Add(saveKey, folder + "/" + fileName);
 					}
 				}
 			}
@@ -656,51 +656,51 @@ public class TitleManage : MonoBehaviourCustom
 				_installSoundMax = 0;
 			}
 			byte[] src = (byte[])loadingData;
-			uint num = CRC32.Compute(src);
-			string text = num.ToString("X2");
+			uint crc = CRC32.Compute(src);
+			string crcHex = crc.ToString("X2");
 			PlayerPrefs.DeleteKey("LoadSoundCsv");
-			if (PlayerPrefs.HasKey("LoadSoundCsv") && PlayerPrefs.GetString("LoadSoundCsv") == text)
+			if (PlayerPrefs.HasKey("LoadSoundCsv") && PlayerPrefs.GetString("LoadSoundCsv") == crcHex)
 			{
 				return;
 			}
-			PlayerPrefs.SetString("LoadSoundCsv", text);
+			PlayerPrefs.SetString("LoadSoundCsv", crcHex);
 			_preloadingDic = new Dictionary<string, string>();
-			string @string = System.Text.Encoding.UTF8.GetString(src);
-			string[] array = @string.Split(new string[1]
+			string csvText = System.Text.Encoding.UTF8.GetString(src);
+			string[] lines = csvText.Split(new string[1]
 			{
 				"\r\n"
 			}, StringSplitOptions.RemoveEmptyEntries);
-			foreach (string text2 in array)
+			foreach (string line in lines)
 			{
-				string[] array2 = text2.Split(new string[1]
+				string[] columns = line.Split(new string[1]
 				{
 					","
 				}, StringSplitOptions.RemoveEmptyEntries);
 				// Sound paths have three parts, type, folder and file. Only the "se" type builds a
 				// key; other lines are skipped.
-				string[] array3 = array2[0].Split(new string[1]
+				string[] pathParts = columns[0].Split(new string[1]
 				{
 					"\\"
 				}, StringSplitOptions.RemoveEmptyEntries);
-				string text3 = array3[0];
-				string text4 = array3[1];
-				string text5 = array3[2];
-				string text6 = array2[1];
-				string text7 = string.Empty;
-				if (text3 == "se")
+				string soundType = pathParts[0];
+				string folder = pathParts[1];
+				string fileName = pathParts[2];
+				string csvValue = columns[1];
+				string saveKey = string.Empty;
+				if (soundType == "se")
 				{
 					// For "se" the first three characters of the file name become a number, so
 					// "003.wav" in folder "a" gives "se_a_3".
-					string s = text5.Substring(0, 3);
-					text7 = text3 + "_" + text4 + "_" + int.Parse(s);
+					string number = fileName.Substring(0, 3);
+					saveKey = soundType + "_" + folder + "_" + int.Parse(number);
 				}
-				if (!(text7 == string.Empty))
+				if (!(saveKey == string.Empty))
 				{
-					PlayerPrefs.DeleteKey(text7);
-					if (!PlayerPrefs.HasKey(text7) || PlayerPrefs.GetString(text7) != text6)
+					PlayerPrefs.DeleteKey(saveKey);
+					if (!PlayerPrefs.HasKey(saveKey) || PlayerPrefs.GetString(saveKey) != csvValue)
 					{
-						PlayerPrefs.SetString(text7, text6);
-						_preloadingDic.Add(text7, text3 + "/" + text4 + "/" + text5);
+						PlayerPrefs.SetString(saveKey, csvValue);
+						_preloadingDic.Add(saveKey, soundType + "/" + folder + "/" + fileName);
 					}
 				}
 			}

@@ -111,11 +111,11 @@ public class WaveData : Singleton<WaveData>
 
 	public bool isNextWaveLv()
 	{
-		bool stt = false;
+		bool isNext = false;
 		if (_nextWaveLvFlg && _untilNextWaveNum <= 0) {
-			stt = true;
+			isNext = true;
 		}
-		return stt;
+		return isNext;
 	}
 
 	private void resetUntilNextNum()

@@ -147,11 +147,11 @@ public class Weapon : MonoBehaviourCustom
 																	// 一発で発射する数分ループ
             for	( int idx = 0; idx < _weaponParam.bulletMaxNum; idx ++ )
 			{
-				Bullet	buletParam	= _bulletList[idx];							// 弾のクラス取得
+				Bullet	bullet	= _bulletList[idx];							// 弾のクラス取得
 																				// 非アクティブの弾があるなら発射
-				if	( !buletParam.gameObject.activeSelf )
+				if	( !bullet.gameObject.activeSelf )
 				{
-					buletParam.startShot( _shot_num, base_pos, target );
+					bullet.startShot( _shot_num, base_pos, target );
 					_totalShotNum	++;										// 総発射カウント増やし
 					_shot_num		--;										// 発射数減らし
 																			// 一発での発射数を超えたらループを抜ける
@@ -194,11 +194,11 @@ public class Weapon : MonoBehaviourCustom
 			// targets get fewer or no bullets.
 			while	( idx < count )
 			{
-				Bullet	buletParam	= _bulletList[idx];							// 弾のクラス取得
+				Bullet	bullet	= _bulletList[idx];							// 弾のクラス取得
                 // 非アクティブの弾があるなら発射
-                if	( !buletParam.gameObject.activeSelf )
+                if	( !bullet.gameObject.activeSelf )
 				{
-					buletParam.startLockOnShot( _shot_num, base_pos, target );
+					bullet.startLockOnShot( _shot_num, base_pos, target );
                     // The reload wait blocks the normal startShot path until it counts down, even
                     // though this method itself does not check it.
                     _reloadWait     = _weaponParam.reload;                  // リロード待ち開始

@@ -170,8 +170,8 @@ public class WeaponParamManage : Singleton<WeaponParamManage>
     /// <returns>The string speed.</returns>
     /// <param name="value">Value.</param>
     public string makeStringSpeed(float value){
-        float time = getSpeedTime(value);
-        return time+"Km/h";
+        float speed = getSpeedTime(value);
+        return speed+"Km/h";
     }
 
     /// <summary>
@@ -234,8 +234,8 @@ public class WeaponParamManage : Singleton<WeaponParamManage>
     public float getSpeedTime(float value)
     {
         // Rounds up so the speed that is shown is never lower than the raw table value.
-        float time = Mathf.Ceil(value*10000);
-        return time;
+        float speed = Mathf.Ceil(value*10000);
+        return speed;
     }
     
     /// <summary>
