@@ -99,8 +99,7 @@ class AES
 		var memStream = new MemoryStream(encBytes);
 		var cryptStream = new CryptoStream(memStream, transform, CryptoStreamMode.Read);
 		cryptStream.Read(tempDecBytes, 0, tempDecBytes.Length);
-		string result = System.Text.Encoding.UTF8.GetString(tempDecBytes).TrimEnd('\0');
 
-		return result;
+		return System.Text.Encoding.UTF8.GetString(tempDecBytes).TrimEnd('\0');
 	}
 }

@@ -97,8 +97,7 @@ public class Advertise
     /// </summary>
     public static string SetPriceCurrency(int a_currency_type = 0)
     {
-        string setPriceCurrency = "JPY";
-        return setPriceCurrency;
+        return "JPY";
     }
 
 

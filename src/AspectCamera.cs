@@ -73,7 +73,7 @@ public class AspectCamera : MonoBehaviour
 
 	public void shakeCamera(float size)
 	{
-		float power = (float)(size * size  * (size * 0.5f)) * 0.001f;
+		float power = (size * size  * (size * 0.5f)) * 0.001f;
 		if (power < 0.001f) {return;}
 
 		if (power >= _shakePower) {

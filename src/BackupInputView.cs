@@ -54,8 +54,7 @@ public class BackupInputView : ViewController
 
     public char OnValidateCode(string inputCode, int indexChar, char addedChar)
     {
-        char retAddedChar = addedChar;
-        return retAddedChar;
+        return addedChar;
     }
 
     //入力されたコードをチェック

@@ -196,8 +196,7 @@ public class BackupManage : MonoBehaviourCustom
     Dictionary<string, object> setRequestSpriteAddData(string image_name)
     {
         // No extra request data is supplied for sprites; null is passed through.
-        Dictionary<string, object> addData = null;
-        return addData;
+        return null;
     }
 
     // 画像ロード終了時のコールバック

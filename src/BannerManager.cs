@@ -182,9 +182,7 @@ public class BannerManager : SingletonMonoBehaviour<BannerManager>
 	private Dictionary<string, object> setRequestSpriteAddData( string image_name )
 	{
 		// プラットフォームを上書きしたい場合は、以下の戻り値を変更する
-		Dictionary<string, object> add_dic = null;
-
-		return add_dic;
+		return null;
 	}
 
     /**
@@ -322,8 +320,7 @@ public class BannerManager : SingletonMonoBehaviour<BannerManager>
 	{
 		// Pads the id to four digits, so 7 becomes "banner_0007"; the key must match what
 		// requestImageLoad stored.
-		string imgKey = string.Format("banner_{0:D4}", bannerImageId);
-		return imgKey;
+		return string.Format("banner_{0:D4}", bannerImageId);
 	}
 
 	private string GetBannerImagePath(int bannerImageId)

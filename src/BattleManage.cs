@@ -564,7 +564,7 @@ public class BattleManage : MonoBehaviourCustom {
 			},
 			{ 2, new Dictionary<int, string>() {
 				[(int)weaponParamList[0].attribute] = "se_hit_" + weaponParamList[0].attribute,
-				[(int)weaponParamList[1].attribute] = "se_hit_" + (int)weaponParamList[1].attribute }
+				[(int)weaponParamList[1].attribute] = "se_hit_" + weaponParamList[1].attribute }
 			},
 			{ 5, new Dictionary<int, string>() {
 				{ 1, "se_ui_" + 1 } }

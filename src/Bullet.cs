@@ -28,14 +28,14 @@ public class Bullet : MonoBehaviourCustom {
 	protected BattleData _battleData = null;
 	
 	// No
-	protected int			_bulletIndex = (int)0;
+	protected int			_bulletIndex = 0;
 	
 	// 弾画像
 	protected SpriteRenderer _spriteImage = null;            // 画像
 	protected float			_spriteSize = 0f;               // 画像の大きさ
 	
 	// 弾を打ち出すまでの遅延
-	protected int			_shotWait = (int)0;
+	protected int			_shotWait = 0;
 	
 	// 打ち出された弾かどうか
 	[SerializeField]
@@ -45,7 +45,7 @@ public class Bullet : MonoBehaviourCustom {
     protected ParticleSystem _hitParticle = null;               // 当たった時のエフェクトのパーティクル
     [SerializeField] protected bool _hitFlg = false;            // 当たったフラグ
     protected short HIT_EFF_TIME = 90;                        // 当たったエフェクトの表示時間
-	protected short _hitTimeCnt = (short)0;                     // 当たったエフェクトの時間のカウント
+	protected short _hitTimeCnt = 0;                     // 当たったエフェクトの時間のカウント
 	
 	// バックポジション(レイが当たるポイント)
 	protected Vector3	_backPos = Vector3.zero;            // 当たり判定計算用
@@ -215,7 +215,7 @@ public class Bullet : MonoBehaviourCustom {
 						_damageTarget = null;
 						// Moves the bullet to the exact impact point so the effect plays where the
 						// ray struck.
-						transform.position = (Vector2)ray.point;
+						transform.position = ray.point;
 					    playHitEff();
                         if(ray.transform.gameObject.activeSelf) {
                             ray.transform.SendMessage( "damageBullet", _param);

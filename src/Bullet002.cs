@@ -67,12 +67,12 @@ public class Bullet002 : Bullet {
 			float distance = 5f;
 			angle = (MathUtil.getFromToAngle( Vector2.zero, (_targetPos - base_pos)) + 90) * Mathf.Deg2Rad;
 			base_pos_forward = new Vector2( Mathf.Cos( angle), Mathf.Sin( angle));
-            _targetPos = (Vector2)_targetPos + (base_pos_forward * distance);
+            _targetPos = _targetPos + (base_pos_forward * distance);
 			// ばらけ角
             distance = UnityEngine.Random.Range( 0, _param.width_shake);
 			angle = Random.Range( 0f, 360f) * Mathf.Deg2Rad;
 			base_pos_forward = new Vector2( Mathf.Cos( angle), Mathf.Sin( angle));
-            _targetPos = (Vector2)_targetPos + (base_pos_forward * distance);
+            _targetPos = _targetPos + (base_pos_forward * distance);
 		}
 
 		// 同時発射弾数
@@ -91,7 +91,7 @@ public class Bullet002 : Bullet {
 			float distance = 5f;
 			deg *= Mathf.Deg2Rad;
 			base_pos_forward = new Vector2( Mathf.Cos( deg), Mathf.Sin( deg));
-            _targetPos = (Vector2)_targetPos + (base_pos_forward * distance);
+            _targetPos = _targetPos + (base_pos_forward * distance);
 			angle = MathUtil.getFromToAngle( base_pos, _targetPos);
 		} else {
 			angle = MathUtil.getFromToAngle( base_pos, _targetPos);

@@ -5,8 +5,8 @@ using UnityEngine;
 /// </summary>
 public class Bullet005 : Bullet {
 
-	private short _landingTime = (short)0;						// 着弾までの時間
-	private short _landingHalfTime = (short)0;					// 着弾までの時間の半分
+	private short _landingTime = 0;						// 着弾までの時間
+	private short _landingHalfTime = 0;					// 着弾までの時間の半分
 	/// <summary>
 	/// Rate at which the scale step changes; it shrinks while rising and grows back while falling,
 	/// giving an arc look.
@@ -93,7 +93,7 @@ public class Bullet005 : Bullet {
 		        float distance = UnityEngine.Random.Range( 0, _param.width_shake);
 				float angle = Random.Range( 0f, 360f) * Mathf.Deg2Rad;
 				Vector2 base_pos_forward = new Vector2( Mathf.Cos( angle), Mathf.Sin( angle));
-		        _targetPos = (Vector2)_targetPos + (base_pos_forward * distance);
+		        _targetPos = _targetPos + (base_pos_forward * distance);
 			}
 			// 同時発射弾数
 			if( 1 < _param.once_attack_num) {
@@ -107,7 +107,7 @@ public class Bullet005 : Bullet {
 		_shotMove = (Vector3)Vector2.MoveTowards( Vector2.zero, (_targetPos - base_pos), _param.speed);
 		float distance_limit = MathUtil.getDistance2D( base_pos, _targetPos);
 		// Frames to reach the aim at base speed, e.g. 3 units at 0.1 gives 30.
-		_landingTime = (short)Mathf.CeilToInt( distance_limit / (float)_param.speed);
+		_landingTime = (short)Mathf.CeilToInt( distance_limit / _param.speed);
 		_landingHalfTime = (short)Mathf.FloorToInt( _landingTime * 0.55f);
 
         transform.localScale = _baseScale;

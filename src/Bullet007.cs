@@ -95,14 +95,12 @@ public class Bullet007 : Bullet {
 		// Caps the step at 3× speed, so a large Prelude speed cannot jump past a target.
 		pos = Vector2.MoveTowards(_backPos, pos, _param.speed * 3.0f);
 
-		Vector3 backPos = _backPos;
 		Vector3 backScale = this.transform.localScale;
 		Vector3 backEuler = this.transform.localEulerAngles;
 		// Two afterimages per frame: one at the old pose, one halfway to the new one.
 		_roadManage.setPos(_backPos, pos, backScale, _scale, backEuler, _euler);
 
 		pos.z = -5.0f;
-		backPos.z = -5.0f;
 		this.transform.localPosition = pos;
 		
 		transform.localScale = _scale;

@@ -161,7 +161,6 @@ public class Bullet008 : Bullet {
 			fromToAngle -= (_param.once_attack_num - 1) * 5.0f;
 			fromToAngle += (_param.once_attack_num - shot_cnt) * 10.0f;
 
-			float finAngle = fromToAngle - 90.0f;
 			float distance = 5.0f;
 			rad = (fromToAngle * Mathf.Deg2Rad);
 			dir = new Vector2(Mathf.Cos(rad), Mathf.Sin(rad));

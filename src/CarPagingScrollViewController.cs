@@ -112,8 +112,7 @@ public class CarPagingScrollViewController : UI.PagingScrollViewController
 		Dictionary<int, Dictionary<int, GarageData.CarInfo>> carDataList = _mainMgr.GarageData.CarDataList;
 
 		// 情報レイアウト作成
-		int pageNum = carDataList.Count;
-		PageNum = pageNum;
+		PageNum = carDataList.Count;
 		// Car IDs are taken to start at 1, so car ID 3 opens on page index 2. This only lines up
 		// with the cells because they are created in ascending ID order.
 		StartPageIndex = _mainMgr.UserData.getSelectCarID() - 1;
@@ -411,7 +410,6 @@ public class CarPagingScrollViewController : UI.PagingScrollViewController
 			garageUpgradeApi.Request = new GarageUpgradeApi.GarageUpgradeRequest();
 			
 			StringBuilder builder = new StringBuilder();
-			string cars = string.Empty;
 			int carIndex = 0;
 			foreach(KeyValuePair<int, int> carData in _carUpgradeList){
 				// カーID、カーレベル
@@ -423,8 +421,7 @@ public class CarPagingScrollViewController : UI.PagingScrollViewController
 				}
 				carIndex++;
 			}
-			cars = builder.ToString();
-			garageUpgradeApi.Request.cars = cars;
+			garageUpgradeApi.Request.cars = builder.ToString();
 			// Runs on the main manager: leaving the garage (back or ride) has already hidden this view.
 			_mainMgr.StartCoroutine(garageUpgradeApi.RequestStart());
 			

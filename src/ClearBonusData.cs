@@ -50,8 +50,8 @@ public class ClearBonusData : Singleton<ClearBonusData>
 		battleLogId = battleEndResponse.battleLogId;
 		_battleNum = battleEndResponse.battleNum;
 		_adsPlayNum = battleEndResponse.adsPlayNum;
-		_gold = (long)battleEndResponse.gold;
-		_score = (long)battleEndResponse.score;
+		_gold = battleEndResponse.gold;
+		_score = battleEndResponse.score;
 		reviewRewardFreeGold = battleEndResponse.reviewRewardFreeGold;
 		_clearGameLv = battleEndResponse.clearGameLv;
 		_displayAds = battleEndResponse.displayAds;
@@ -66,12 +66,12 @@ public class ClearBonusData : Singleton<ClearBonusData>
 
 		int game_lv = user_data.getSelectGameLv();
 		int car_id = user_data.getSelectCarID();
-		user_data.Gold += (long)this._gold;
+		user_data.Gold += this._gold;
 		user_data.updateGameLvData(
 			game_lv,
 			this._clearGameLv,
-			(long)this._score,
-			(long)this._gold,
+			this._score,
+			this._gold,
 			car_id
 			);
 
@@ -120,8 +120,8 @@ public class ClearBonusData : Singleton<ClearBonusData>
 		user_data.updateGameLvData(
 			game_lv,
 			this._clearGameLv,
-			(long)this._score,
-			(long)this._gold,
+			this._score,
+			this._gold,
 			car_id
 			);
 
@@ -252,10 +252,6 @@ public class ClearBonusData : Singleton<ClearBonusData>
 	/// <returns></returns>
 	public bool isOccurrenceReview()
 	{
-		bool ret = false;
-
-		ret = _displayReview == 1 ? true : false;
-
-		return ret;
+		return _displayReview == 1 ? true : false;
 	}
 }

@@ -436,8 +436,7 @@ public class ClearBonusManage : MonoBehaviourCustom
 
 	private Dictionary<string, object> setRequestSpriteAddData(string image_name)
 	{
-		Dictionary<string, object> result = null;
-		return result;
+		return null;
 	}
 
 	private void requestSoundLoad()

@@ -244,10 +244,8 @@ public class ContactManage : MonoBehaviourCustom
     private Dictionary<string, object> setRequestSpriteAddData(string image_name)
     {
         //pivotを指定しないとデフォルトで0.5になる。
-        Dictionary<string, object> add_data = null;
-
         // Always null, so sprites are built with the loader's default pivot.
-        return add_data;
+        return null;
     }
 
     /// <summary>

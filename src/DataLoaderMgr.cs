@@ -387,8 +387,7 @@ public class DataLoaderMgr : Singleton<DataLoaderMgr>
 		}
 		Texture2D texture2d = loadingData as Texture2D;
 		// 100 pixels per unit, so a 200×100 texture gives a 2×1 world-unit sprite.
-		Sprite sprite = Sprite.Create(texture2d, new Rect(0, 0, texture2d.width, texture2d.height), offset, 100f);
-		return sprite;
+		return Sprite.Create(texture2d, new Rect(0, 0, texture2d.width, texture2d.height), offset, 100f);
 	}
 
 	/// <summary>

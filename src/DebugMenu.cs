@@ -244,7 +244,7 @@ public class DebugMenu : MonoBehaviour
 		
 		// The close button sits 100 pixels above the bottom, is one third of the screen wide and
 		// one sixteenth high.
-		if (GUI.Button(new Rect(20, UnityEngine.Screen.height - 100, (int)(UnityEngine.Screen.width/3), (int)(UnityEngine.Screen.height/16)), "DebugMenu Close", guiStyleButton_))
+		if (GUI.Button(new Rect(20, UnityEngine.Screen.height - 100, (UnityEngine.Screen.width/3), (UnityEngine.Screen.height/16)), "DebugMenu Close", guiStyleButton_))
 		{
 		    SceneManager.UnloadScene("DebugMenu");
         }

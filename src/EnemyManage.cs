@@ -33,8 +33,7 @@ public class EnemyManage : MonoBehaviour {
 
 		// The DeadObject parent is created under this object and handed to DeadObjectManage.
 		GameObject p	= GameObjectFactory.create ("DeadObject", this.gameObject.tag, this.gameObject.layer, this.transform);
-		DeadObjectManage instance	= Singleton<DeadObjectManage>.GetInstance ();
-		instance.setting (p.transform);
+		Singleton<DeadObjectManage>.GetInstance ().setting (p.transform);
 
 		this._enemyPopIndex = 0;
 		this._popEnemyCoroutine = null;

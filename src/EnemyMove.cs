@@ -453,7 +453,7 @@ public class EnemyMove : MonoBehaviourCustom {
 		//	画像サイズを取得
 		_coll.enabled = true;
 		((CircleCollider2D)_coll).radius = Singleton<ObjectImageSliceManage>.GetInstance().getCollRadius( _status.image_id );
-		((Collider2D)(CircleCollider2D)_coll).offset = Singleton<ObjectImageSliceManage>.GetInstance().getCollOffset( _status.image_id );
+		_coll.offset = Singleton<ObjectImageSliceManage>.GetInstance().getCollOffset( _status.image_id );
 		// object_collider 0 becomes a trigger, and its z is pushed 5 lower by _subPosZ.
 		if (_status.object_collider == 0) {
 			_subPosZ = -5f;

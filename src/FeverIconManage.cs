@@ -76,8 +76,7 @@ public class FeverIconManage : MonoBehaviour {
 			_feverReadyFlg = true;
 		}
 
-		Transform tr = _iconArray[index].transform;
-		tr.localPosition = pos;
+		_iconArray[index].transform.localPosition = pos;
 		_iconArray[index].SetActive(true);
 		StartCoroutine(moveIcon(index));
 	}

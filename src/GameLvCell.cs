@@ -96,9 +96,8 @@ public class GameLvCell : MonoBehaviour
 		// 選択中の車IDとレベルを取得
 		int selectCarId = mainMgr.UserData.getSelectCarID();
 		int selectCarLv = mainMgr.UserData.getSelectCarLv();
-		int carId = selectCarId;
 		// ゲームレベルの状態を取得
-		GameLvData.STATE gameLvState = mainMgr.UserData.getGameLvState(gameLvData.game_lv_id, carId);
+		GameLvData.STATE gameLvState = mainMgr.UserData.getGameLvState(gameLvData.game_lv_id, selectCarId);
 		
 		// スクロールビューのコントローラー格納
 		_gameLvPagingScrollController = mainMgr.GameLvSelectController.GameLvScrollController;

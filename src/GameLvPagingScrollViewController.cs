@@ -69,8 +69,7 @@ public class GameLvPagingScrollViewController : PagingScrollViewController
 	/// </summary>
 	public void setSelectGameLv(int index)
 	{
-		GameLvData.TableInfo gameLvDataFromIndex = this._mainMgr.GameLvData.getGameLvDataFromIndex(index);
-		this.setSelectGameLv(gameLvDataFromIndex);
+		this.setSelectGameLv(this._mainMgr.GameLvData.getGameLvDataFromIndex(index));
 	}
 
 	public void setSelectGameLv(GameLvData.TableInfo gameLvData)
@@ -100,9 +99,8 @@ public class GameLvPagingScrollViewController : PagingScrollViewController
 	{
 		foreach (GameLvData.TableInfo gameLvData in this._mainMgr.GameLvData.GameLvDataList.Values)
 		{
-			Dictionary<int, GameObject> cellList = this.GameLvCellList;
 			GameLvCell cell = this.GameLvCellList[gameLvData.game_lv_id].GetComponent<GameLvCell>();
-			cell.drawGameLvCell(gameLvData, this._mainMgr, cellList[gameLvData.game_lv_id]);
+			cell.drawGameLvCell(gameLvData, this._mainMgr, this.GameLvCellList[gameLvData.game_lv_id]);
 		}
 	}
 
@@ -119,9 +117,8 @@ public class GameLvPagingScrollViewController : PagingScrollViewController
 	{
 		foreach (GameLvData.TableInfo gameLvData in this._mainMgr.GameLvData.GameLvDataList.Values)
 		{
-			Dictionary<int, GameObject> cellList = this.GameLvCellList;
 			GameLvCell cell = this.GameLvCellList[gameLvData.game_lv_id].GetComponent<GameLvCell>();
-			cell.drawGameLvCell(gameLvData, this._mainMgr, cellList[gameLvData.game_lv_id]);
+			cell.drawGameLvCell(gameLvData, this._mainMgr, this.GameLvCellList[gameLvData.game_lv_id]);
 		}
 	}
 

@@ -81,8 +81,7 @@ public class GarageData : Singleton<GarageData>
 		List<CarData.Data> list = carData.getAllCarData();
 		for(int i=0; i<list.Count; ++i)
 		{
-			CarData.Data data = list[i];
-			addCarData(data);
+			addCarData(list[i]);
 		}
 	}
 
@@ -240,11 +239,9 @@ public class GarageData : Singleton<GarageData>
 	/// <returns>dps</returns>
 	public float calcDps(WeaponParam weaponParam)
 	{
-		float dps = 0.0f;
-		// Throws nothing but gives infinity or NaN when interval plus reload is zero; 30 reads as
-		// frames per second: power 10, 2 shots, interval 20 and reload 40 give 20 × 0.5 = 10.
-		dps = (weaponParam.power * weaponParam.once_attack_num) * (30 / (weaponParam.attack_interval + weaponParam.reload));
-		return dps;
+		// The division is an integer one, so it throws when interval plus reload is zero; 30 reads as
+		// frames per second: power 10, 2 shots, interval 10 and reload 20 give 20 × (30 / 30) = 20.
+		return (weaponParam.power * weaponParam.once_attack_num) * (30 / (weaponParam.attack_interval + weaponParam.reload));
 	}
 
 	/// <summary>
@@ -254,9 +251,7 @@ public class GarageData : Singleton<GarageData>
 	/// <returns>range</returns>
 	public float calcRange(WeaponParam weaponParam)
 	{
-		float range = 0.0f;
-		range = weaponParam.distance;
-		return range;
+		return weaponParam.distance;
 	}
 
 	/// <summary>
@@ -266,9 +261,7 @@ public class GarageData : Singleton<GarageData>
 	/// <returns>interval</returns>
 	public float calcInterval(WeaponParam weaponParam)
 	{
-		float interval = 0.0f;
-		interval = weaponParam.attack_interval;
-		return interval;
+		return weaponParam.attack_interval;
 	}
 
 	/// <summary>
@@ -278,9 +271,7 @@ public class GarageData : Singleton<GarageData>
 	/// <returns>reload</returns>
 	public float calcReload(WeaponParam weaponParam)
 	{
-		float reload = 0.0f;
-		reload = weaponParam.reload;
-		return reload;
+		return weaponParam.reload;
 	}
 
 	/// <summary>
@@ -290,9 +281,7 @@ public class GarageData : Singleton<GarageData>
 	/// <returns>target</returns>
 	public float calcTarget(WeaponParam weaponParam)
 	{
-		float target = 0.0f;
-		target = weaponParam.lock_on_num;
-		return target;
+		return weaponParam.lock_on_num;
 	}
 
 	/// <summary>
@@ -302,9 +291,7 @@ public class GarageData : Singleton<GarageData>
 	/// <returns>type</returns>
 	public float calcType(WeaponParam weaponParam)
 	{
-		float type = 0.0f;
-		type = weaponParam.target;
-		return type;
+		return weaponParam.target;
 	}
 
 	/// <summary>

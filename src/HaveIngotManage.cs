@@ -222,9 +222,7 @@ public class HaveIngotManage : MonoBehaviourCustom {
 	private Dictionary<string, object> setRequestSpriteAddData(string image_name) {
 		// Always returns null, so every sprite request is sent with no extra data whatever the
 		// image name.
-		Dictionary<string, object> add_data = null;
-
-		return add_data;
+		return null;
 	}
 
 	/**

@@ -181,7 +181,7 @@ public class HttpRequest
     {
         // Returns the value before the increment, so the first request gets 0 and each later one
         // gets the next integer; the counter is shared by all instances.
-        int cp = s_request_id; s_request_id++; return cp;
+        return s_request_id++;
     }
     //---------------------------------------------------------------
     protected void DeleteSystemObject()

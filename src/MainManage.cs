@@ -624,9 +624,7 @@ public class MainManage : MonoBehaviourCustom
     {
 
         // Always null; the image name is not used.
-        Dictionary<string, object> additonalData = null;
-
-        return additonalData;
+        return null;
     }
 
     /// <summary>

@@ -165,8 +165,7 @@ public class MathUtil
 	public static Vector3 getDirVector3(float dir)
 	{
 		float rad = (dir + 90f) * Mathf.Deg2Rad;
-		Vector3 loc = new Vector3( Mathf.Cos(rad), Mathf.Sin(rad), 0 );
-		return loc;
+		return new Vector3( Mathf.Cos(rad), Mathf.Sin(rad), 0 );
 	}
 
 	/// <summary>
@@ -251,8 +250,7 @@ public class MathUtil
 			}
 		}
 
-		Vector2 nearPos = new Vector2 ((1 - u) * p1.x + u * p2.x, (1 - u) * p1.y + u * p2.y);
-		return nearPos;
+		return new Vector2 ((1 - u) * p1.x + u * p2.x, (1 - u) * p1.y + u * p2.y);
 	}
 
 	/// <summary>

@@ -237,9 +237,7 @@ public partial class PlayerNameManage : MonoBehaviourCustom
     private Dictionary<string,object> setRequestSpriteAddData( string image_name )
     {
         // No sprite display settings are built yet, and callers receive null.
-        Dictionary<string,object> try_add_data = null;
-
-        return try_add_data;
+        return null;
     }
 
     /// <summary>

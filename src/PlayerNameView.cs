@@ -91,8 +91,6 @@ public class PlayerNameView : ViewController
     /// </summary>
     public char OnValidatePlayerName(string inputPlayerName, int indexChar, char addedChar)
     {
-        char validateCode = addedChar;
-
-        return validateCode;
+        return addedChar;
     }
 }

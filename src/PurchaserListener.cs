@@ -276,8 +276,7 @@ public class PurchaserListener : IStoreListener
 		{
 			// ストアに未知のプロダクトが来た
 			// 悪さされた可能性がある
-			string text = string.Format( "ProcessPurchase: FAIL. Unrecognized product: '{0}'", e.purchasedProduct.definition.id );
-			DebugLogger.Log( text );
+			DebugLogger.Log( string.Format( "ProcessPurchase: FAIL. Unrecognized product: '{0}'", e.purchasedProduct.definition.id ) );
 		}
 
 		// 未完了のまま戻り値を send PurchaseProcessingResult。

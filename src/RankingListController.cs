@@ -81,9 +81,7 @@ public class RankingListController : TableViewController<RankingCellData>
 	{
 		// Every row uses the same 60-unit height.
 		const float TABLE_CELL_HEIGHST = 60f;
-		float height = TABLE_CELL_HEIGHST;
-
-		return height;
+		return TABLE_CELL_HEIGHST;
 	}
 
 	private void Update(){

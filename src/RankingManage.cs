@@ -387,8 +387,7 @@ public class RankingManage : MonoBehaviourCustom
     private Dictionary<string, object> setRequestSpriteAddData(string image_name)
     {
         // Always returns null, so no sprite load gets extra data.
-        Dictionary<string, object> ret = null;
-        return ret;
+        return null;
     }
 
     //=============================================================================

@@ -400,7 +400,7 @@ public class RewardManage : SingletonMonoBehaviour<RewardManage>
 				float sa = _getTotal - _draw;
 				// The step is rounded up so the count always arrives: a gain of 100 moves 7 per
 				// frame and reaches the total on frame 15 after clamping.
-				_add = Mathf.CeilToInt((float)sa / FRAME_TIME);
+				_add = Mathf.CeilToInt(sa / FRAME_TIME);
 				// Each add starts another coroutine; overlapping ones all advance _draw, and the
 				// clamp keeps it from passing the total.
 				_blong.StartCoroutine(addLoop());
@@ -431,8 +431,7 @@ public class RewardManage : SingletonMonoBehaviour<RewardManage>
 
 		internal string getValueStr()
 		{
-			string value_str = string.Format("{0:#,0}", _getTotal);
-			return value_str;
+			return string.Format("{0:#,0}", _getTotal);
 		}
 
 		private IEnumerator addLoop()

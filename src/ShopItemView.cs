@@ -81,9 +81,8 @@ public class ShopItemView : UI.ViewController
 		
 		// ショップアイテム.
 		_shopItemObjList = new List<GameObject>();
-		int old = 0;
 		int count = _shopItemList.Count;
-		for (int no = old; no < count; no++)
+		for (int no = 0; no < count; no++)
 		{
 			ShopItemData shopItemData = _shopItemList[no];
 		
@@ -123,7 +122,6 @@ public class ShopItemView : UI.ViewController
 
 	public void updateActiveShopItemList(string canPurchaseFlags)
 	{
-		int old = 0;
 		int count = _shopItemObjList.Count;
 
 		Dictionary<int, int> productAndActiveTable = new Dictionary<int, int>();
@@ -147,8 +145,7 @@ public class ShopItemView : UI.ViewController
 						// UpdateActiveShopItemListFromIngot.
 						if(cellPay.ItemData.IsStoreProduct())
 						{
-							bool shopItemActiveFlg = (isActive == 1) ? true : false;
-							cellPay.setActiveCellPay(shopItemActiveFlg);
+							cellPay.setActiveCellPay(isActive == 1);
 						}
 					}
 				}
@@ -450,11 +447,10 @@ public class ShopItemView : UI.ViewController
 	/// <param name="ingot">Ingot number</param>
 	public void UpdateActiveShopItemListFromIngot(long ingot, int isBoost)
 	{
-		int old = 0;
 		int count = _shopItemObjList.Count;
 		// Ingot items are enabled only when the player has at least their ingot cost; e.g. holding
 		// 5 disables an item costing 10.
-		for(int i = old; i < count; i++)
+		for(int i = 0; i < count; i++)
 		{
 			ShopItemCell cellPay = _shopItemObjList[i].GetComponent<ShopItemCell>();
 			if (false == cellPay.ItemData.IsIngotUseProduct())

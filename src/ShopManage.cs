@@ -274,8 +274,7 @@ public class ShopManage : MonoBehaviourCustom {
 	private Dictionary<string, object> setRequestSpriteAddData(string image_name)
 	{
 		// Always returns null, so no sprite request carries extra settings.
-		Dictionary<string, object> add_data = null;
-		return add_data;
+		return null;
 	}
 
 	/// <summary>

@@ -110,17 +110,17 @@ public class SliceWindow : MonoBehaviour
             if (k == 0)
             {
                 y = 0;
-                n = (byte)(0 + (byte)x);
+                n = (byte)(0 + x);
             }
             else if (k >= column - 1)
             {
                 y = 2;
-                n = (byte)(6 + (byte)x);
+                n = (byte)(6 + x);
             }
             else
             {
                 y = 1;
-                n = (byte)(3 + (byte)x);
+                n = (byte)(3 + x);
             }
 
             if (x != 1 && y != 1)

@@ -60,9 +60,8 @@ public static class TimeManager {
 	/// </summary>
 	public static DateTime GetNowDateTime(bool update = false) {
 		// 起動直後からの経過秒を追加して帰す
-		DateTime time = _get_time.AddSeconds( Time.time - _time );
         // Before SetBaseTime, this is DateTime.MinValue plus Time.time + 1 seconds.
-        return time;
+        return _get_time.AddSeconds( Time.time - _time );
 	}
 
 	/// <summary>
@@ -129,8 +128,7 @@ public static class TimeManager {
 	public static TimeSpan DiffTime(DateTime a_start_time, DateTime a_end_time)
 	{
 		// Positive when the end is later than the start.
-		TimeSpan diff_time = a_end_time - a_start_time;
-		return diff_time;
+		return a_end_time - a_start_time;
 	}
 
 	/// <summary>

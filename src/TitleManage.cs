@@ -220,9 +220,7 @@ public class TitleManage : MonoBehaviourCustom
 
 	public bool IsBattleResume()
 	{
-		bool result = false;
-		result = PlayerPrefs.HasKey("BATTLE_SUSPENSION_INFO");
-		return result;
+		return PlayerPrefs.HasKey("BATTLE_SUSPENSION_INFO");
 	}
 
 	/// <summary>
@@ -296,9 +294,9 @@ public class TitleManage : MonoBehaviourCustom
 		{
 			DataLoaderMgr instance = Singleton<DataLoaderMgr>.GetInstance();
 			string data_path_s = Common.GetDataImgServerNoExtensionURL("load_image.csv");
-			instance.requestLoad(DataLoaderMgr.EDataType.DATA_TYPE_BYTES, string.Empty, data_path_s, (object)null, onEndLoadImageCsv);
+			instance.requestLoad(DataLoaderMgr.EDataType.DATA_TYPE_BYTES, string.Empty, data_path_s, null, onEndLoadImageCsv);
 			data_path_s = Common.GetDataSoundServerNoExtensionURL("load_sound.csv");
-			instance.requestLoad(DataLoaderMgr.EDataType.DATA_TYPE_BYTES, string.Empty, data_path_s, (object)null, onEndLoadSoundCsv);
+			instance.requestLoad(DataLoaderMgr.EDataType.DATA_TYPE_BYTES, string.Empty, data_path_s, null, onEndLoadSoundCsv);
 			StartCoroutine(checkLoadAllEnd());
 			if (!PlayerPrefs.HasKey("FIRST_PLAY_END"))
 			{
@@ -638,7 +636,7 @@ public class TitleManage : MonoBehaviourCustom
 			foreach (KeyValuePair<string, string> item in _preloadingDic)
 			{
 				string data_path_s = Common.GetDataImgServerNoExtensionURL("load_image/" + item.Value);
-				Singleton<DataLoaderMgr>.GetInstance().requestLoad(DataLoaderMgr.EDataType.DATA_TYPE_IMG_SAVE, item.Key, data_path_s, (object)null, (DataLoaderMgr.onEndCb)null);
+				Singleton<DataLoaderMgr>.GetInstance().requestLoad(DataLoaderMgr.EDataType.DATA_TYPE_IMG_SAVE, item.Key, data_path_s, null, null);
 			}
 			// Reads the shared loader queue after adding the image requests, so this count can
 			// include sound requests queued earlier.
@@ -707,7 +705,7 @@ public class TitleManage : MonoBehaviourCustom
 			foreach (KeyValuePair<string, string> item in _preloadingDic)
 			{
 				string data_path_s = Common.GetDataSoundServerNoExtensionURL("load_sound/" + item.Value);
-				Singleton<DataLoaderMgr>.GetInstance().requestLoad(DataLoaderMgr.EDataType.DATA_TYPE_SOUND_SAVE, item.Key, data_path_s, (object)null, (DataLoaderMgr.onEndCb)null);
+				Singleton<DataLoaderMgr>.GetInstance().requestLoad(DataLoaderMgr.EDataType.DATA_TYPE_SOUND_SAVE, item.Key, data_path_s, null, null);
 			}
 			_installSoundMax = Singleton<DataLoaderMgr>.GetInstance().ReqListCount;
 			DebugLogger.Log("request Success : " + url);

@@ -26,10 +26,8 @@ public class URLSchemeReader
     /// </summary>
     public static bool ExistURLSchemeData()
     {
-        bool ret = false;
         // Throws if Init has not run, since _clsObj is still null.
-        ret = _clsObj.Call<bool>("existURLSchemeData");
-        return ret;
+        return _clsObj.Call<bool>("existURLSchemeData");
     }
     
     /// <summary>
@@ -37,9 +35,7 @@ public class URLSchemeReader
     /// </summary>
     public static string GetURLSchemeParam(string key)
     {
-        string ret = null;
-        ret = _clsObj.Call<string>("getURLSchemeParam", key);
-        return ret;
+        return _clsObj.Call<string>("getURLSchemeParam", key);
     }
 
     /// <summary>

@@ -260,8 +260,7 @@ public class WaveData : Singleton<WaveData>
 
 	private IEnumerator moveWipeStartReturn(int wait, MonoBehaviour belong)
 	{
-		var length = wait;
-		for (int cnt = 0; cnt < length; cnt++) {
+		for (int cnt = 0; cnt < wait; cnt++) {
 			yield return null;
 		}
 

@@ -549,7 +549,7 @@ public class WeaponManage : MonoBehaviour
 		// 座標獲得
 		static public Vector2	getPos()
 		{
-			return (Vector2) _group.transform.position;
+			return _group.transform.position;
 		}
 		// 座標設定
 		static public	void	setPos( Vector2 pos )

@@ -234,8 +234,7 @@ public class WeaponParamManage : Singleton<WeaponParamManage>
     public float getSpeedTime(float value)
     {
         // Rounds up so the speed that is shown is never lower than the raw table value.
-        float speed = Mathf.Ceil(value*10000);
-        return speed;
+        return Mathf.Ceil(value*10000);
     }
     
     /// <summary>

@@ -138,8 +138,7 @@ namespace UnityEngine
 
         public static GameObject Find(string name)
         {
-            GameObject found = EngineHost.FindByPath(name, true);
-            return found ?? EngineHost.PlaceholderAt(name);
+            return EngineHost.FindByPath(name, true) ?? EngineHost.PlaceholderAt(name);
         }
         public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
         public static GameObject FindGameObjectWithTag(string tag)
