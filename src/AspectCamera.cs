@@ -29,7 +29,7 @@ public class AspectCamera : MonoBehaviour
         Screen.autorotateToPortraitUpsideDown = false;
         
         QualitySettings.vSyncCount = 0;
-        Application.targetFrameRate = 30;
+        Application.targetFrameRate = GameLib.Def.FRAME_RATE;
 
         aspectRate = aspect.x / aspect.y;
         _camera = GetComponent<Camera>();

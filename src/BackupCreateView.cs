@@ -58,7 +58,7 @@ public class BackupCreateView : ViewController
 
     public void OnPressCopyButton()
     {
-        SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(5);
+        SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(AudioSeType.UI);
         UnityEngine.GUIUtility.systemCopyBuffer = this.Code;
     }
 }

@@ -60,7 +60,7 @@ public class BackupInputView : ViewController
     //入力されたコードをチェック
     public void OnPressOkButton(string code)
     {
-        SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(5);
+        SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(AudioSeType.UI);
         // An empty or null code never reaches the server; the alert is shown and the button is
         // re-enabled right away.
         if (string.IsNullOrEmpty(code))

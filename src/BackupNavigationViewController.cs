@@ -15,7 +15,7 @@ public class BackupNavigationViewController : NavigationViewController
 
 	public override void OnPressBackButton()
 	{
-		SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(5);
+		SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(CommonDefine.SeKind.BACK);
 		// With a view stacked the back button returns to the backup menu and re-enables both menu
 		// buttons that were disabled when the child view opened; otherwise it leaves for the main
 		// scene.

@@ -40,7 +40,7 @@ public class BackupView : ViewController
 	
     public void OnPressCreateButton()
     {
-        SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(5);
+        SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(AudioSeType.UI);
         // Disabled until back is pressed, so only one create request runs per visit.
         _buttonCreate.interactable = false;
         StartCoroutine(ExeCreateCode());
@@ -81,7 +81,7 @@ public class BackupView : ViewController
 
     public void OnPressInputButton()
 	{
-		SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(5);
+		SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(AudioSeType.UI);
 		// Re-enabled by the back button when the input view is popped.
 		_buttonInput.interactable = false;
 

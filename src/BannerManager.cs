@@ -238,7 +238,7 @@ public class BannerManager : SingletonMonoBehaviour<BannerManager>
 			}
 			else if (_isEnableEballBanner && _currentBannerData.BannerType == BANNER_TYPE_EBALL)
 			{
-				_banner = GameObjectFactory.create("Banner", "UI", 5, null);
+				_banner = GameObjectFactory.create("Banner", "UI", (int)Layer.UI, null);
 
 				EballBannerViewCustom eballBanner = _banner.AddComponent<EballBannerViewCustom>();
 				eballBanner.Init();
@@ -300,13 +300,13 @@ public class BannerManager : SingletonMonoBehaviour<BannerManager>
 	private void AddBannerObject(Sprite bannerSprite)
 	{
 		// バナー部分の枠を設定
-		_bannerBack = GameObjectFactory.create("BannerBack", "UI", 5, null);
+		_bannerBack = GameObjectFactory.create("BannerBack", "UI", (int)Layer.UI, null);
 		_bannerBack.transform.localPosition = new Vector3(0.0f, 3.650f, 0.0f);
 		Sprite backSprite = UnityEngine.Resources.Load<Sprite>(Common.GetResourcesBannerPath("back"));
 		SpriteRendererFactory.addSpriteRenderer(_bannerBack, backSprite, Vector3.one, "UI", 10);
 
 		// バナー広告画像を設定
-		_banner = GameObjectFactory.create("Banner", "UI", 5, null);
+		_banner = GameObjectFactory.create("Banner", "UI", (int)Layer.UI, null);
 		_banner.transform.localPosition = new Vector3(0.0f, 3.650f, 0.0f);
 		// 動的にリストインスタンスされた画像を設定
 		SpriteRenderer spriteRenderer = SpriteRendererFactory.addSpriteRenderer(_banner, bannerSprite, Vector3.one, "UI", 11);

@@ -295,7 +295,7 @@ public class BattleManage : MonoBehaviourCustom {
 		_battleTimeManage.startGame();
 
 		//ゲーム開始演出
-		int	play_bgm	= 1;	//ゲーム曲
+		int	play_bgm	= AudioBgmType.BATTLE_GO;	//ゲーム曲
 		bool	isTurningPoint	= false;
 		bool	isFinalPoint	= false;
 		bool	isReturn		= false;
@@ -318,7 +318,7 @@ public class BattleManage : MonoBehaviourCustom {
 		}
 		//リザルト曲
 		if( isReturn == true || endCode != 0 ) {
-			play_bgm	= 2;
+			play_bgm	= AudioBgmType.BATTLE_RETURN;
 		}
 		//該当するBGMを再生する
 		AudioManage.GetInstance().playBgm( play_bgm );
@@ -552,24 +552,24 @@ public class BattleManage : MonoBehaviourCustom {
 
 		//武器攻撃音＋武器着弾時音
 		Dictionary<int, Dictionary<int, string>>	audioClipData = new Dictionary<int, Dictionary<int, string>>() {
-			{ 3, new Dictionary<int, string>() {
+			{ AudioSeType.OBJECT_DEAD, new Dictionary<int, string>() {
 				{ 0, "se_object_dead_0" } }
 			},
-			{ 4, new Dictionary<int, string>() {
+			{ AudioSeType.OBJECT_BOMB, new Dictionary<int, string>() {
 				{ 0, "se_object_bomb_0" } }
 			},
-			{ 1, new Dictionary<int, string>() {
+			{ AudioSeType.WEAPON_SHOT, new Dictionary<int, string>() {
 				[(int)weaponParamList[0].type] = "se_weapon_" + weaponParamList[0].type,
 				[(int)weaponParamList[1].type] = "se_weapon_" + weaponParamList[1].type }
 			},
-			{ 2, new Dictionary<int, string>() {
+			{ AudioSeType.BULLET_HIT, new Dictionary<int, string>() {
 				[(int)weaponParamList[0].attribute] = "se_hit_" + weaponParamList[0].attribute,
 				[(int)weaponParamList[1].attribute] = "se_hit_" + weaponParamList[1].attribute }
 			},
-			{ 5, new Dictionary<int, string>() {
-				{ 1, "se_ui_" + 1 } }
+			{ AudioSeType.UI, new Dictionary<int, string>() {
+				{ AudioSeType.BUTTON_NO, "se_ui_" + 1 } }
 			},
-			{ 6, new Dictionary<int, string>() {
+			{ AudioSeType.EFFECT, new Dictionary<int, string>() {
 				{ 0, "se_effect_1" },
 				{ 1, "se_effect_2" },
 				{ 2, "se_effect_3" } }
@@ -721,7 +721,7 @@ public class BattleManage : MonoBehaviourCustom {
 		//ファイナル
 		} else {
 			//最後の宝
-			GameObject	go		= GameObjectFactory.create( "FinalTreasure", "UI", 5, null );
+			GameObject	go		= GameObjectFactory.create( "FinalTreasure", "UI", (int)Layer.UI, null );
 			_finalTreasure			= SpriteRendererFactory.addSpriteRenderer( go, (Sprite)StockImageData.GetInstance().getLoadSpriteData( "drop_20" + UserData.GetInstance().SelectGameLv ), Vector3.one, "UI", -1 );
 			go.transform.position	= new Vector3( 0, 1, 0 );
 
@@ -759,7 +759,7 @@ public class BattleManage : MonoBehaviourCustom {
 	//=================================================
 	private void onButtonSelect( int select ) {
 		// The click sound plays before the duplicate check, so a repeat tap still plays it.
-		AudioManage.GetInstance().playSe( 5, 1 );
+		AudioManage.GetInstance().playSe( AudioSeType.UI, AudioSeType.BUTTON_NO );
 		//選択しているなら何もしない
 		if( _selectTurningButtonNo != -1 ) {
 			return;
@@ -827,19 +827,19 @@ public class BattleManage : MonoBehaviourCustom {
 		Sprite	sp = Resources.Load<Sprite>( Common.GetResourcesUiButtonPath( "turning_point_button" + type ) );
 
 		//パネルウィンドウ
-		GameObject					go						= GameObjectFactory.create( "SelectGroup" + no, "UI", 5, group_parent );
+		GameObject					go						= GameObjectFactory.create( "SelectGroup" + no, "UI", (int)Layer.UI, group_parent );
 		Common.addComponent<RectTransform>( go );
 		CanvasGroup					canvasGroup				= Common.addComponent<CanvasGroup>( go );
 
 		//パネル影
-		GameObject					shadow_go	= GameObjectFactory.create( "Select" + no + "Shadow", "UI", 5, go.transform );
+		GameObject					shadow_go	= GameObjectFactory.create( "Select" + no + "Shadow", "UI", (int)Layer.UI, go.transform );
 		Common.addComponent<RectTransform>( shadow_go );
 		Image						shadowImage	= UIImageFactory.addImage( shadow_go, sp, Vector3.one, false );
 		shadowImage.color				= new Color(0,0,0,0.5f);
 		shadow_go.transform.localPosition	= adjPos;
 
 		//ボタン作成
-		Button						button	= UIButtonFactory.create( "Select" + no, "UI", 5, sp, button_text, 20, Color.white, Color.black, pos, go.transform, onButtonSelect, no );
+		Button						button	= UIButtonFactory.create( "Select" + no, "UI", (int)Layer.UI, sp, button_text, 20, Color.white, Color.black, pos, go.transform, onButtonSelect, no );
 		ColorBlock	colorBlock				= button.colors;
 		colorBlock.disabledColor			= Color.white;
 		button.colors						= colorBlock;
@@ -851,7 +851,7 @@ public class BattleManage : MonoBehaviourCustom {
 			GameObject					textGo	= Common.getChildGameObject( button.transform, "Select" + no + "Text" );
 			textGo.transform.localPosition		= new Vector3(0, -55, 0);
 
-			GameObjectFactory.createGameObjectUIImage( "ButtonImage", "UI", 5, sprite, Color.white, new Vector3(0, 20, 0), new Vector2(0.5f, 0.5f), Vector3.one, false, button.transform );
+			GameObjectFactory.createGameObjectUIImage( "ButtonImage", "UI", (int)Layer.UI, sprite, Color.white, new Vector3(0, 20, 0), new Vector2(0.5f, 0.5f), Vector3.one, false, button.transform );
 		}
 		return turnBtnCs;
 	}
@@ -885,8 +885,8 @@ public class BattleManage : MonoBehaviourCustom {
 
 		//走行距離情報
 		GameObject					distance_go	= _remainingDistanceGroup.gameObject;
-		Transform					window		= GameObjectFactory.createGameObjectUIImage( "DistanceWindow", "UI", 5, (Sprite)StockImageData.GetInstance().getLoadSpriteData( "wave_window" ), false, distance_go.transform ).transform;
-		GameObject					distGo		= GameObjectFactory.createUI( "DistanceText", "UI", 5, window );
+		Transform					window		= GameObjectFactory.createGameObjectUIImage( "DistanceWindow", "UI", (int)Layer.UI, (Sprite)StockImageData.GetInstance().getLoadSpriteData( "wave_window" ), false, distance_go.transform ).transform;
+		GameObject					distGo		= GameObjectFactory.createUI( "DistanceText", "UI", (int)Layer.UI, window );
 		RectTransform				rect		= distGo.GetComponent<RectTransform>();
 		rect.localPosition = Vector3.zero;
 		rect.sizeDelta			= new Vector2(100, 40);
@@ -901,14 +901,14 @@ public class BattleManage : MonoBehaviourCustom {
 		//容量オーバーの場合ペナルティを追加する
 		if( RewardManage.GetInstance().isCapacityOver() == true ) {
 			GameObject					penalty_go	= _penaltyGroup.gameObject;
-			window		= GameObjectFactory.createGameObjectUIImage( "PenaltyWindow", "UI", 5, (Sprite)StockImageData.GetInstance().getLoadSpriteData( "wave_window" ), false, penalty_go.transform ).transform;
-			distGo		= GameObjectFactory.createUI( "PenaltyText", "UI", 5, window );
+			window		= GameObjectFactory.createGameObjectUIImage( "PenaltyWindow", "UI", (int)Layer.UI, (Sprite)StockImageData.GetInstance().getLoadSpriteData( "wave_window" ), false, penalty_go.transform ).transform;
+			distGo		= GameObjectFactory.createUI( "PenaltyText", "UI", (int)Layer.UI, window );
 			rect		= distGo.GetComponent<RectTransform>();
 			rect.localPosition	= new Vector3( 0, 20, 0 );
 			rect.sizeDelta		= new Vector2( 350, 60 );
 			Text	penarty_text	= UITextFactory.addText( distGo, TextData.GetInstance().data[ "BATTLE_CAPACITY_OVER" ], 30, Color.white, Color.black, TextAnchor.MiddleCenter );
 			penarty_text.alignment	= TextAnchor.MiddleCenter;
-			GameObjectFactory.createGameObjectUIText( "SpeedDown", "UI", 5, TextData.GetInstance().data[ "BATTLE_CAPACITY_OVER_SPEED_DOWN" ], new Vector2( 350, 60 ), 40, TextAnchor.MiddleCenter, Color.white, new Vector3( 0, -18, 0 ), Vector2.one * 0.5f, Vector3.one, Color.red, window );
+			GameObjectFactory.createGameObjectUIText( "SpeedDown", "UI", (int)Layer.UI, TextData.GetInstance().data[ "BATTLE_CAPACITY_OVER_SPEED_DOWN" ], new Vector2( 350, 60 ), 40, TextAnchor.MiddleCenter, Color.white, new Vector3( 0, -18, 0 ), Vector2.one * 0.5f, Vector3.one, Color.red, window );
 			((RectTransform)window).sizeDelta	= new Vector2( 450, 85 );
 			window.localPosition	= new Vector3(0, 220, 0);
 			StartCoroutine( showPenaltyWindow( window ) );

@@ -112,7 +112,7 @@ public class BoostManage : MonoBehaviour {
     ingotUseBoostApi.Startup();
     ingotUseBoostApi.Request = new IngotUseBoostApi.IngotUseBoostRequest();
     // Sends a fixed id of 3 with every boost purchase request.
-    ingotUseBoostApi.Request.ingotUseId = 3;
+    ingotUseBoostApi.Request.ingotUseId = GameLib.Def.INGOT_USE_ID_BOOST;
 
     StartCoroutine(ingotUseBoostApi.RequestStart());
     // Waits with no timeout and with no check of the HTTP result, so the response below is used as

@@ -148,15 +148,15 @@ public class CarCell : MonoBehaviour {
 
 	public GameObject createWeaponWindow(int weaponIndex, MainManage mainMgr) {
 
-		GameObject parentObj = UISliceWindowFactory.create(mainMgr.WindowBody, "UI", 5,
+		GameObject parentObj = UISliceWindowFactory.create(mainMgr.WindowBody, "UI", (int)Layer.UI,
 			new Vector2(180, 150), string.Empty, 14,
 			TextAnchor.LowerCenter, Color.black, Color.white,
-			weaponIndex == 0 ? new Vector3(-90.0f, -157, 0) : new Vector3(90.0f, -157, 0),
+			weaponIndex == GameLib.Def.WEAPON_MAIN_INDEX ? new Vector3(-90.0f, -157, 0) : new Vector3(90.0f, -157, 0),
 			new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f),
 			Vector3.one, base.gameObject.transform);
 
-		UISliceWindowFactory.create(mainMgr.WindowHeader, "UI", 5,
-			new Vector2(180, 32), weaponIndex == 0 ? mainMgr.TextData.getTextData("GARAGE_LABEL_WEAPON_MAIN")
+		UISliceWindowFactory.create(mainMgr.WindowHeader, "UI", (int)Layer.UI,
+			new Vector2(180, 32), weaponIndex == GameLib.Def.WEAPON_MAIN_INDEX ? mainMgr.TextData.getTextData("GARAGE_LABEL_WEAPON_MAIN")
 								  : mainMgr.TextData.getTextData("GARAGE_LABEL_WEAPON_SUB"), 14,
 			TextAnchor.MiddleCenter, Color.white, Color.black,
 			new Vector3(0, -6.0f, 0),
@@ -184,14 +184,14 @@ public class CarCell : MonoBehaviour {
 		if (carInfo.weaponList.Count >= 1) {
 			// Weapon windows are created once here. updateCarCell reuses them by looking children
 			// up by name, so the names given in drawWeaponParameter must stay in sync with it.
-			this._weaponMainWindowObj = createWeaponWindow (0, mainMgr);
-			this.drawWeaponParameter(0, carInfo.weaponList[0], mainMgr, this._weaponMainWindowObj);
+			this._weaponMainWindowObj = createWeaponWindow (GameLib.Def.WEAPON_MAIN_INDEX, mainMgr);
+			this.drawWeaponParameter(GameLib.Def.WEAPON_MAIN_INDEX, carInfo.weaponList[0], mainMgr, this._weaponMainWindowObj);
 		}
 
 		// サブ武器反映
 		if (carInfo.weaponList.Count >= 2) {
-			this._weaponSubWindowObj = createWeaponWindow (1, mainMgr);
-			this.drawWeaponParameter(1, carInfo.weaponList[1], mainMgr, this._weaponSubWindowObj);
+			this._weaponSubWindowObj = createWeaponWindow (GameLib.Def.WEAPON_SUB_INDEX, mainMgr);
+			this.drawWeaponParameter(GameLib.Def.WEAPON_SUB_INDEX, carInfo.weaponList[1], mainMgr, this._weaponSubWindowObj);
 		}
 
 		this.drawButton((int)carInfo.carData.car_id, carInfo.carData.lv, mainMgr);
@@ -260,9 +260,9 @@ public class CarCell : MonoBehaviour {
 		UITextFactory.setTextUI(this._labelCarMaxLoadValue.gameObject, carData.capacity.ToString());
 
 		// 各パラメータ毎の最大値は防御力が5810、スピードが2310、最大積載量が65
-		float defenceRatio = (carData.hp_max >= 5810) ? 1.0f : ((float)carData.hp_max / 5810.0f);
-		float speedRatio =  (carData.speed_base >= 2310) ? 1.0f : ((float)(carData.speed_base) / 2310.0f);
-		float maxLoadRatio = (carData.capacity >= 65) ? 1.0f : ((float)(carData.capacity) / 65.0f);
+		float defenceRatio = (carData.hp_max >= GameLib.Def.MAX_CAR_PARAM_HP_GAUGE) ? 1.0f : ((float)carData.hp_max / GameLib.Def.MAX_CAR_PARAM_HP_GAUGE);
+		float speedRatio =  (carData.speed_base >= GameLib.Def.MAX_CAR_PARAM_SPEED_GAUGE) ? 1.0f : ((float)(carData.speed_base) / GameLib.Def.MAX_CAR_PARAM_SPEED_GAUGE);
+		float maxLoadRatio = (carData.capacity >= GameLib.Def.MAX_CAR_PARAM_CAPACITY_GAUGE) ? 1.0f : ((float)(carData.capacity) / GameLib.Def.MAX_CAR_PARAM_CAPACITY_GAUGE);
 		this._imageCarDefenceGauge.gameObject.transform.localScale = new Vector3(defenceRatio, 1.0f, 1.0f);
 		this._imageCarSpeedGauge.gameObject.transform.localScale = new Vector3(speedRatio, 1.0f, 1.0f);
 		this._imageCarMaxLoadGauge.gameObject.transform.localScale = new Vector3(maxLoadRatio, 1.0f, 1.0f);	
@@ -271,14 +271,14 @@ public class CarCell : MonoBehaviour {
 	public void drawWeaponParameter(int weaponIndex, WeaponParam weaponParam, MainManage mainMgr, GameObject parentObj) {
 
 		// 武器名
-		GameObjectFactory.createGameObjectUIText(weaponIndex == 0 ? "LabelMainWeaponName" : "LabelSubWeaponName", "UI", 5, weaponParam.name,
+		GameObjectFactory.createGameObjectUIText(weaponIndex == GameLib.Def.WEAPON_MAIN_INDEX ? "LabelMainWeaponName" : "LabelSubWeaponName", "UI", (int)Layer.UI, weaponParam.name,
 			new Vector2(180, 30), 16, TextAnchor.MiddleCenter, Color.black, new Vector3(0f, 20f, 0f),
 			new Vector2(0.5f, 0.5f), Vector3.one, parentObj.transform);
 
 		List<Sprite> spriteList = Common.sliceTexture2D(mainMgr.LoadTextureList["main_ui_window_ui_tensen00"] as Texture2D, 180, 8, new Vector2(0.5f, 0.5f));
 
 		// 下線		
-		GameObjectFactory.createGameObjectUIImage("ImageWeaponNameUnderLine", "UI", 5, spriteList[0],
+		GameObjectFactory.createGameObjectUIImage("ImageWeaponNameUnderLine", "UI", (int)Layer.UI, spriteList[0],
 			new Vector3(0f, 4.5f, 0f), Vector3.one, true, parentObj.transform);
 
 		// 色
@@ -289,50 +289,50 @@ public class CarCell : MonoBehaviour {
 		// Linear map of attack onto a bar width of 5 to 80. For example, attack 0 gives 5, attack
 		// 10000 gives 42.5, and attack 20000 or more is clamped to 80. Keep this in step with the
 		// same formula in updateWeaponParameter.
-		float attackValue = (attack / 20000.0f) * 75.0f + 5.0f;
+		float attackValue = (attack / GameLib.Def.MAX_WEAPON_PARAM_ATTACK_GAUGE) * 75.0f + 5.0f;
 		if (attackValue > 80.0f) attackValue = 80.0f;
-		GameObjectFactory.createGameObjectUIText(weaponIndex == 0 ? "LabelMainWeaponAttack" : "LabelSubWeaponAttack", "UI", 5, mainMgr.TextData.getTextData("GARAGE_LABEL_WEAPON_PARAM_ATTACK"),
+		GameObjectFactory.createGameObjectUIText(weaponIndex == GameLib.Def.WEAPON_MAIN_INDEX ? "LabelMainWeaponAttack" : "LabelSubWeaponAttack", "UI", (int)Layer.UI, mainMgr.TextData.getTextData("GARAGE_LABEL_WEAPON_PARAM_ATTACK"),
 			new Vector2(70, 30), 16, TextAnchor.MiddleRight, Color.black, new Vector3(-15f, -13f, 0f),
 			new Vector2(1f, 0.5f), Vector3.one, parentObj.transform);
-		GameObjectFactory.createGameObjectUIImage(weaponIndex == 0 ? "ImageMainWeaponAttackGauge" : "ImageSubWeaponAttackGauge", "UI", 5, null,
+		GameObjectFactory.createGameObjectUIImage(weaponIndex == GameLib.Def.WEAPON_MAIN_INDEX ? "ImageMainWeaponAttackGauge" : "ImageSubWeaponAttackGauge", "UI", (int)Layer.UI, null,
 			new Vector2(attackValue, 15f), color, new Vector3(-0f, -13f, 0f),
 			new Vector2(0f, 0.5f), Vector3.one, true, parentObj.transform);
 
-		if (weaponIndex == 0) {
+		if (weaponIndex == GameLib.Def.WEAPON_MAIN_INDEX) {
 			string rangeStr = string.Empty;
 			float rangeValue = 0.0f;
-			if (weaponParam.type == 4) {
+			if (weaponParam.type == GameLib.Def.WEAPON_TYPE_FLAME) {
 				rangeStr = mainMgr.TextData.getTextData("GARAGE_LABEL_WEAPON_PARAM_DISTANCE");
 				float range = mainMgr.GarageData.calcRange(weaponParam);
 				// Scales the fixed 80-wide distance gauge. For example, range 750 gives a scale of
 				// 0.5, and 1500 or more fills it. Weapons other than type 4 keep scale 0, so the
 				// bar is present but has no width, and the label stays empty.
-				rangeValue =  (range >= 1500.0f) ? 1.0f : (range / 1500.0f);
+				rangeValue =  (range >= GameLib.Def.MAX_WEAPON_PARAM_DISTANCE_GAUGE) ? 1.0f : (range / GameLib.Def.MAX_WEAPON_PARAM_DISTANCE_GAUGE);
 			}
-			GameObjectFactory.createGameObjectUIText("LabelMainWeaponDistance", "UI", 5, rangeStr,
+			GameObjectFactory.createGameObjectUIText("LabelMainWeaponDistance", "UI", (int)Layer.UI, rangeStr,
 				new Vector2(70, 30), 16, TextAnchor.MiddleRight, Color.black, new Vector3(-15f, -33f, 0f),
 				new Vector2(1f, 0.5f), Vector3.one, parentObj.transform);
-			GameObjectFactory.createGameObjectUIImage("ImageMainWeaponDistanceGauge", "UI", 5, null,
+			GameObjectFactory.createGameObjectUIImage("ImageMainWeaponDistanceGauge", "UI", (int)Layer.UI, null,
 				new Vector2(80, 15f), color, new Vector3(-0f, -33f, 0f),
 				new Vector2(0f, 0.5f), new Vector3(rangeValue, 1f, 1f), true, parentObj.transform);
 
 			float interval = mainMgr.GarageData.calcInterval(weaponParam);
 			// The interval is divided by 30 before display. For example, 45 shows as "1.5"
 			// followed by the time unit. The format keeps at most three decimals.
-			string intervalStr = string.Format("{0:0.###}({1})", interval/30f, mainMgr.TextData.getTextData("GARAGE_LABEL_WEAPON_PARAM_TIME"));
-			GameObjectFactory.createGameObjectUIText("LabelMainWeaponInterval", "UI", 5, mainMgr.TextData.getTextData("GARAGE_LABEL_WEAPON_PARAM_INTERVAL"),
+			string intervalStr = string.Format("{0:0.###}({1})", interval/GameLib.Def.FRAME_RATE, mainMgr.TextData.getTextData("GARAGE_LABEL_WEAPON_PARAM_TIME"));
+			GameObjectFactory.createGameObjectUIText("LabelMainWeaponInterval", "UI", (int)Layer.UI, mainMgr.TextData.getTextData("GARAGE_LABEL_WEAPON_PARAM_INTERVAL"),
 				new Vector2(70, 30), 16, TextAnchor.MiddleRight, Color.black, new Vector3(-15f, -53f, 0f),
 				new Vector2(1f, 0.5f), Vector3.one, parentObj.transform);
-			GameObjectFactory.createGameObjectUIText("LabelMainWeaponIntervalValue", "UI", 5, intervalStr,
+			GameObjectFactory.createGameObjectUIText("LabelMainWeaponIntervalValue", "UI", (int)Layer.UI, intervalStr,
 				new Vector2(80, 30), 16, TextAnchor.MiddleLeft, color, new Vector3(0f, -53f, 0f),
 				new Vector2(0f, 0.5f), Vector3.one, parentObj.transform);
 		} else {
 			float reload = mainMgr.GarageData.calcReload(weaponParam);
-			string reloadStr = string.Format("{0:0.###}({1})", reload / 30f, mainMgr.TextData.getTextData("GARAGE_LABEL_WEAPON_PARAM_TIME"));
-			GameObjectFactory.createGameObjectUIText("LabelSubWeaponReload", "UI", 5, mainMgr.TextData.getTextData("GARAGE_LABEL_WEAPON_PARAM_RELOAD"),
+			string reloadStr = string.Format("{0:0.###}({1})", reload / GameLib.Def.FRAME_RATE, mainMgr.TextData.getTextData("GARAGE_LABEL_WEAPON_PARAM_TIME"));
+			GameObjectFactory.createGameObjectUIText("LabelSubWeaponReload", "UI", (int)Layer.UI, mainMgr.TextData.getTextData("GARAGE_LABEL_WEAPON_PARAM_RELOAD"),
 				new Vector2(70, 30), 16, TextAnchor.MiddleRight, Color.black, new Vector3(-15f, -56f, 0f),
 				new Vector2(1f, 0.5f), Vector3.one, parentObj.transform);
-			GameObjectFactory.createGameObjectUIText("LabelSubWeaponReloadValue", "UI", 5, reloadStr,
+			GameObjectFactory.createGameObjectUIText("LabelSubWeaponReloadValue", "UI", (int)Layer.UI, reloadStr,
 				new Vector2(80, 30), 16, TextAnchor.MiddleLeft, color, new Vector3(0f, -56f, 0f),
 				new Vector2(0f, 0.5f), Vector3.one, parentObj.transform);
 
@@ -340,15 +340,15 @@ public class CarCell : MonoBehaviour {
 			string targetValueStr = string.Empty;
 			// The lock-on count is shown only for types 6 and 7. Other sub weapons get empty label
 			// and value text, but the objects still exist so that updates can find them.
-			if (weaponParam.type == 6 || weaponParam.type == 7) {
+			if (weaponParam.type == GameLib.Def.WEAPON_TYPE_MISSILE || weaponParam.type == GameLib.Def.WEAPON_TYPE_RAY) {
 				targetStr = mainMgr.TextData.getTextData("GARAGE_LABEL_WEAPON_PARAM_LOCKON_NUM");
 				float target = mainMgr.GarageData.calcTarget(weaponParam);
 				targetValueStr = string.Format("{0}({1})", target, mainMgr.TextData.getTextData("GARAGE_LABEL_WEAPON_PARAM_UNIT"));
 			}
-			GameObjectFactory.createGameObjectUIText("LabelSubWeaponLockonNum", "UI", 5, targetStr,
+			GameObjectFactory.createGameObjectUIText("LabelSubWeaponLockonNum", "UI", (int)Layer.UI, targetStr,
 				new Vector2(70, 30), 16, TextAnchor.MiddleRight, Color.black, new Vector3(-15f, -33f, 0f),
 				new Vector2(1f, 0.5f), Vector3.one, parentObj.transform);
-			GameObjectFactory.createGameObjectUIText("LabelSubWeaponLockonNumValue", "UI", 5, targetValueStr,
+			GameObjectFactory.createGameObjectUIText("LabelSubWeaponLockonNumValue", "UI", (int)Layer.UI, targetValueStr,
 				new Vector2(80, 30), 16, TextAnchor.MiddleLeft, color, new Vector3(0f, -33f, 0f),
 				new Vector2(0f, 0.5f), Vector3.one, parentObj.transform);
 		}
@@ -523,7 +523,7 @@ public class CarCell : MonoBehaviour {
 			// state changes. Without the clear, one tap would fire several buy or upgrade actions.
 			this._carButton.onClick.RemoveAllListeners ();
 			this._carButton.onClick.AddListener (()=>{
-				SingletonMonoBehaviour<AudioManage>.GetInstance().playSe (5, 1);
+				SingletonMonoBehaviour<AudioManage>.GetInstance().playSe (AudioSeType.UI, AudioSeType.BUTTON_NO);
 
 				carButtonAction();
 			});	
@@ -552,7 +552,7 @@ public class CarCell : MonoBehaviour {
 			// carId, carLv and state as they were at this draw.
 			this._rideButton.onClick.RemoveAllListeners();
 			this._rideButton.onClick.AddListener(()=>{
-				SingletonMonoBehaviour<AudioManage>.GetInstance().playSe (5, 1);
+				SingletonMonoBehaviour<AudioManage>.GetInstance().playSe (AudioSeType.UI, AudioSeType.BUTTON_NO);
 				scrollController.setSelectCarId(carId, carLv, mainMgr, state);
 			});
 		}
@@ -573,22 +573,22 @@ public class CarCell : MonoBehaviour {
 			// The window is created only on the first update where the weapon exists. If
 			// weaponList later shrinks, the existing window is left unchanged.
 			if (this._weaponMainWindowObj == null) {
-				this._weaponMainWindowObj = createWeaponWindow (0, mainMgr);
-				this.drawWeaponParameter (0, carInfo.weaponList [0], mainMgr, this._weaponMainWindowObj);
+				this._weaponMainWindowObj = createWeaponWindow (GameLib.Def.WEAPON_MAIN_INDEX, mainMgr);
+				this.drawWeaponParameter (GameLib.Def.WEAPON_MAIN_INDEX, carInfo.weaponList [0], mainMgr, this._weaponMainWindowObj);
 			}
 			else {
-				this.updateWeaponParameter(0, carInfo.weaponList[0], mainMgr, this._weaponMainWindowObj);
+				this.updateWeaponParameter(GameLib.Def.WEAPON_MAIN_INDEX, carInfo.weaponList[0], mainMgr, this._weaponMainWindowObj);
 			}
 		}
 
 		// サブ武器反映
 		if (carInfo.weaponList.Count >= 2) {
 			if (this._weaponSubWindowObj == null) {
-				this._weaponSubWindowObj = createWeaponWindow (1, mainMgr);
-				this.drawWeaponParameter (1, carInfo.weaponList [1], mainMgr, this._weaponSubWindowObj);
+				this._weaponSubWindowObj = createWeaponWindow (GameLib.Def.WEAPON_SUB_INDEX, mainMgr);
+				this.drawWeaponParameter (GameLib.Def.WEAPON_SUB_INDEX, carInfo.weaponList [1], mainMgr, this._weaponSubWindowObj);
 			}
 			else {
-				this.updateWeaponParameter (1, carInfo.weaponList [1], mainMgr, this._weaponSubWindowObj);
+				this.updateWeaponParameter (GameLib.Def.WEAPON_SUB_INDEX, carInfo.weaponList [1], mainMgr, this._weaponSubWindowObj);
 			}
 		}
 		this.drawButton((int)carInfo.carData.car_id, carInfo.carData.lv, mainMgr);
@@ -604,41 +604,41 @@ public class CarCell : MonoBehaviour {
 	public void updateWeaponParameter(int weaponIndex, WeaponParam weaponParam, MainManage mainMgr, GameObject parentObj) {
 
 		// 武器名
-		GameObject weaponName =  Common.getFindGameObject(parentObj, weaponIndex == 0 ? "LabelMainWeaponName" : "LabelSubWeaponName");
+		GameObject weaponName =  Common.getFindGameObject(parentObj, weaponIndex == GameLib.Def.WEAPON_MAIN_INDEX ? "LabelMainWeaponName" : "LabelSubWeaponName");
 		UITextFactory.setTextUI(weaponName, weaponParam.name);
 
 		// Attack
 		float attack = mainMgr.GarageData.calcAttack(weaponParam);
 		// Same attack-to-width mapping as drawWeaponParameter: 5 + attack/20000*75, clamped to 80.
 		// Here it resizes the existing gauge instead of creating one.
-		float attackValue = (attack / 20000.0f) * 75.0f + 5.0f;
+		float attackValue = (attack / GameLib.Def.MAX_WEAPON_PARAM_ATTACK_GAUGE) * 75.0f + 5.0f;
 		if (attackValue > 80.0f) attackValue = 80.0f;
-		GameObject attackGauge = Common.getFindGameObject(parentObj, weaponIndex == 0 ? "ImageMainWeaponAttackGauge" : "ImageSubWeaponAttackGauge");
+		GameObject attackGauge = Common.getFindGameObject(parentObj, weaponIndex == GameLib.Def.WEAPON_MAIN_INDEX ? "ImageMainWeaponAttackGauge" : "ImageSubWeaponAttackGauge");
 		RectTransform attackRect = attackGauge.GetComponent<RectTransform>();
 		attackRect.sizeDelta = new Vector2(attackValue, 15f);
 
-		if (weaponIndex == 0) {
+		if (weaponIndex == GameLib.Def.WEAPON_MAIN_INDEX) {
 			float rangeValue = 0.0f;
-			if (weaponParam.type == 4) {
+			if (weaponParam.type == GameLib.Def.WEAPON_TYPE_FLAME) {
 				float range = mainMgr.GarageData.calcRange(weaponParam);
-				rangeValue =  (range >= 1500.0f) ? 1.0f : (range / 1500.0f);
+				rangeValue =  (range >= GameLib.Def.MAX_WEAPON_PARAM_DISTANCE_GAUGE) ? 1.0f : (range / GameLib.Def.MAX_WEAPON_PARAM_DISTANCE_GAUGE);
 			}
 			GameObject rangeGauge = Common.getFindGameObject(parentObj, "ImageMainWeaponDistanceGauge");
 			rangeGauge.transform.localScale = new Vector3 (rangeValue, 1f, 1f);
 
 			float interval = mainMgr.GarageData.calcInterval(weaponParam);
-			string intervalStrLocal = string.Format("{0:0.###}({1})", interval/30f, mainMgr.TextData.getTextData("GARAGE_LABEL_WEAPON_PARAM_TIME"));
+			string intervalStrLocal = string.Format("{0:0.###}({1})", interval/GameLib.Def.FRAME_RATE, mainMgr.TextData.getTextData("GARAGE_LABEL_WEAPON_PARAM_TIME"));
 			GameObject intervalObj =  Common.getFindGameObject(parentObj, "LabelMainWeaponIntervalValue");
 			UITextFactory.setTextUI (intervalObj, intervalStrLocal);
 
 		} else {
 			float reload = mainMgr.GarageData.calcReload(weaponParam);
-			string reloadStr = string.Format("{0:0.###}({1})", reload/30f, mainMgr.TextData.getTextData("GARAGE_LABEL_WEAPON_PARAM_TIME"));
+			string reloadStr = string.Format("{0:0.###}({1})", reload/GameLib.Def.FRAME_RATE, mainMgr.TextData.getTextData("GARAGE_LABEL_WEAPON_PARAM_TIME"));
 			GameObject reloadObj = Common.getFindGameObject(parentObj, "LabelSubWeaponReloadValue");
 			UITextFactory.setTextUI (reloadObj, reloadStr);
 
 			string targetValueStr = string.Empty;
-			if (weaponParam.type == 6 || weaponParam.type == 7) {
+			if (weaponParam.type == GameLib.Def.WEAPON_TYPE_MISSILE || weaponParam.type == GameLib.Def.WEAPON_TYPE_RAY) {
 				float target = mainMgr.GarageData.calcTarget(weaponParam);
 				targetValueStr = string.Format("{0}({1})", target, mainMgr.TextData.getTextData("GARAGE_LABEL_WEAPON_PARAM_UNIT"));
 			}
@@ -655,7 +655,7 @@ public class CarCell : MonoBehaviour {
 			yield break;
 		}
 		
-		if (this._carInfo.carData.car_type == 0) {
+		if (this._carInfo.carData.car_type == GameLib.Def.CAR_TYPE_CAR) {
 			while (true) {
 				Vector3 localPos = this._imageCar1.gameObject.transform.localPosition;
 				// car_type 0 toggles y between 0 and 2 every 0.1 s, which reads as a fast
@@ -664,7 +664,7 @@ public class CarCell : MonoBehaviour {
 				yield return new WaitForSeconds (0.1f);
 			}
 		}
-		else if (this._carInfo.carData.car_type == 1 || this._carInfo.carData.car_type == 2) {
+		else if (this._carInfo.carData.car_type == GameLib.Def.CAR_TYPE_HUMAN || this._carInfo.carData.car_type == GameLib.Def.CAR_TYPE_ELEPHANT) {
 			while (true) {
 				// car_types 1 and 2 follow a 1.6 s cycle of y 1, 2, 3, 2, 1, 1, holding longer at
 				// the top and bottom. car_types other than 0 to 2 get no motion at all.

@@ -133,7 +133,7 @@ public class CarPagingScrollViewController : UI.PagingScrollViewController
 			}
 			// The cell is created under the scroll content parent, so the order of creation is
 			// also the order of the pages.
-			GameObject[] carCellObjList = GameObjectFactory.createFromPrefab("CarCell", "ObjCarCell", 1, "UI", 5, _scrollContentParentObj.transform);
+			GameObject[] carCellObjList = GameObjectFactory.createFromPrefab("CarCell", "ObjCarCell", 1, "UI", (int)Layer.UI, _scrollContentParentObj.transform);
 			_carCellList.Add(carId, carCellObjList[0]);
 			CarCell carCell = _carCellList[carId].GetComponent<CarCell>();
 			carCell.drawCarCell(carDataList[carId][carLv], _mainMgr);

@@ -307,7 +307,7 @@ public class ClearBonusManage : MonoBehaviourCustom
         {
             this._loadScene.endLoading();
             // BGM再生
-            SingletonMonoBehaviour<AudioManage>.GetInstance().playBgm(4);
+            SingletonMonoBehaviour<AudioManage>.GetInstance().playBgm(AudioBgmType.CLEAR_BONUS);
         }
 	}
 
@@ -444,15 +444,15 @@ public class ClearBonusManage : MonoBehaviourCustom
 		Dictionary<int, Dictionary<int, string>> audio_dic_map = new Dictionary<int, Dictionary<int, string>>();
 
         Dictionary<int, string> dic = new Dictionary<int, string>();
-        dic.Add(1, "se_ui_1");
-        dic.Add(2, "se_ui_2");
-        audio_dic_map.Add(5, dic);
+        dic.Add(AudioSeType.BUTTON_NO, "se_ui_1");
+        dic.Add(AudioSeType.TREASURE_NO, "se_ui_2");
+        audio_dic_map.Add(AudioSeType.UI, dic);
 
         dic = new Dictionary<int, string>();
         dic.Add(0, "se_effect_1");
         dic.Add(1, "se_effect_2");
         dic.Add(2, "se_effect_3");
-        audio_dic_map.Add(6, dic);
+        audio_dic_map.Add(AudioSeType.EFFECT, dic);
 		
         Singleton<AudioClipMakeManage>.GetInstance().Create(audio_dic_map, new UnityAction<int, int, AudioClip>(this.entrySeClip), this);
 	}
@@ -525,7 +525,7 @@ public class ClearBonusManage : MonoBehaviourCustom
 
 	public IEnumerator actionNextButton()
 	{
-		SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(5, 1);
+		SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(AudioSeType.UI, AudioSeType.BUTTON_NO);
 		this._tapTreasureObj.setInteractableButtonNext(false);
 		if (this._nowTreasureChestNum >= 1)
 		{
@@ -694,13 +694,13 @@ public class ClearBonusManage : MonoBehaviourCustom
     {
         switch (adsType)
         {
-            case 1:
+            case Def.BATTLE_END_ADS_TYPE_UNITY_VIDEO:
                 actionPlayAds();
                 break;
-            case 2:
+            case Def.BATTLE_END_ADS_TYPE_EBALL_RECTANGLE:
                 StartCoroutine(EballRectangleCoroutine());
                 break;
-            case 3:
+            case Def.BATTLE_END_ADS_TYPE_TAPJOY_VIDEO:
                 StartCoroutine(TapjoyMovieCoroutine());
                 break;
         }
@@ -712,13 +712,13 @@ public class ClearBonusManage : MonoBehaviourCustom
 
         switch(adsType)
         {
-            case 1:
+            case Def.BATTLE_END_ADS_TYPE_UNITY_VIDEO:
                 adsMsg = this._textData.getTextData("CLEAR_BONUS_LABEL_ADS");
                 break;
-            case 2:
+            case Def.BATTLE_END_ADS_TYPE_EBALL_RECTANGLE:
                 adsMsg = this._textData.getTextData("CLEAR_BONUS_LABEL_ADS_RECTANGLE");
                 break;
-            case 3:
+            case Def.BATTLE_END_ADS_TYPE_TAPJOY_VIDEO:
                 adsMsg = this._textData.getTextData("CLEAR_BONUS_LABEL_ADS");
                 break;
         }
@@ -902,7 +902,7 @@ public class ClearBonusManage : MonoBehaviourCustom
         {
             // Ad types that cannot play now are sent to the server as a comma list, for example
             // "1,3,", so it does not choose them.
-            _requestIgnoreAdsType += 1.ToString() + ",";
+            _requestIgnoreAdsType += Def.BATTLE_END_ADS_TYPE_UNITY_VIDEO.ToString() + ",";
         }
         bool tapjopyAdsMovieAvailable = true;
 
@@ -923,7 +923,7 @@ public class ClearBonusManage : MonoBehaviourCustom
         tapjopyAdsMovieAvailable = _tapjoyClearBonusDelegate.IsContentAvailable();   // Tapjoy動画があるかどうか
         if (!tapjopyAdsMovieAvailable)
         {
-            _requestIgnoreAdsType += 3.ToString() + ",";
+            _requestIgnoreAdsType += Def.BATTLE_END_ADS_TYPE_TAPJOY_VIDEO.ToString() + ",";
         }
 
         yield break;
@@ -1075,7 +1075,7 @@ public class ClearBonusManage : MonoBehaviourCustom
 		Texture2D slicedTexture2D = Resources.Load<Texture2D>("Image/UI/Window/slice_window001");
 		Color markColor = new Color(0.8117647f, 0.23529412f, 0.23529412f);
 		List<Sprite> slicedSprites = Common.sliceTexture2D(slicedTexture2D, 16, 16, new Vector2(0.5f, 0.5f));
-		UISliceWindowFactory.create(slicedSprites, "UI", 5, new Vector2(410f, 500f), string.Empty, 14, TextAnchor.MiddleCenter, Color.white, markColor, Vector3.zero, new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), Vector3.one, uiGoldConfirmView_Overlay_Back.transform, null);
+		UISliceWindowFactory.create(slicedSprites, "UI", (int)Layer.UI, new Vector2(410f, 500f), string.Empty, 14, TextAnchor.MiddleCenter, Color.white, markColor, Vector3.zero, new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), Vector3.one, uiGoldConfirmView_Overlay_Back.transform, null);
 		componentMessageLabel.text = this.TextData.getTextData("REVIEW_LABEL_GOLD_MESSAGE");
 		componentGoldLabel.text = Common.getValueCommaStr(this._clearBonusData.reviewRewardFreeGold);
 		componentGoldUnitLabel.text = this.TextData.getTextData("REVIEW_LABEL_GOLD");

@@ -83,7 +83,7 @@ public class DebugMenu : MonoBehaviour
         UserData userData = Singleton<UserData>.GetInstance();
 
         // ----- サーバー環境設定 -----
-        int appEnvironmentId = PlayerPrefs.GetInt("environment", 2);
+        int appEnvironmentId = PlayerPrefs.GetInt("environment", GameLib.Def.ENVIRONMENT_SERVER_DEVELOPMENT);
 
         // PlayerPrefs Dropdownにはテキストを設定する
         string dropdownValue = string.Empty;
@@ -91,11 +91,11 @@ public class DebugMenu : MonoBehaviour
         switch (appEnvironmentId)
         {
             // Development
-            case 2:
+            case GameLib.Def.ENVIRONMENT_SERVER_DEVELOPMENT:
                 dropdownValue = "Development";
                 break;
             // Staging
-            case 3:
+            case GameLib.Def.ENVIRONMENT_SERVER_STAGING:
                 dropdownValue = "Staging";
                 break;
             default:
@@ -137,14 +137,14 @@ public class DebugMenu : MonoBehaviour
                 case "Development":
                     PlayerPrefs.SetInt(
                         "environment", 
-                        2
+                        GameLib.Def.ENVIRONMENT_SERVER_DEVELOPMENT
                     );
                     PlayerPrefs.Save();
                     break;
                 case "Staging":
                     PlayerPrefs.SetInt(
                         "environment", 
-                        3
+                        GameLib.Def.ENVIRONMENT_SERVER_STAGING
                     );
 
                     PlayerPrefs.Save();

@@ -802,7 +802,7 @@ public class EnemyMove : MonoBehaviourCustom {
 		StartCoroutine( waitBomb() );
 
 		//	SEを再生
-		SingletonMonoBehaviour<AudioManage>.GetInstance().playSe( 3, 0 );
+		SingletonMonoBehaviour<AudioManage>.GetInstance().playSe( AudioSeType.OBJECT_DEAD, 0 );
 	}
 
 	//================================================================================
@@ -864,7 +864,7 @@ public class EnemyMove : MonoBehaviourCustom {
 				}
 				_enemyBomb.deadBomb (_status.power, _status.bomb_image_rate, _status.bomb_range, damage_flg);
 				//	SEを再生
-				SingletonMonoBehaviour<AudioManage>.GetInstance ().playSe (4, 0);
+				SingletonMonoBehaviour<AudioManage>.GetInstance ().playSe (AudioSeType.OBJECT_BOMB, 0);
 			} else {
 				hide();
 			}
@@ -994,7 +994,7 @@ public class EnemyMove : MonoBehaviourCustom {
 			// Four coin sounds, variants 0-2, each 10 to 19 frames apart, starting 1 second after
 			// death.
 			int se_no = Random.Range( 0, 3 );
-			SingletonMonoBehaviour<AudioManage>.GetInstance().playSe( 6, se_no );
+			SingletonMonoBehaviour<AudioManage>.GetInstance().playSe( AudioSeType.EFFECT, se_no );
 			
 			//	待ち時間
 			int wait_frame = Random.Range( 10, 20 );

@@ -41,7 +41,7 @@ public class FeverIconManage : MonoBehaviour {
 			obj.transform.SetParent(transform);
 			obj.name = "Icon" + (100 + i);
 			obj.tag = "UI";
-			obj.layer = 5;
+			obj.layer = (int)Layer.UI;
 			_iconSprite[i] = obj.GetComponent<SpriteRenderer>();
 			_iconSprite[i].sprite = Singleton<StockImageData>.GetInstance().getLoadSpriteData("drop_" + (100 + i)) as Sprite;
 			_iconSprite[i].sortingLayerName = "UI";

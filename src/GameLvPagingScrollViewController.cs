@@ -127,10 +127,10 @@ public class GameLvPagingScrollViewController : PagingScrollViewController
 	/// </summary>
 	public void createGameLvSelectView()
 	{
-		UIButtonFactory.create("ButtonSideMenu", "UI", 5, (this._mainMgr.LoadSpriteList["main_ui_button_btn_menu"] as Sprite), string.Empty, 0, Color.white, Color.black, new Vector3(-185f, 288f, 0f), this._parentController.gameObject.transform, delegate
+		UIButtonFactory.create("ButtonSideMenu", "UI", (int)Layer.UI, (this._mainMgr.LoadSpriteList["main_ui_button_btn_menu"] as Sprite), string.Empty, 0, Color.white, Color.black, new Vector3(-185f, 288f, 0f), this._parentController.gameObject.transform, delegate
 		{
 			Debug.Log("SideMenuButton Clicked!!!");
-			SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(5, 1);
+			SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(AudioSeType.UI, AudioSeType.BUTTON_NO);
 			Singleton<SideMenuManager>.GetInstance().show(this._mainMgr.LoadSpriteList, this._mainMgr.mainCamera);
 		});
 		// One page per level; the start page is the selected level minus one, so level ids are
@@ -140,7 +140,7 @@ public class GameLvPagingScrollViewController : PagingScrollViewController
 		this._gameLvCellList = new Dictionary<int, GameObject>();
 		foreach (GameLvData.TableInfo gameLvData in this._mainMgr.GameLvData.GameLvDataList.Values)
 		{
-			GameObject[] cellObjects = GameObjectFactory.createFromPrefab("GameLvCell", "ObjGameLvCell", 1, "UI", 5, this._scrollContentParentObj.transform);
+			GameObject[] cellObjects = GameObjectFactory.createFromPrefab("GameLvCell", "ObjGameLvCell", 1, "UI", (int)Layer.UI, this._scrollContentParentObj.transform);
 			this._gameLvCellList.Add(gameLvData.game_lv_id, cellObjects[0]);
 			GameLvCell cell = this._gameLvCellList[gameLvData.game_lv_id].GetComponent<GameLvCell>();
 			cell.drawGameLvCell(gameLvData, this._mainMgr, this._gameLvCellList[gameLvData.game_lv_id]);
@@ -190,7 +190,7 @@ public class GameLvPagingScrollViewController : PagingScrollViewController
 		this._garageButton.onClick.AddListener(delegate
 		{
 			Debug.Log("GarageButton Clicked!!!");
-			SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(5, 1);
+			SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(AudioSeType.UI, AudioSeType.BUTTON_NO);
 			this._navigationController.Push(this._carSelectController);
 			this._mainMgr.exeFadeOutBG();
 		});
@@ -198,7 +198,7 @@ public class GameLvPagingScrollViewController : PagingScrollViewController
 		this._shopButton.onClick.AddListener(delegate
 		{
 			DebugLogger.Log("ShopButton Clicked!!!");
-			SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(5, 1);
+			SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(AudioSeType.UI, AudioSeType.BUTTON_NO);
 			this._mainMgr.transitionShopScene();
 		});
 		Text buttonText = Common.getChildComponent<Text>(this._garageButton.gameObject, "ButtonGarageText");

@@ -241,7 +241,7 @@ public class GarageData : Singleton<GarageData>
 	{
 		// The division is an integer one, so it throws when interval plus reload is zero; 30 reads as
 		// frames per second: power 10, 2 shots, interval 10 and reload 20 give 20 × (30 / 30) = 20.
-		return (weaponParam.power * weaponParam.once_attack_num) * (30 / (weaponParam.attack_interval + weaponParam.reload));
+		return (weaponParam.power * weaponParam.once_attack_num) * (GameLib.Def.FRAME_RATE / (weaponParam.attack_interval + weaponParam.reload));
 	}
 
 	/// <summary>

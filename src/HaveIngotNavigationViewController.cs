@@ -21,7 +21,7 @@ public class HaveIngotNavigationViewController : UI.NavigationViewController {
 	 */
 	public override void OnPressBackButton() {
 		// Pressing back always plays the sound effect, whether it pops a view or leaves the scene.
-		SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(5, 1);
+		SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(CommonDefine.SeKind.BACK, AudioSeType.BUTTON_NO);
 
 		// While views are stacked this only pops one; leaving the scene needs an empty stack.
 		if(StackedViews.Count >= 1) {

@@ -27,7 +27,7 @@ public class HaveIngotView : UI.ViewController {
 		UISliceWindowFactory.create(
 			_haveIngotMgr.WindowBack,
 			"UI",
-			5,
+			(int)Layer.UI,
 			new Vector2(340, 60f),
 			System.String.Empty,
 			14,
@@ -45,7 +45,7 @@ public class HaveIngotView : UI.ViewController {
 		UISliceWindowFactory.create(
 			_haveIngotMgr.WindowBack,
 			"UI",
-			5,
+			(int)Layer.UI,
 			new Vector2(340, 60f),
 			System.String.Empty,
 			14,

@@ -722,7 +722,7 @@ public class MainManage : MonoBehaviourCustom
 
 
         // Creates one money bar under the canvas; the fields below read only element 0.
-        GameObject[] goldControlArr = GameObjectFactory.createFromPrefab("GoldControl", "ObjGoldControl", 1, "UI", 5, _canvasObj.transform, new Vector3(84.0f, 288.0f, 0.0f));
+        GameObject[] goldControlArr = GameObjectFactory.createFromPrefab("GoldControl", "ObjGoldControl", 1, "UI", (int)Layer.UI, _canvasObj.transform, new Vector3(84.0f, 288.0f, 0.0f));
         goldControlPrefab = goldControlArr[0];
         // Must run after goldControlPrefab is set; the method returns without work while it is
         // null.

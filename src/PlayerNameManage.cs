@@ -301,11 +301,11 @@ public partial class PlayerNameManage : MonoBehaviourCustom
         {
             // The name passes both limits, at most 24 UTF-16 chars and at most 36 UTF-8 bytes. For
             // example, 12 kana at 3 bytes each give 36 bytes and pass, but 13 give 39 and fail.
-            if (playerName.Length <= 24)
+            if (playerName.Length <= GameLib.Def.INPUT_USER_NAME_STRING_MAX)
             {
                 byte[] byteUserName = System.Text.Encoding.UTF8.GetBytes(playerName);
 
-                if (byteUserName.Length <= 36)
+                if (byteUserName.Length <= GameLib.Def.INPUT_USER_NAME_BYTE_MAX)
                 {
                     // The OK button stays disabled until OnPressOkButton finishes the server round
                     // trip.

@@ -20,7 +20,7 @@ public class PlayerNameNavigationViewController : NavigationViewController
     public override void OnPressBackButton()
     {
         // 音を鳴らす
-        SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(5, 1);
+        SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(CommonDefine.SeKind.BACK, AudioSeType.BUTTON_NO);
 
         // navigationControllerでプッシュされた画面が残っていればそのpopだけを行う
         if (StackedViews.Count >= 1)

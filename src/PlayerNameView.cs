@@ -61,7 +61,7 @@ public class PlayerNameView : ViewController
             DebugLogger.Log("Rename Button Clicked!!!");
 
             // 音を鳴らす
-            SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(5, 1);
+            SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(AudioSeType.UI, AudioSeType.BUTTON_NO);
 
             // ボタン（決定）を無効化
             _buttonOk.interactable = false;

@@ -9,8 +9,8 @@ public class RankingData : Singleton<RankingData>
 	/// Null until the first response arrives; readers of RankingDataList must handle null.
 	/// </summary>
 	private Dictionary<int, TableInfo> _rankingDataList;
-	public int gameLvId = 1;
-	public int carId = 1;
+	public int gameLvId = GameLib.Def.DEFAULT_GAME_LV_ID;
+	public int carId = GameLib.Def.DEFAULT_CAR_ID;
 	public int countryType;
 	public int viewType;
 	public int offset;

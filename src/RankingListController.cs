@@ -89,7 +89,7 @@ public class RankingListController : TableViewController<RankingCellData>
 		UpdateContents();
 
 		// リストマックスに達しているかどうかの判定
-		if (Cells.Count > 0 && Cells.Last.Value.DataIndex == _tableData.Count - 1 && _tableData.Count < 100 && !isListAdd)
+		if (Cells.Count > 0 && Cells.Last.Value.DataIndex == _tableData.Count - 1 && _tableData.Count < GameLib.Def.MAX_RANKING_LIST_NUM && !isListAdd)
 		{
 			DebugLogger.Log("Ranking Cell Bottom!!! " + (_tableData.Count - 1));
 			// This flag blocks repeat requests every frame. The manager must reset it after adding

@@ -433,7 +433,7 @@ public class RankingManage : MonoBehaviourCustom
         UISliceWindowFactory.create(
             WindowRanking,
             "UI",
-            5,
+            (int)Layer.UI,
             new Vector2(400, 560),
             string.Empty,
             14,
@@ -557,7 +557,7 @@ public class RankingManage : MonoBehaviourCustom
 
         // A full page of exactly 20 rows clears isListAdd; any other count leaves the flag as it
         // was.
-        if (request_class.Response.rankingList.Count == 20)
+        if (request_class.Response.rankingList.Count == GameLib.Def.RANKING_LIST_GET_NUM_ONCE)
         {
             _rankingListController.isListAdd = false;
         }
@@ -607,7 +607,7 @@ public class RankingManage : MonoBehaviourCustom
         // Appends the new page to the list instead of reloading it as a whole.
         _rankingListController.LoadDataAdd();
 
-        if (request_class.Response.rankingList.Count == 20)
+        if (request_class.Response.rankingList.Count == GameLib.Def.RANKING_LIST_GET_NUM_ONCE)
         {
             _rankingListController.isListAdd = false;
         }

@@ -25,7 +25,7 @@ public class RankingNavigationViewController : UI.NavigationViewController
     public override void OnPressBackButton()
     {
         //音再生
-        SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(5, 1);
+        SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(CommonDefine.SeKind.BACK, AudioSeType.BUTTON_NO);
 
         if (StackedViews.Count >= 1)
         {

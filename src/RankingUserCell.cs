@@ -42,7 +42,7 @@ public class RankingUserCell : MonoBehaviour
             UISliceWindowFactory.create(
                 _rankingMgr.WindowBack,
                 "UI",
-                5,
+                (int)Layer.UI,
                 new Vector2(85, 48),
                 string.Empty,
                 14,

@@ -108,10 +108,10 @@ public class ResultManage : MonoBehaviour
     private void displayResultTitle()
     {
         // ゲームランク表示
-        GameObjectFactory.createGameObjectUIText("GameLvName", "UI", 5, Singleton<GameLvData>.GetInstance().getName(Singleton<UserData>.GetInstance().SelectGameLv), new Vector2(400.0f, 40.0f), 21, TextAnchor.LowerRight, Color.white, Vector3.zero, new Vector2(0.5f, 0.5f), Vector3.one, _resultTitle.transform);
+        GameObjectFactory.createGameObjectUIText("GameLvName", "UI", (int)Layer.UI, Singleton<GameLvData>.GetInstance().getName(Singleton<UserData>.GetInstance().SelectGameLv), new Vector2(400.0f, 40.0f), 21, TextAnchor.LowerRight, Color.white, Vector3.zero, new Vector2(0.5f, 0.5f), Vector3.one, _resultTitle.transform);
 
         // 線追加
-        GameObject line_go = GameObjectFactory.create("Line", "UI", 5, _resultTitle.transform);
+        GameObject line_go = GameObjectFactory.create("Line", "UI", (int)Layer.UI, _resultTitle.transform);
         RectTransform line_r = line_go.addComponent<RectTransform>();
         line_go.addComponent<Image>();
 
@@ -126,7 +126,7 @@ public class ResultManage : MonoBehaviour
     private void displayScoreTitle()
     {
         // スコア表示
-        GameObject score_go = GameObjectFactory.create("ScoreTitle", "UI", 5, this.transform);
+        GameObject score_go = GameObjectFactory.create("ScoreTitle", "UI", (int)Layer.UI, this.transform);
         RectTransform score_r = score_go.addComponent<RectTransform>();
         UITextFactory.addText(score_go, Singleton<TextData>.GetInstance().data["ResultScore"], 30, new Color(1.0f, 0.76f, 0.0f), Color.clear, TextAnchor.MiddleLeft);
         CanvasGroup score_group = score_go.addComponent<CanvasGroup>();
@@ -135,7 +135,7 @@ public class ResultManage : MonoBehaviour
         score_r.sizeDelta = new Vector2(390.0f, 50.0f);
 
         string text = SingletonMonoBehaviour<RewardManage>.GetInstance().getScoreStr() + " <size=20px>" + Singleton<TextData>.GetInstance().data["ScoreCountName"] + "</size>";
-        GameObject score_value_go = GameObjectFactory.create("ScoreValue", "UI", 5, score_r);
+        GameObject score_value_go = GameObjectFactory.create("ScoreValue", "UI", (int)Layer.UI, score_r);
         RectTransform score_value_r = score_value_go.addComponent<RectTransform>();
         UITextFactory.addText(score_value_go, text, 30, Color.white, Color.clear, TextAnchor.MiddleRight);
 
@@ -172,7 +172,7 @@ public class ResultManage : MonoBehaviour
     private void displayGoldTitle()
     {
         // ゴールド表示
-        GameObject gold_go = GameObjectFactory.create("GoldTitle", "UI", 5, this.transform);
+        GameObject gold_go = GameObjectFactory.create("GoldTitle", "UI", (int)Layer.UI, this.transform);
         RectTransform gold_r = gold_go.addComponent<RectTransform>();
         UITextFactory.addText(gold_go, Singleton<TextData>.GetInstance().data["ResultGold"], 30, new Color(1.0f, 0.76f, 0.0f), Color.clear, TextAnchor.MiddleLeft);
         CanvasGroup gold_group = gold_go.addComponent<CanvasGroup>();
@@ -181,7 +181,7 @@ public class ResultManage : MonoBehaviour
         gold_r.sizeDelta = new Vector2(380.0f, 50.0f);
 
         string text = SingletonMonoBehaviour<RewardManage>.GetInstance().getGoldStr() + " <size=23px>" + Singleton<TextData>.GetInstance().data["GoldCountName"] + "</size>";
-        GameObject gold_value_go = GameObjectFactory.create("GoldValue", "UI", 5, gold_r);
+        GameObject gold_value_go = GameObjectFactory.create("GoldValue", "UI", (int)Layer.UI, gold_r);
         RectTransform gold_value_r = gold_value_go.addComponent<RectTransform>();
         _rewardGoldText = UITextFactory.addText(gold_value_go, text, 30, Color.white, Color.clear, TextAnchor.MiddleRight);
 
@@ -196,7 +196,7 @@ public class ResultManage : MonoBehaviour
 
     private void displayButton()
     {
-        UIButtonFactory.create("ResultButton", "UI", 5, Resources.Load<Sprite>(Common.GetResourcesUiButtonPath("common_button001")), Singleton<TextData>.GetInstance().data["Next"], 20, Color.black, Color.clear, new Vector3(0.0f, -348.0f, 0.0f), this.transform, nextClearBonus);
+        UIButtonFactory.create("ResultButton", "UI", (int)Layer.UI, Resources.Load<Sprite>(Common.GetResourcesUiButtonPath("common_button001")), Singleton<TextData>.GetInstance().data["Next"], 20, Color.black, Color.clear, new Vector3(0.0f, -348.0f, 0.0f), this.transform, nextClearBonus);
     }
 
     /// <summary>
@@ -237,7 +237,7 @@ public class ResultManage : MonoBehaviour
         Image result_bg = Common.getChildComponent<Image>(this.transform, "ResultBG");
         result_bg.sprite = (Sprite)Singleton<StockImageData>.GetInstance().getLoadSpriteData("result_bg");
 
-        _touchGo = GameObjectFactory.create("Touch", "UI", 5, this.transform);
+        _touchGo = GameObjectFactory.create("Touch", "UI", (int)Layer.UI, this.transform);
         _touchTr = _touchGo.transform;
         CircleCollider2D collider = _touchGo.addComponent<CircleCollider2D>();
         collider.radius = 50.0f;
@@ -684,7 +684,7 @@ public class ResultManage : MonoBehaviour
             _itemGroup      = _mainObj.GetComponent<CanvasGroup>();
 
             _window = Common.getChildGameObject(_mainObj, "Window");
-            UISliceWindowFactory.create(Singleton<StockImageData>.GetInstance().getSliceSprite("common_window"), "UI", 5, new Vector2(64.0f, 64.0f), window_color, Vector3.zero, Vector2.zero, Vector3.one, new Vector2(0.5f, 0.5f), Vector3.one, _window.transform, prefab);
+            UISliceWindowFactory.create(Singleton<StockImageData>.GetInstance().getSliceSprite("common_window"), "UI", (int)Layer.UI, new Vector2(64.0f, 64.0f), window_color, Vector3.zero, Vector2.zero, Vector3.one, new Vector2(0.5f, 0.5f), Vector3.one, _window.transform, prefab);
 
             _titleText      = Common.getChildComponent<Text>(_mainObj, "Title");
 

@@ -116,7 +116,7 @@ public class SceneAlertViewController : AlertViewController
     UISliceWindowFactory.create(
     list,
     "UI",
-    5,
+    (int)Layer.UI,
     new Vector2(410f, 250f),
     string.Empty,
     14,

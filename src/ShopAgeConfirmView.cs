@@ -44,7 +44,7 @@ public class ShopAgeConfirmView : UI.ViewController
 		// ウインドウを作成.
 		UISliceWindowFactory.create(
 			_shopMgr.WindowBack,
-			"UI", 5,
+			"UI", (int)Layer.UI,
 			new Vector2(400, 620),
 			string.Empty, 14, TextAnchor.LowerCenter, Color.black, Color.white,
 			Vector3.zero,
@@ -77,9 +77,9 @@ public class ShopAgeConfirmView : UI.ViewController
 		// Exactly three age rows; _ObjWindowAgeType, _labelAgeType and _buttonAgeType must each
 		// hold at least three entries or indexing throws.
 		// The rows and the button handlers are placed in the scene: looked up by name and wired here.
-		_ObjWindowAgeType = new GameObject[3]; _labelAgeType = new Text[3]; _buttonAgeType = new Button[3];
+		_ObjWindowAgeType = new GameObject[GameLib.Def.AGE_TYPE_NUM]; _labelAgeType = new Text[GameLib.Def.AGE_TYPE_NUM]; _buttonAgeType = new Button[GameLib.Def.AGE_TYPE_NUM];
 		_buttonClose.onClick.AddListener(onPressCloseButton);
-		for (int no = 0;no < 3;++no)
+		for (int no = 0;no < GameLib.Def.AGE_TYPE_NUM;++no)
 		{
 			_ObjWindowAgeType[no] = Common.getChildGameObject(gameObject, "WindowAgeType" + (no + 1));
 			_labelAgeType[no] = Common.getChildComponent<Text>(gameObject, "LabelAgeType" + (no + 1));
@@ -87,7 +87,7 @@ public class ShopAgeConfirmView : UI.ViewController
 			// ウインドウを作成.
 			UISliceWindowFactory.create(
 				_shopMgr.WindowAgeBack,
-				"UI", 5,
+				"UI", (int)Layer.UI,
 				new Vector2(390, 80),
 				string.Empty, 14, TextAnchor.LowerCenter, Color.black, new Color(0f, 0f, 0f, 0.5f),
 				Vector3.zero,
@@ -146,30 +146,30 @@ public class ShopAgeConfirmView : UI.ViewController
 	/// </summary>
 	public void onPressAgeType1Button()
 	{
-		SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(5, 1);
+		SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(AudioSeType.UI, AudioSeType.BUTTON_NO);
 		
 		// The age group must be set before the shop list is requested, since the request runs
 		// right after.
-		_shopMgr.UserData.AgeType = 1;
+		_shopMgr.UserData.AgeType = GameLib.Def.AGE_TYPE_16;
 		StartCoroutine(startShopItemView());
 	}
 	public void onPressAgeType2Button()
 	{
-		SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(5, 1);
+		SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(AudioSeType.UI, AudioSeType.BUTTON_NO);
 		
-		_shopMgr.UserData.AgeType = 2;
+		_shopMgr.UserData.AgeType = GameLib.Def.AGE_TYPE_16_20;
 		StartCoroutine(startShopItemView());
 	}
 	public void onPressAgeType3Button()
 	{
-		SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(5, 1);
+		SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(AudioSeType.UI, AudioSeType.BUTTON_NO);
 		
-		_shopMgr.UserData.AgeType = 3;
+		_shopMgr.UserData.AgeType = GameLib.Def.AGE_TYPE_20;
 		StartCoroutine(startShopItemView());
 	}
 	public void onPressCloseButton()
 	{
-		SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(5, 1);
+		SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(AudioSeType.UI, AudioSeType.BUTTON_NO);
 		// Hidden first so the age window does not stay visible during the scene change.
 		this.gameObject.SetActive(false);
         _shopMgr.transitionMainScene();

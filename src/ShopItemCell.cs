@@ -53,7 +53,7 @@ public class ShopItemCell : MonoBehaviour
 			_windowCellObj =
 					UISliceWindowFactory.create(
 						_itemData.windowCell,
-						"UI",5,
+						"UI",(int)Layer.UI,
 						new Vector2(200f, 188f),
 						string.Empty,14,TextAnchor.MiddleCenter,Color.black,_itemData.canPurchase ? Color.white : new Color(1f, 1f, 1f, 0.5f),
 						Vector3.zero, new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), Vector3.one,
@@ -63,7 +63,7 @@ public class ShopItemCell : MonoBehaviour
 			_windowPriceObj =
 						UISliceWindowFactory.create(
 						_itemData.windowPrice,
-					                            	"UI",5,
+					                            	"UI",(int)Layer.UI,
 						new Vector2(200f, 42f),
 						string.Empty,18,TextAnchor.MiddleCenter,Color.white, _itemData.canPurchase ? Color.black : new Color(0f, 0f, 0f, 0.5f),
 						new Vector3(0,-60,0), new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector3(0.98f,-1,1),
@@ -155,7 +155,7 @@ public class ShopItemCell : MonoBehaviour
 			GameObject cellObj =
 					UISliceWindowFactory.create(
 					itemData.windowCell,
-						"UI",5,
+						"UI",(int)Layer.UI,
 						new Vector2(200f, 188f),
 						string.Empty,14,TextAnchor.MiddleCenter,Color.black,Color.white,
 						Vector3.zero, new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), Vector3.one,
@@ -164,7 +164,7 @@ public class ShopItemCell : MonoBehaviour
 			// Price.
 			UISliceWindowFactory.create(
 					itemData.windowPrice,
-					"UI",5,
+					"UI",(int)Layer.UI,
 						new Vector2(200f, 42f),
 						string.Empty,18,TextAnchor.MiddleCenter,Color.white, Color.black,
 						new Vector3(0,-60,0), new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector2(0.5f, 0.5f), new Vector3(0.98f,-1,1),

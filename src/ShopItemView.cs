@@ -226,7 +226,7 @@ public class ShopItemView : UI.ViewController
 		UITextFactory.setTextUI(Common.getChildGameObject(_shikinkessaihouButton.gameObject, "LabelShikinkessaihou"), _shopMgr.TextData.getTextData("SHOP_BUTTON_SHIKINKESSAIHOU"));
 		_shikinkessaihouButton.onClick.AddListener(
 		() => {
-			SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(5, 1);
+			SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(AudioSeType.UI, AudioSeType.BUTTON_NO);
 			Application.OpenURL(Common.RequestWebDomain + "info/shikinkessaihou");
 		});
 	}
@@ -236,7 +236,7 @@ public class ShopItemView : UI.ViewController
 		UITextFactory.setTextUI(Common.getChildGameObject(_tokuteisyoutorihikihouButton.gameObject, "LabelTokuteisyoutorihikihou"), _shopMgr.TextData.getTextData("SHOP_BUTTON_TOKUTEISYOUTORIHIKIHOU"));
 		_tokuteisyoutorihikihouButton.onClick.AddListener(
 		() => {
-			SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(5, 1);
+			SingletonMonoBehaviour<AudioManage>.GetInstance().playSe(AudioSeType.UI, AudioSeType.BUTTON_NO);
 			Application.OpenURL(Common.RequestWebDomain + "info/tokuteisyoutorihikihou");
 		});
 	}
@@ -274,7 +274,7 @@ public class ShopItemView : UI.ViewController
 	private void BuyStoreProduct(ShopItemData shopItemData, Button shopItemButton)
 	{
 		// Store purchases are refused once the held ingot count reaches 999.
-		if(_shopMgr.UserData.Ingot >= 999L)
+		if(_shopMgr.UserData.Ingot >= GameLib.Def.MAX_INGOT)
 		{
 			// 所持上限を超えるため購入させない
 			Singleton<SceneAlertManager>.GetInstance().show(string.Empty, _shopMgr.TextData.getTextData("SHOP_LABEL_GOLD_LIMIT_OVER"),
@@ -364,15 +364,15 @@ public class ShopItemView : UI.ViewController
 		// empty and the coroutine null.
 		switch(ingotUseId)
 		{
-		case 1:
-		case 2:
+		case GameLib.Def.INGOT_USE_ID_GOLD1:
+		case GameLib.Def.INGOT_USE_ID_GOLD2:
 			DebugLogger.Log("ゴールド交換");
 			messageStr = _shopMgr.TextData.getTextData("SHOP_LABEL_USE_INGOT_BUY_GOLD");
 			cancelButtonLabel = _shopMgr.TextData.getTextData("SHOP_BUTTON_USE_INGOT_BUY_GOLD_CANCEL");
 			okButtonLabel = _shopMgr.TextData.getTextData("SHOP_BUTTON_USE_INGOT_BUY_GOLD_OK");
 			requestCol = RequestIngotUseGold(ingotUseId);
 			break;
-		case 3:
+		case GameLib.Def.INGOT_USE_ID_BOOST:
 			DebugLogger.Log("ブースト効果");
 			messageStr = _shopMgr.TextData.getTextData("SHOP_LABEL_USE_INGOT_BUY_BOOST");
 			cancelButtonLabel = _shopMgr.TextData.getTextData("SHOP_BUTTON_USE_INGOT_BUY_BOOST_CANCEL");
@@ -463,7 +463,7 @@ public class ShopItemView : UI.ViewController
 				enable = false;
 			}
 			// 使用するインゴットのＩＤがブーストの場合、すでにブーストフラグが有効になっているのならば、活性化処理を強制的にFalseにする
-			if((isBoost != 0 && cellPay.ItemData.GetIngotUseId() == 3) == true)
+			if((isBoost != 0 && cellPay.ItemData.GetIngotUseId() == GameLib.Def.INGOT_USE_ID_BOOST) == true)
 			{
 				enable = false;
 			}

@@ -384,7 +384,7 @@ public class ShopManage : MonoBehaviourCustom {
 	{
 		// Creates one gold control instance at a fixed canvas position. Each call creates another
 		// instance, and only the newest is kept in goldControlPrefab.
-		GameObject[] obj = GameObjectFactory.createFromPrefab("GoldControl", "ObjGoldControl", 1, "UI", 5, _canvasObj.transform, new Vector3(84f, 288f, 0f));
+		GameObject[] obj = GameObjectFactory.createFromPrefab("GoldControl", "ObjGoldControl", 1, "UI", (int)Layer.UI, _canvasObj.transform, new Vector3(84f, 288f, 0f));
 		goldControlPrefab = obj [0];
 		setGoldAndIngotControlData ();
 

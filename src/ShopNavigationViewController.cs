@@ -15,7 +15,7 @@ public class ShopNavigationViewController : UI.NavigationViewController {
 	public GameObject BackButtonObj { get { return _backButtonObj; } }
 
 	public override void OnPressBackButton () {
-		SingletonMonoBehaviour <AudioManage>.GetInstance ().playSe (CommonDefine.SeKind.BACK, 1);
+		SingletonMonoBehaviour <AudioManage>.GetInstance ().playSe (CommonDefine.SeKind.BACK, AudioSeType.BUTTON_NO);
 
 		// When views are stacked, back pops one. With an empty stack it leaves for Main and
 		// disables the button, so a second tap cannot start another scene load.

@@ -163,7 +163,7 @@ public class SideMenuViewController : UI.ViewController {
 	}
 
 	public void OnPressCloseButton() {
-		SingletonMonoBehaviour <AudioManage>.GetInstance ().playSe (CommonDefine.SeKind.BACK, 1);
+		SingletonMonoBehaviour <AudioManage>.GetInstance ().playSe (CommonDefine.SeKind.BACK, AudioSeType.BUTTON_NO);
 		Dismiss();
 	}
 

@@ -37,7 +37,7 @@ public class SliceWindow : MonoBehaviour
     public void createSliceWindow(List<Sprite> sprite_list, Rect rect, Color color)
     {
         // _uiFlg must already be set when this runs; the UI creators set it before calling.
-        GameObject sliceParentObj = GameObjectFactory.create("SliceGroup", "UI", 5, this.transform);
+        GameObject sliceParentObj = GameObjectFactory.create("SliceGroup", "UI", (int)Layer.UI, this.transform);
         _sliceParent = sliceParentObj.transform;
 
         if (_uiFlg)
@@ -125,7 +125,7 @@ public class SliceWindow : MonoBehaviour
 
             if (x != 1 && y != 1)
             {
-                obj = GameObjectFactory.create("slice", "UI", 5, _sliceParent);
+                obj = GameObjectFactory.create("slice", "UI", (int)Layer.UI, _sliceParent);
                 if (!_uiFlg)
                 {
                     SpriteRendererFactory.addSpriteRenderer(obj, sprite_list[n], new Vector3(1f, 1f, 1f), "UI", 0);
@@ -212,7 +212,7 @@ public class SliceWindow : MonoBehaviour
 
     public void createSliceWindowScalableParts(List<Sprite> sprite_list, int slice_no, Vector2 pos, Vector2 piv, Vector3 scale, Color color)
     {
-        GameObject obj = GameObjectFactory.create("slice", "UI", 5, _sliceParent);
+        GameObject obj = GameObjectFactory.create("slice", "UI", (int)Layer.UI, _sliceParent);
 
         if(!_uiFlg)
         {
@@ -323,7 +323,7 @@ public class SliceWindow : MonoBehaviour
             return;
         }
 
-        GameObject obj = GameObjectFactory.create("WindowText", "UI", 5, this.transform);
+        GameObject obj = GameObjectFactory.create("WindowText", "UI", (int)Layer.UI, this.transform);
         Text ui_text = Common.addComponent<Text>(obj);
         ui_text.color = font_color;
         ui_text.font = font;

@@ -394,7 +394,7 @@ public class TitleManage : MonoBehaviourCustom
 		{
 			bannerManager.DisplayBanner();
 		}
-		SingletonMonoBehaviour<AudioManage>.GetInstance().playBgm(5);
+		SingletonMonoBehaviour<AudioManage>.GetInstance().playBgm(AudioBgmType.TITLE);
 	}
 
 	private IEnumerator checkLoadAllEnd()

@@ -218,7 +218,7 @@ public class WaveData : Singleton<WaveData>
 				_bd.getFeverIconManage().endFever();
 				_bd.saveFeverInfo();
 
-				SingletonMonoBehaviour<AudioManage>.GetInstance().playBgm(1);
+				SingletonMonoBehaviour<AudioManage>.GetInstance().playBgm(AudioBgmType.BATTLE_GO);
 			}
 
 			BattleData.WaveTurningPointInfo turning_point = null;
@@ -291,7 +291,7 @@ public class WaveData : Singleton<WaveData>
 
 	private IEnumerator moveWipeEndNextWave()
 	{
-		SingletonMonoBehaviour<AudioManage>.GetInstance().playBgm(1);
+		SingletonMonoBehaviour<AudioManage>.GetInstance().playBgm(AudioBgmType.BATTLE_GO);
 
 		if (!_resumeFlg) {
 			// A resumed game already holds its wave number, so it is not advanced again.
@@ -334,7 +334,7 @@ public class WaveData : Singleton<WaveData>
 
 	private IEnumerator moveWipeEndTurningPoint()
 	{
-		SingletonMonoBehaviour<AudioManage>.GetInstance().playBgm(1);
+		SingletonMonoBehaviour<AudioManage>.GetInstance().playBgm(AudioBgmType.BATTLE_GO);
 
 		// Stops the next transition from finding the same turning point again.
 		_turningPointCheckFlg = false;
@@ -363,7 +363,7 @@ public class WaveData : Singleton<WaveData>
 
 	private IEnumerator moveWipeEndFinalPoint()
 	{
-		SingletonMonoBehaviour<AudioManage>.GetInstance().playBgm(1);
+		SingletonMonoBehaviour<AudioManage>.GetInstance().playBgm(AudioBgmType.BATTLE_GO);
 
 		_bd.getBattleManage().settingTurningPoint();
 
@@ -390,7 +390,7 @@ public class WaveData : Singleton<WaveData>
 
 	private IEnumerator moveWipeEndReturn()
 	{
-		SingletonMonoBehaviour<AudioManage>.GetInstance().playBgm(2);
+		SingletonMonoBehaviour<AudioManage>.GetInstance().playBgm(AudioBgmType.BATTLE_RETURN);
 
 		_bd.setPlayerImage();
 		_bd.setEnemyPopByMileage();
@@ -431,7 +431,7 @@ public class WaveData : Singleton<WaveData>
 
 	private IEnumerator moveWipeEndFever()
 	{
-		SingletonMonoBehaviour<AudioManage>.GetInstance().playBgm(3);
+		SingletonMonoBehaviour<AudioManage>.GetInstance().playBgm(AudioBgmType.FEVER);
 
 		_bd.getFeverIconManage().startFever();
 		_bd.setEnemyPopByFever();

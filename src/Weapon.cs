@@ -168,7 +168,7 @@ public class Weapon : MonoBehaviourCustom
 				_attackInterval	= _weaponParam.attack_interval;					// 再攻撃可能の時間をセット
                 // SE登録
                 AudioManage am = SingletonMonoBehaviour<AudioManage>.GetInstance();
-                am.playSe(1, _weaponParam.type);
+                am.playSe(AudioSeType.WEAPON_SHOT, _weaponParam.type);
                 return	true;
             }
         }
@@ -217,7 +217,7 @@ public class Weapon : MonoBehaviourCustom
 		_lockOnTarget.Clear();
         // SE登録
         AudioManage am = SingletonMonoBehaviour<AudioManage>.GetInstance();
-        am.playSe(1, _weaponParam.type);
+        am.playSe(AudioSeType.WEAPON_SHOT, _weaponParam.type);
         return	true;
 	}
 

@@ -99,7 +99,7 @@ public class WeaponManage : MonoBehaviour
 				_shotFlg	= false;
 				_touchManage.cancel();
 
-				selectWeapon( 0 );
+				selectWeapon( GameLib.Def.WEAPON_MAIN_INDEX );
 			}
 		}
 		// Stored every physics tick so the next tick can detect the edge, and so the guide hand
@@ -128,7 +128,7 @@ public class WeaponManage : MonoBehaviour
 		else if	( _touchManage.status == TouchManage.TouchStatus.SET_UP )
 		{	// 画面タッチ開始
 			// Every new touch starts on weapon 0; the sub weapon is chosen only at release.
-			selectWeapon(0);
+			selectWeapon(GameLib.Def.WEAPON_MAIN_INDEX);
 			_playerSite.SetActive( true );
 			checkShot();
 		}
@@ -142,7 +142,7 @@ public class WeaponManage : MonoBehaviour
 			// sets _shotFlg so the shot happens further down this same frame.
 			if	( SubWeaponGauge.isGaugeMax() )
 			{
-				selectWeapon(1);
+				selectWeapon(GameLib.Def.WEAPON_SUB_INDEX);
 				checkShot();
 			}
 			// cancel resets the status to NONE and hides the gauge, so the FIRE_END branch runs
@@ -177,7 +177,7 @@ public class WeaponManage : MonoBehaviour
 			}
 			// The muzzle flash plays only for the main weapon and only when a bullet actually
 			// left.
-			if	( ( _selectWeaponNo == 0 ) && ( isShot ) && ( _mzlflashEff != null ) )
+			if	( ( _selectWeaponNo == GameLib.Def.WEAPON_MAIN_INDEX ) && ( isShot ) && ( _mzlflashEff != null ) )
 			{
 				_mzlflashEff.Play();
 			}
@@ -265,7 +265,7 @@ public class WeaponManage : MonoBehaviour
 		_playerSite	= GameObjectFactory.create( "PlayerSite", "Player", 5, _barrelTransform );
 		SpriteRendererFactory.addSpriteRenderer( _playerSite, (Sprite)load_sprite["player_site"], Vector3.one, "UI", -2 );
 		// ロックオンカーソルセット
-		int	lock_on_num				= param_list[0].lock_on_num + param_list[1].lock_on_num;
+		int	lock_on_num				= param_list[GameLib.Def.WEAPON_MAIN_INDEX].lock_on_num + param_list[GameLib.Def.WEAPON_SUB_INDEX].lock_on_num;
 		_lockOnCursorList			= new List<TargetCursor>();
 		for	( int i = 0; i < lock_on_num; i ++ )						// ロックオン数分ループ
 		{
@@ -281,23 +281,23 @@ public class WeaponManage : MonoBehaviour
 		CreateCircleMesh	circle_range	= null;
 		// Only a type 5 sub weapon gets a bomb-range circle; otherwise null is passed and the
 		// range display is skipped.
-		if	( param_list[1].type == 5 )
+		if	( param_list[GameLib.Def.WEAPON_SUB_INDEX].type == GameLib.Def.WEAPON_TYPE_GRENADE )
 		{
 			GameObject	cm	= GameObjectFactory.create( "BombRange", "Weapon", 13, this.transform );
 			circle_range	= cm.AddComponent< CreateCircleMesh >();
 			// Circle radius is bomb_range times bomb_image_rate, e.g. 1.5 × 2 = 3 units.
-			circle_range.makeMesh( 360f, param_list[1].bomb_range * param_list[1].bomb_image_rate, Color.red, 0f, 0f, 0.35f );
+			circle_range.makeMesh( 360f, param_list[GameLib.Def.WEAPON_SUB_INDEX].bomb_range * param_list[GameLib.Def.WEAPON_SUB_INDEX].bomb_image_rate, Color.red, 0f, 0f, 0.35f );
 		}
 		Transform	canvas_tr	= GameObject.Find("SubWeaponCanvas").transform;
-		SubWeaponTarget.setting( canvas_tr, circle_range, param_list[1] );
-		SubWeaponGauge.setting( canvas_tr, param_list[1].reload );
+		SubWeaponTarget.setting( canvas_tr, circle_range, param_list[GameLib.Def.WEAPON_SUB_INDEX] );
+		SubWeaponGauge.setting( canvas_tr, param_list[GameLib.Def.WEAPON_SUB_INDEX].reload );
 		// ドラッグ先参照のプレハブロード
 		_touchManage.setting( _playerTransform, (Sprite)load_sprite["pull"] );
 		_touchManage.pullRangeRate	= Singleton< CarData >.GetInstance().getPullRangeRate();
 		// マズルフラッシュエフェクト
 		GameObject		mzlflashEffPrefab	= PjCommon.loadParticle( "mzlflash", "Enemy", "Enemy", 0 );
 		_mzlflashEff	= null;
-		if	( param_list[0].attribute == 0 )
+		if	( param_list[GameLib.Def.WEAPON_MAIN_INDEX].attribute == 0 )
 		{
 			GameObject	mzlflashEffObj	= (GameObject)GameObject.Instantiate( mzlflashEffPrefab );
 			mzlflashEffObj.transform.parent	= _barrelTransform;
@@ -310,9 +310,9 @@ public class WeaponManage : MonoBehaviour
 		_pm				= _bd.getPlayerMove();							// プレイヤー管理クラス取得
 
 		// The guide hand appears only at game level 1.
-		if	( Singleton<UserData>.GetInstance().SelectGameLv == 1 )
+		if	( Singleton<UserData>.GetInstance().SelectGameLv == GameLib.Def.GAME_LV_EASY )
 		{
-			GameObject	handObj	= GameObjectFactory.create( "GuideHand", "UI", 5, this.transform );
+			GameObject	handObj	= GameObjectFactory.create( "GuideHand", "UI", (int)Layer.UI, this.transform );
 			SpriteRenderer	hand_sr	= SpriteRendererFactory.addSpriteRenderer( handObj, (Sprite)Singleton< StockImageData >.GetInstance().getLoadSpriteData( "hand" ), Vector3.one, "UI", -1 );
 			StartCoroutine( guidHandMove( handObj.transform, hand_sr ) );
 		}

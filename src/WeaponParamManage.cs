@@ -221,7 +221,7 @@ public class WeaponParamManage : Singleton<WeaponParamManage>
     public float getSecond(float value){
         // Values are frame counts at 30 fps, cut to two decimals. Example: 45 frames gives 1.5
         // seconds.
-        float time = value / 30;
+        float time = value / GameLib.Def.FRAME_RATE;
         time = Common.ToRoundDown(time, 2);
         return time;
     }

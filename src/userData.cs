@@ -19,7 +19,7 @@ public class UserData : Singleton<UserData> {
 	private long	_userId = INVALID_USER_ID;
 	private string	_userName = "no name";
 
-	private int _ageType = 0;
+	private int _ageType = GameLib.Def.AGE_TYPE_UNKNOWN;
 
 	public struct ProgressGameLv
 	{
@@ -70,7 +70,7 @@ public class UserData : Singleton<UserData> {
 	public UserData(){
 		LocalId = INVALID_USER_ID;
 		_userId = INVALID_USER_ID;
-		Wave = 1;
+		Wave = GameLib.Def.DEFAULT_GAME_WAVE;
 	}
 
 	// ローカル用ID
@@ -120,8 +120,8 @@ public class UserData : Singleton<UserData> {
 		get {
 			// 0 means both "unset" and "not loaded", so while the stored type is 0, every get
 			// reads PlayerPrefs again.
-			if( _ageType == 0 ){
-				_ageType = PlayerPrefs.GetInt( "AGE_TYPE" , 0 );
+			if( _ageType == GameLib.Def.AGE_TYPE_UNKNOWN ){
+				_ageType = PlayerPrefs.GetInt( "AGE_TYPE" , GameLib.Def.AGE_TYPE_UNKNOWN );
 			}
 
 			return _ageType;
@@ -252,7 +252,7 @@ public class UserData : Singleton<UserData> {
 	}
 	
 	public void resetWave(){
-		changeWave( 1 );
+		changeWave( GameLib.Def.DEFAULT_GAME_WAVE );
 	}
 
 	public void setGameLvData(int selectGameLv, List<GameLvResponse> gameLvs)
@@ -260,13 +260,13 @@ public class UserData : Singleton<UserData> {
 		_progressGameLvData.gameLvs = new List<ProgressGameLv.GameLvInfo>();
 		// A selected level of 0 is stored as 1. The index search below still compares against the
 		// raw value, so the index stays 0 in that case.
-		_progressGameLvData.selectGameLv = selectGameLv == 0 ? 1 : selectGameLv;
+		_progressGameLvData.selectGameLv = selectGameLv == 0 ? GameLib.Def.DEFAULT_GAME_LV_ID : selectGameLv;
 		_progressGameLvData.selectIndex = 0;
 		// With no server levels, the player gets level 1 alone, uncleared and with no car records.
 		if(gameLvs == null || gameLvs.Count == 0)
 		{
 			ProgressGameLv.GameLvInfo data;
-			data.gameLvId = 1;
+			data.gameLvId = GameLib.Def.DEFAULT_GAME_LV_ID;
 			data.clear = 0;
 			data.gameLvCars = new List<ProgressGameLv.GameLvInfo.GameLvCar>();
 			_progressGameLvData.gameLvs.Add(data);
@@ -462,7 +462,7 @@ public class UserData : Singleton<UserData> {
 	public GameLvData.TableInfo getGameLvData(int gameLv)
 	{
 		GameLvData gameLvData = Singleton<GameLvData>.GetInstance();
-		int useGameLv = 1;	// デフォルト
+		int useGameLv = GameLib.Def.DEFAULT_GAME_LV_ID;	// デフォルト
 		if(_progressGameLvData.gameLvs == null) { return gameLvData.getGameLvData(useGameLv); }
 		for(int i = _progressGameLvData.gameLvs.Count, j=0; j < i; j++){
 			// A level that is not unlocked falls back to level 1's table.
@@ -478,7 +478,7 @@ public class UserData : Singleton<UserData> {
 	public GameLvData.TableInfo getProgressGameLvData()
 	{
 		GameLvData gameLvData = Singleton<GameLvData>.GetInstance();
-		int useGameLv = 1;	// デフォルト
+		int useGameLv = GameLib.Def.DEFAULT_GAME_LV_ID;	// デフォルト
 		if(_progressGameLvData.gameLvs == null) { return gameLvData.getGameLvData(useGameLv); }
 		for(int i = _progressGameLvData.gameLvs.Count, j=0; j < i; j++){
 			ProgressGameLv.GameLvInfo data = _progressGameLvData.gameLvs[j];
@@ -650,9 +650,9 @@ public class UserData : Singleton<UserData> {
 		//保持GOLD
 		long re = Gold;
 		// This is a display cap of 99,999,999,999; the stored Gold is left as is.
-		if(re > 99999999999)
+		if(re > GameLib.Def.MAX_GOLD)
 		{
-			re = (long)99999999999;
+			re = GameLib.Def.MAX_GOLD;
 		}
 		return re;
 	}
@@ -663,9 +663,9 @@ public class UserData : Singleton<UserData> {
 		long re = FreeIngot + Ingot;
 		// The cap applies to the sum only, and FreeIngot and Ingot stay unchanged. For example,
 		// 800 + 400 shows 999.
-		if(re > 999)
+		if(re > GameLib.Def.MAX_INGOT)
 		{
-			re = (long)999;
+			re = GameLib.Def.MAX_INGOT;
 		}
 		return re;
 	}
@@ -679,9 +679,9 @@ public class UserData : Singleton<UserData> {
 		if(addGold > 0)
 		{
 			Gold += addGold;
-			if(Gold > 99999999999)
+			if(Gold > GameLib.Def.MAX_GOLD)
 			{
-				Gold = (long)99999999999;
+				Gold = GameLib.Def.MAX_GOLD;
 			}
 		}
 		else if(addGold < 0)
