@@ -154,7 +154,7 @@ public class ClearBonusTests
 			s.Do("wait 5");
 
 			long bonus = rewarded ? ChestGold : 0;
-			Assert.Equal(ChestNum * (rewarded ? 2 : 1), Chests().Length);
+			Assert.Equal(ChestNum * (rewarded ? GameServer.Server.ADS_TREASURE_RATE : 1), Chests().Length);
 			Assert.Equal(goldBefore + KillGold + ChestGold + bonus, (long)ServerUser(s)["gold"]);
 			Assert.Equal(goldBefore + KillGold + ChestGold + bonus, Singleton<UserData>.GetInstance().Gold);
 			s.Do("click _buttonNext");

@@ -2,7 +2,7 @@ using System.Reflection;
 using UnityEngine;
 
 /// <summary>
-/// One run of the game for a job test: the server stand-in in-process on a free loopback port,
+/// One run of the game for a flow test: the server stand-in in-process on a free loopback port,
 /// a fresh data folder, the engine and the scripts' and plugins' static state reset, and the Player's commands.
 /// </summary>
 public sealed class GameSession : System.IDisposable

@@ -3,7 +3,7 @@ using System.IO;
 using System.Text;
 using Xunit;
 
-// Rules of the own infrastructure classes that the jobs rest on.
+// Rules of the own infrastructure classes that the game flows rest on.
 public class InfrastructureTests
 {
 	[Fact]

@@ -187,7 +187,7 @@ public class SideMenuTests
 		string screen = s.Do("click _buttonCreate", "wait 2", "show");
 		string code = System.Text.RegularExpressions.Regex.Match(screen, "_labelCode: \"(\\w+)\"").Groups[1].Value;
 		Assert.Equal(12, code.Length);
-		string expiry = System.DateTimeOffset.FromUnixTimeSeconds(now + 7 * 86400).LocalDateTime.ToString("yyyy MM/dd HH:mm:ss");
+		string expiry = System.DateTimeOffset.FromUnixTimeSeconds(now + GameServer.Server.TAKEOVER_DAYS * 86400).LocalDateTime.ToString("yyyy MM/dd HH:mm:ss");
 		Assert.Contains("_labelActiveTime: \"Valid until:" + expiry + "\"", screen);
 		// The code shown is the one the server keeps: it restores this user.
 		Assert.Equal(0, (int)Ret(s.Server.CallApi("takeover/submit", "", "{\"code\":\"" + code + "\"}"))["status"]);
