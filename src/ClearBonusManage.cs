@@ -904,7 +904,7 @@ public class ClearBonusManage : MonoBehaviourCustom
             // "1,3,", so it does not choose them.
             _requestIgnoreAdsType += Def.BATTLE_END_ADS_TYPE_UNITY_VIDEO.ToString() + ",";
         }
-        bool tapjopyAdsMovieAvailable = true;
+        bool tapjoyAdsMovieAvailable = true;
 
         _tapjoyClearBonusDelegate = new TapjoyClearBonusDelegate();
         this._tapjoyClearBonusDelegate.Init(this);
@@ -920,8 +920,8 @@ public class ClearBonusManage : MonoBehaviourCustom
             yield return null;
         }
 
-        tapjopyAdsMovieAvailable = _tapjoyClearBonusDelegate.IsContentAvailable();   // Tapjoy動画があるかどうか
-        if (!tapjopyAdsMovieAvailable)
+        tapjoyAdsMovieAvailable = _tapjoyClearBonusDelegate.IsContentAvailable();   // Tapjoy動画があるかどうか
+        if (!tapjoyAdsMovieAvailable)
         {
             _requestIgnoreAdsType += Def.BATTLE_END_ADS_TYPE_TAPJOY_VIDEO.ToString() + ",";
         }

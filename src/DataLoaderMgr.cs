@@ -322,7 +322,7 @@ public class DataLoaderMgr : Singleton<DataLoaderMgr>
 
 			System.Object resultData = null;
 			if (oneData._dataType == EDataType.DATA_TYPE_IMG_SPRITE) {
-				resultData = changeSpriteFromTextur2D (oneData, texture2d);
+				resultData = changeSpriteFromTexture2D (oneData, texture2d);
 			} else {
 				resultData = texture2d;
 			}
@@ -374,7 +374,7 @@ public class DataLoaderMgr : Singleton<DataLoaderMgr>
 		}
 	}
 
-	internal Sprite changeSpriteFromTextur2D(DataLoaderOne oneData, System.Object loadingData)
+	internal Sprite changeSpriteFromTexture2D(DataLoaderOne oneData, System.Object loadingData)
 	{
 		// The pivot defaults to the centre. A "pivot" entry in _data must be a boxed Vector2 or
 		// the cast throws.
@@ -494,7 +494,7 @@ public class DataLoaderMgr : Singleton<DataLoaderMgr>
 				texture2d.LoadImage(www.bytes);
 				texture2d.name = _name;
 				loadingData = texture2d;
-				Sprite sprite = _holder.changeSpriteFromTextur2D(this, loadingData);
+				Sprite sprite = _holder.changeSpriteFromTexture2D(this, loadingData);
 				sprite.name = _name;
 				loadingData = sprite;
 			} else if (_dataType == EDataType.DATA_TYPE_SOUND_SE) {

@@ -289,7 +289,7 @@ public class HttpRequest
             {
 				http.AddData( key, this.Field[key].ToString() );
 			}
-			// Delegaeレジスト
+			// Delegateレジスト
 			http.OnDone = (WWW www) =>
             {
                 DebugLogger.Log("RequestMainProc OnDone _url:" + this._url );

@@ -160,7 +160,7 @@ public partial class PlayerNameManage : MonoBehaviourCustom
         // 読み込み完了時の後処理
         loadAllEndSetting();
 
-        // 読み込み演出(あれば)が終了したらenvLoadingを呼ぶ
+        // 読み込み演出(あれば)が終了したらendLoadingを呼ぶ
         _loadScene.endLoading();
     }
 

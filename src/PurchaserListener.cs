@@ -58,7 +58,7 @@ public class PurchaserListener : IStoreListener
 			builder.AddProduct( productData.ProductId, productData.ProductType, productData.StoreProductIds );
 		}
 
-		// Initializing in Unity Puchasing
+		// Initializing in Unity Purchasing
 		UnityPurchasing.Initialize( this, builder );
 
 		return;
@@ -128,7 +128,7 @@ public class PurchaserListener : IStoreListener
 		}
 		
 		// iOS デバイスを使用している場合は、
-		// Apply StoreKit’s restore メソッドを Xcode プロジェクトでレシートを復元します。
+		// Apple StoreKit’s restore メソッドを Xcode プロジェクトでレシートを復元します。
 		if ( Application.platform == RuntimePlatform.IPhonePlayer )
 		{
 			DebugLogger.Log( "RestorePurchases started ..." );

@@ -191,7 +191,7 @@ public class ShopItemView : UI.ViewController
 			_freeGoldGetButton = shopItemObj.GetComponent<Button>();
 			_freeGoldGetButton.onClick.AddListener(
 			() =>{
-				// ローディング画面の表示とtaptpayが成功した時に解除をするGameMgrのEndLoadingPanelを呼び出し
+				// ローディング画面の表示とTapjoyが成功した時に解除をするGameMgrのEndLoadingPanelを呼び出し
 				_shopMgr.startLoadingPanel();
 
 				AdvertiseTapjoy advertiseTapjoy = AdvertiseTapjoy.GetInstance();

@@ -21,7 +21,7 @@ namespace GameLib
 
 		protected GameObject            _sys_game_obj;                      //!< システム用ゲームオブジェクト（音やUIの管理を行う）
 
-		protected GameMgrMonoBehaviour  _sys_mono_behaviour;                //!< 自分がMonoBehaviorを継承しないので、代理でコルーチンを走らせる本体
+		protected GameMgrMonoBehaviour  _sys_mono_behaviour;                //!< 自分がMonoBehaviourを継承しないので、代理でコルーチンを走らせる本体
 
 		protected AllocMem              _sys_alloc_mem;                     //!< メモリ確保システム
 
