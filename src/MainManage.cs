@@ -974,6 +974,12 @@ public class MainManage : MonoBehaviourCustom
                 out _ingotLabel,
                 out _ingotSubLabel
                 );
+        // The ingot amount goes to the slot the gold amount shows in, so both keep switching together.
+        if (_goldLabel.text == string.Empty)
+        {
+            _ingotSubLabel.text = _ingotLabel.text;
+            _ingotLabel.text = string.Empty;
+        }
         // Starts a new countdown each time a boost is bought; an earlier countdown may still be
         // running.
         StartCoroutine(boostTimeCount());

@@ -136,9 +136,16 @@ public class MainTests
 	[Fact]
 	public void BoostCountsDownToItsEndIncludingHoursAndPlayCarriesIt()
 	{
-		using var s = ToMain((s, uid) => Api(s, uid, "debug/addfreeingot", "{\"freeIngot\":40}"));
+		using var s = ToMain((s, uid) =>
+		{
+			Api(s, uid, "debug/addfreeingot", "{\"freeIngot\":40}");
+			Api(s, uid, "debug/addgold", "{\"gold\":500}");
+		});
 		long now = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
 		BoostManage boost = UnityEngine.Object.FindObjectOfType<BoostManage>();
+		// An upgrade in the garage leaves the money amounts in the other slot once back on the level page.
+		s.Do("click _garageButton", "wait 1", "click _carButton", "wait 1", "click _backButton", "wait 2");
+		Assert.Contains("GoldSubLabel: \"0\"", s.Do("show"));
 
 		// A boost that ends 2 s from now: the countdown runs, then ends and the button is usable again.
 		s.Server.Clock = () => System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() - GameServer.Server.BOOST_SECONDS + 2;
@@ -146,6 +153,10 @@ public class MainTests
 		Assert.Matches("^0:0[0-2]$", boost.boostTextTime.text);
 		Assert.True(s.RunUntil(() => { System.Threading.Thread.Sleep(5); return !boost.isBoostTime(); }, 300));
 		Assert.DoesNotContain("not interactable", ButtonLine(s.Do("show"), "_boostButton"));
+		// Gold and ingots still switch slots together: the ingots left show in the garage.
+		s.Do("click _garageButton", "wait 1");
+		Assert.Contains("IngotLabel: \"20\"", s.Do("show"));
+		s.Do("click _backButton", "wait 2");
 
 		// One lasting 1 h 5 min shows 65 minutes and keeps going; Play takes the boost into Battle.
 		s.Server.Clock = () => System.DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 35 * 60;
