@@ -252,7 +252,7 @@ public class SpriteAnimation
     // 指定したアニメーションフレームを利用するのに必要な時間
     public int getAnimTime()
     {
-        // Sprite count times animWait; 8 sprites with wait 2 gives 16.
-        return _animNum * animWait;
+        // Each sprite shows for animWait + 1 updates; 8 sprites with wait 2 give 24.
+        return _animNum * (animWait + 1);
     }
 }

@@ -145,6 +145,21 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void ExplosionWait_CoversEveryUpdateOfItsSprites()
+	{
+		// EnemyMove.waitBomb waits at least getAnimTime frames for the explosion to play through.
+		GameSession.ResetWorld();
+		var go = new GameObject("enemy");
+		go.AddComponent<SpriteRenderer>();
+		var anim = new SpriteAnimation(go);
+		anim.changeImage(new List<Sprite> { null, null, null }, false, false, 0, 2);
+		anim.startAnim();
+		int updates = 0;
+		while (anim.animFlg) { anim.animUpdate(); updates++; }
+		Assert.Equal(updates, anim.getAnimTime());
+	}
+
+	[Fact]
 	public void ResumedBattle_KeepsItsKillsScoreAndTurningPoint()
 	{
 		using var s = new GameSession();
