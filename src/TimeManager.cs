@@ -61,7 +61,12 @@ public static class TimeManager {
 	public static DateTime GetNowDateTime(bool update = false) {
 		// 起動直後からの経過秒を追加して帰す
         // Before SetBaseTime, this is DateTime.MinValue plus Time.time + 1 seconds.
-        return _get_time.AddSeconds( Time.time - _time );
+        // SetTimeOffset's offset is added, and the time past its scale base runs at its scale (0 = none set).
+        DateTime now = _get_time.AddSeconds( Time.time - _time + _time_offs );
+        if( _time_scale > 0 && now > _time_scale_base.DateTime ) {
+            now = _time_scale_base.DateTime.AddSeconds( (now - _time_scale_base.DateTime).TotalSeconds * _time_scale );
+        }
+        return now;
 	}
 
 	/// <summary>

@@ -28,6 +28,20 @@ public class InfrastructureTests
 	}
 
 	[Fact]
+	public void TheTimeOffsetAndScaleApplyToTheReportedTime()
+	{
+		GameSession.ResetWorld();
+		TimeManager.SetBaseTime("2026-01-01 00:00:00");
+		TimeManager.SetTimeOffset(60, 0, 0);
+		Assert.Equal("2026-01-01 00:01:00", TimeManager.GetNowTime());
+
+		// Scale 3 from 10 s before the base: those 10 s count three times.
+		long baseUnix = new DateTimeOffset(2026, 1, 1, 0, 0, 0, TimeSpan.Zero).ToUnixTimeSeconds();
+		TimeManager.SetTimeOffset(0, (int)(baseUnix - 10), 3);
+		Assert.Equal("2026-01-01 00:00:20", TimeManager.GetNowTime());
+	}
+
+	[Fact]
 	public void NumbersAreFormattedAsTheScreensShowThem()
 	{
 		Assert.Equal("1,234,567", Common.getValueCommaStr(1234567L));
