@@ -175,7 +175,7 @@ public class DataLoaderMgr : Singleton<DataLoaderMgr>
 	}
 
 	/**
-	 * @brief ローディング中かどうか
+	 * @brief ローディング中でないかどうか
 	 */
 	public bool isNotLoading()
 	{
